@@ -1,0 +1,12 @@
+namespace Cymetec
+{
+    /// <summary>
+    /// Adds no behaviour of its own; everything comes from FileBasedEventBatchRepository.
+    /// </summary>
+    public class DesktopEventBatchRepository : FileBasedEventBatchRepository
+    {
+        public DesktopEventBatchRepository() : base()
+        {
+        }
+    }
+}

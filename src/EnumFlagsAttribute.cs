@@ -1,0 +1,9 @@
+/// <summary>
+/// Marker attribute with no data of its own; it only tags a field.
+/// </summary>
+public class EnumFlagsAttribute : UnityEngine.PropertyAttribute
+{
+	public EnumFlagsAttribute()
+	{
+	}
+}

@@ -1,0 +1,369 @@
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// A cell on the reels: the reel index and the row on that reel.
+/// </summary>
+public class SymbolPosition
+{
+	public int _reel;
+	public int _position;
+
+    public SymbolPosition()
+    {
+    }
+
+    public SymbolPosition(int reel, int pos)
+    {
+        _reel = reel;
+        _position = pos;
+    }
+	
+	public override string ToString ()
+	{
+        // The doubled braces give literal braces, so this prints "{2, 1}".
+        return string.Format("{{{0}, {1}}}", _reel, _position);
+	}
+}
+
+/// <summary>
+/// The result of one line or way: what matched, how many, where, and the payout.
+/// </summary>
+public class PaylineResult
+{
+    public PaylineResultMatchType _match;
+    public bool _isGroupMatch;
+    public SymbolValue _symbol;
+    public string _groupName;
+    public int _count;
+    public int _multiplier = 1;
+    public int _matchPositionStart;
+
+    public List<List<SymbolPosition>> _positionsByReel = new List<List<SymbolPosition>>();
+    public List<SymbolPosition> _realSymbolPositions = new List<SymbolPosition>();
+
+    //===========
+    // NOTE: _payOut isn't "raw".  It has been normalized by the number
+    // of paylines (see NormalizePayout).
+    //===========
+    double __payOut = 0f;  // This is NOT an auto-property because we want to guard setting _payOut outside of spin resolution
+    /// <summary>
+    /// Setting _payOut logs an error unless the spin resolver is processing results. _payOutUnsafe
+    /// sets the same field without that check.
+    /// </summary>
+    public double _payOut { get { return __payOut; } set { __payOut = value; if (!_slotMachineModel._spinResolver._isProcessingResults) FC.Debug.LogError("Payout is modified outside of processing result method."); } }
+    public double _payOutUnsafe { get { return __payOut; } set { __payOut = value; } }
+    //===========
+
+    public bool _awardPayoutOnly = false;
+    public int _paylineId;
+    public bool _showPayline;
+
+    public int _accumulate;
+
+    public string _tag { get; set; }
+
+    public int[] _symbolPositions;  // Symbol position on reels
+    public int[] _reelPositions;    // Reel indices
+
+    public bool _isSpecialCombination = false;
+
+    public bool _isScatterOnPayline { get { return _realSymbolPositions.Count > 0; } }
+    public SlotMachineSpinResolverModel.ProcessPaylineData _processPaylineData;
+
+    public const int WTP_MULTIPLIER_243 = 30;
+    public const int WTP_MULTIPLIER_1024 = 40;
+
+    SlotMachineModel _slotMachineModel;
+
+    public PaylineResult(SlotMachineModel slotMachineModel)
+    {
+        __payOut = 0d;
+        _slotMachineModel = slotMachineModel;
+        _match = PaylineResultMatchType.None;
+        _tag = string.Empty;
+    }
+    /// <summary>
+    /// numWays is stored in _accumulate and scales the payout in ways mode.
+    /// </summary>
+    public PaylineResult(SlotMachineModel slotMachineModel, PaylineResultMatchType matchType, SymbolValue symbol, int count, bool isGroupMatch,
+        string groupName = "", int matchPositionStart = 0, int numWays = 1)
+    {
+        __payOut = 0d;
+        _tag = string.Empty;
+        Init(slotMachineModel, matchType, symbol, count, isGroupMatch, groupName, matchPositionStart, numWays);
+    }
+
+    void Init(SlotMachineModel slotMachineModel, PaylineResultMatchType matchType, SymbolValue symbol, int count, bool isGroupMatch,
+        string groupName, int matchPositionStart, int numWays)
+    {
+        _slotMachineModel = slotMachineModel;
+        _match = matchType;
+        _symbol = symbol;
+        _count = count;
+        _isGroupMatch = isGroupMatch;
+        _groupName = groupName;
+        _matchPositionStart = matchPositionStart;
+        _accumulate = numWays;
+        switch (_match)
+        {
+            case PaylineResultMatchType.InARow:
+                PayoutTable payoutTable = slotMachineModel._spinResolver._payoutTable;
+                PayoutTable.Entry payoutEntry = _isGroupMatch ?
+                    payoutTable.GetPayoutForGroup(_groupName) : payoutTable.GetPayout(_symbol);
+
+                if (payoutEntry != null)
+                {
+                    // The count is used as a 1-based index into _payouts. A count of 0, or one
+                    // past the table, gives a payout of 0 and an error log.
+                    if (_count - 1 >= 0 && _count - 1 < payoutEntry._payouts.Length)
+                    {
+                        float rawPayout = payoutEntry.GetPayout(count);
+                        _payOut = NormalizePayout(rawPayout);
+                    }
+                    else
+                    {
+                        FC.Debug.LogErrorFormat("No entry in payout table for number of symbols: {0} :{1}", symbol, _count);
+                        _payOut = 0f;
+                    }
+                }
+                else
+                {
+                    FC.Debug.LogWarningFormat("PayoutTable entry is missing: {0}", _isGroupMatch ? _groupName : _symbol.ToString());
+                }
+
+                // If the payout table entry is missing, _payOut stays 0 and the match becomes
+                // None, so a missing entry shows no payline.
+                if (_payOut > 0f)
+                {
+                    _showPayline = true;
+                }
+                else
+                {
+                    _match = PaylineResultMatchType.None;
+                    _showPayline = false;
+                }
+
+                // In-a-row results cover every reel in order: 0, 1, ... _numReels - 1.
+                _reelPositions = new int[slotMachineModel._numReels];
+                for (int iii = 0, count_iii = _reelPositions.Length;  iii < count_iii;  ++iii)
+                {
+                    _reelPositions[iii] = iii;
+                }
+                break;
+
+            case PaylineResultMatchType.Scatter:
+                _showPayline = false;
+                break;
+
+            case PaylineResultMatchType.None:
+                _showPayline = false;
+                break;
+        }
+    }
+
+    /// <summary>
+    /// Turns a table payout into a share of the bet. For 1024 or 243 ways, it is payout × ways / 40
+    /// or / 30. For example, 50 × 2 ways / 40 gives 2.5. With a min bet it is payout / _minBet.
+    /// Otherwise it is payout / the number of paylines, so 100 on 20 lines gives 5.
+    /// </summary>
+    public double NormalizePayout(double payoutValue)
+    {
+        var resolver = _slotMachineModel._spinResolver;
+        if (_slotMachineModel._themeConfig._use1024Paylines)
+        {
+            // Any line count other than 1024 uses the 243-ways divisor.
+            double val = resolver._numPayLines == 1024 ? WTP_MULTIPLIER_1024 : WTP_MULTIPLIER_243;
+            return payoutValue * _accumulate / val;
+        }
+        else if (_slotMachineModel._themeConfig._useMinBet)
+        {
+            return payoutValue / _slotMachineModel._themeConfig._minBet;
+        }
+        else
+        {
+            return payoutValue / resolver._numPayLines;
+        }
+    }
+
+    /// <summary>
+    /// Splits the cells into two parallel arrays, index by index. An empty list gives empty arrays.
+    /// </summary>
+    public void SetPositionsFromList(List<SymbolPosition> list)
+    {
+        int num = list.Count;
+        int[] reelPositions = new int[num];
+        int[] symbolPositions = new int[num];
+        for (int iii = 0;  iii < num;  ++iii)
+        {
+            SymbolPosition symPos = list[iii];
+            reelPositions[iii] = symPos._reel;
+            symbolPositions[iii] = symPos._position;
+        }
+
+        _symbolPositions = symbolPositions;
+        _reelPositions = reelPositions;
+    }
+
+    /// <summary>
+    /// The reels are flattened in list order, so positions for reel 0 come first.
+    /// </summary>
+    public void SetPositionsFromList(List<List<SymbolPosition>> list)
+    {
+        List<SymbolPosition> allPositions = new List<SymbolPosition>();
+        for (int iii = 0, count_i = list.Count;  iii < count_i;  ++iii)
+        {
+            allPositions.AddRange(list[iii]);
+        }
+        SetPositionsFromList(allPositions);
+    }
+
+    public int NumActiveSubstitutions(SymbolValue symbol)
+    {
+        if (_processPaylineData != null)
+            return _processPaylineData.NumActiveSubstitutions(this, symbol);
+        else
+            return 0;
+    }
+
+    public string ToFancyString()
+    {
+        StringBuilder sb = new StringBuilder();
+        if (_isGroupMatch)
+        {
+            sb.Append("[" + _groupName + "] pays ");
+        }
+        else
+        {
+            sb.Append(_count + "x[" + _symbol + "] pays ");
+        }
+
+        sb.Append(_payOut.ToString("N2"));
+        sb.Append(" tag = " + _tag);
+        sb.Append(" x" + this._multiplier + " ");
+        if (this._processPaylineData != null)
+        {
+            sb.Append(" " + this._processPaylineData._symbols.ToFancyString() + " ");
+            if (this._processPaylineData._algo == 0)
+            {
+                sb.Append(" os=" + this._processPaylineData._originalSymbols.ToFancyString());
+            }
+        }
+
+        return sb.ToString();
+    }
+
+    public override string ToString()
+    {
+        return ToFancyString();
+    }
+}
+
+/// <summary>
+/// World points along one payline, plus a key string for it.
+/// </summary>
+public class PaylineSymbolPositions
+{
+    public const float Z = 0f;
+
+    public PaylineResult _paylineResult;
+    public int[] _symbols;
+    public int[] _reelPositions;
+    public Vector3[] _positions;
+    public string _string;
+
+    public PaylineSymbolPositions(PaylineResult result)
+    {
+        _paylineResult = result;
+        Setup(_paylineResult._symbolPositions, _paylineResult._reelPositions);
+    }
+
+    public PaylineSymbolPositions(params int[] symbols)
+    {
+        Setup(symbols);
+    }
+
+    public SlotReelSymbol GetSymbolForIdx(int idx)
+    {
+        return SlotMachine.instance.GetSymbolForPosition(
+            _paylineResult._reelPositions[idx], 
+                _symbols[idx] + SlotReelModel.EXTRA_SYMBOLS_TOP);
+    }
+
+    void Setup(int[] symbols, int[] reelPositions = null)
+    {
+        _symbols = symbols;
+        _reelPositions = reelPositions;
+        _string = string.Empty;
+
+        // In-a-row lines and bare symbol lists get two extra points: half a symbol width left of
+        // the first symbol, and right of the last. So 5 reels give 7 points, which matches the
+        // indices 0 to 6 used by the animation.
+        if (_paylineResult == null || _paylineResult._match == PaylineResultMatchType.InARow)
+        {
+            _positions = new Vector3[_symbols.Length + 2];
+            // The left edge point always uses reel 0, even when reelPositions is given.
+            _positions[0] = SlotMachine.instance._symbolPositions[0, _symbols[0]];
+            _positions[0].x -= SlotMachine.instance._symbolWidth / 2f;
+            _positions[0].z = Z;
+
+            for (int i = 0; i < _symbols.Length; ++i)
+            {
+                if (reelPositions != null)
+                {
+                    _positions[i + 1] = SlotMachine.instance._symbolPositions[reelPositions[i], _symbols[i]];
+                }
+                else
+                {
+                    _positions[i + 1] = SlotMachine.instance._symbolPositions[i, _symbols[i]];
+                }
+                _positions[i + 1].z = Z;
+            }
+
+            if (reelPositions != null)
+            {
+                _positions[_symbols.Length + 1] = SlotMachine.instance._symbolPositions[reelPositions[_symbols.Length - 1],
+                                                                                        _symbols[_symbols.Length - 1]];
+            }
+            else
+            {
+                _positions[_symbols.Length + 1] = SlotMachine.instance._symbolPositions[_symbols.Length - 1,
+                                                                                        _symbols[_symbols.Length - 1]];
+            }
+            _positions[_symbols.Length + 1].x += SlotMachine.instance._symbolWidth / 2f;
+            _positions[_symbols.Length + 1].z = Z;
+            // The key is "r" plus the rows, so rows 1, 0, 2 give "r102".
+            _string = "r";
+            for (int iii = 0;  iii < _symbols.Length;  ++iii)
+            {
+                _string += _symbols[ iii].ToString();
+            }
+        }
+        else if (_symbols == null)
+        {
+            _positions = new Vector3[0];
+        }
+        else
+        {
+            // Scatter-type results get one point per symbol with no edge points, and a key like
+            // "s_0,1_3,2".
+            _positions = new Vector3[_symbols.Length];
+            for (int i = 0; i < _symbols.Length; ++i)
+            {
+                _positions[i] = SlotMachine.instance._symbolPositions[_paylineResult._reelPositions[i], _symbols[i]];
+                _positions[i].z = Z;           
+            }
+
+            StringBuilder stringBuilder = new StringBuilder("s");
+            for (int i = 0; i < _symbols.Length; ++i)
+            {
+                stringBuilder.Append("_" + _paylineResult._reelPositions[i] + "," + _symbols[i]);
+            }
+            _string = stringBuilder.ToString();
+        }
+    }
+}
