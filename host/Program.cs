@@ -1,0 +1,80 @@
+// The start: does the engine player's part. It sets the screen size and persistentDataPath,
+// creates the first scene's root object (GameLoadingManager) and runs frames at 60 per second of
+// real time, taking typed lines as input until standard input closes or "quit".
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+    const float FrameSeconds = 1f / 60f;
+
+    public static int Main(string[] args)
+    {
+        for (int i = 0; i + 1 < args.Length; i += 2)
+        {
+            string value = args[i + 1];
+            switch (args[i])
+            {
+                case "--width": Screen.width = int.Parse(value); break;
+                case "--height": Screen.height = int.Parse(value); break;
+                case "--data": Application.persistentDataPath = value; break;
+                default: Console.Error.WriteLine("unknown setting " + args[i]); return 2;
+            }
+        }
+
+        new GameObject("GameLoadingManager").AddComponent<GameLoadingManager>();
+
+        var lines = new BlockingCollection<string>();
+        var reader = new Thread(() =>
+        {
+            string line;
+            while ((line = Console.In.ReadLine()) != null) lines.Add(line);
+            lines.CompleteAdding();
+        }) { IsBackground = true };
+        reader.Start();
+
+        var clock = Stopwatch.StartNew();
+        long frame = 0;
+        int framesToRun = 0;
+        while (true)
+        {
+            if (framesToRun == 0)
+            {
+                if (lines.IsCompleted) break;
+                if (lines.TryTake(out string line) && !Command(line.Trim(), ref framesToRun)) break;
+            }
+            else framesToRun--;
+
+            EngineHost.Frame(FrameSeconds);
+            frame++;
+            long wait = (long)(frame * FrameSeconds * 1000) - clock.ElapsedMilliseconds;
+            if (wait > 0) Thread.Sleep((int)wait);
+        }
+        return 0;
+    }
+
+    static bool Command(string line, ref int framesToRun)
+    {
+        string[] parts = line.Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0) return true;
+        switch (parts[0])
+        {
+            case "quit": return false;
+            case "space": EngineHost.PressKey(KeyCode.Space); break;
+            case "escape": EngineHost.PressKey(KeyCode.Escape); break;
+            case "frames": framesToRun = int.Parse(parts[1]); break;
+            case "click":
+                if (parts.Length < 2 || !EngineHost.Click(line.Substring(6).Trim())) Console.WriteLine("host: nothing to click named '" + (parts.Length < 2 ? "" : line.Substring(6).Trim()) + "'");
+                break;
+            case "send":
+                if (parts.Length < 3 || !EngineHost.SendMessage(parts[1], parts[2], parts.Length > 3 ? parts[3] : null))
+                    Console.WriteLine("host: no receiver for '" + line + "'");
+                break;
+            default: Console.WriteLine("host: unknown command '" + line + "'"); break;
+        }
+        return true;
+    }
+}

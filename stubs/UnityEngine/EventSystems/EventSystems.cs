@@ -1,0 +1,15 @@
+// Stand-in for the Unity engine's UI event system (UnityEngine.EventSystems): the pointer click
+// that the host's "click <object>" delivers through EngineHost.Click.
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData { }
+
+    public class PointerEventData : BaseEventData { }
+
+    public interface IEventSystemHandler { }
+
+    public interface IPointerClickHandler : IEventSystemHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
+    }
+}
