@@ -8,6 +8,9 @@ public class GameLoadingManager : MonoBehaviour
     public static GameLoadingManager instance;
     public static bool _loaded;
 
+    public ReelSpinManager _reelSpinManager;
+    public Sprite[] _tournamentGuestSprites = new Sprite[0];
+
     private void Awake()
     {
         instance = this;

@@ -5,7 +5,6 @@ using System.Text;
 
 using UnityEngine;
 
-using FC.NetworkTime;
 
 public class IAPManager
 {

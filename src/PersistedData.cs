@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
+using System.Linq;
+using ObscuredTypes = CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>
 /// Save record for one player. GetHashMessage builds the text the tamper hash is taken over, so the

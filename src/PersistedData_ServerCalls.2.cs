@@ -315,7 +315,7 @@ public class FacebookRequest
                                             target_fbId = this.fromUserId,
                                             fb_req_id = this.requestId,
                                             playerFbId = DataPersister.instance._FacebookUserId,
-                                        }, runServerTrackingImmediately: true );
+                                        }, true );
         }
     }
 }

@@ -302,7 +302,7 @@ public class FreeGifts
                                             txt_val = ( this.giftGuid + ", " + this.giftDescription ),
                                             target_fbId = this.senderSnId,
                                             cnt = 1,
-                                        }, runServerTrackingImmediately: true );
+                                        }, true );
             
             // save it if needed
             if ( save )

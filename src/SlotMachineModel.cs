@@ -1,3 +1,4 @@
+using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Linq;
@@ -366,4 +367,68 @@ public class PaylineSymbolPositions
             _string = stringBuilder.ToString();
         }
     }
+}
+
+/// <summary>
+/// The model of the machine being played: its reels, bet, free spins, custom mechanics and the
+/// hooks around spin resolution. (SlotMachineModel.cs holds PaylineResult and its helpers.)
+/// </summary>
+public class SlotMachineModel
+{
+	public SlotMachineSpinResolverModel _spinResolver;
+	public SymbolCollectionManagerModel _symbolCollectionManagerModel;
+	public SlotMachineThemeConfig _themeConfig;
+
+	public int _numReels;
+	public List<SlotReelModel> _reels = new List<SlotReelModel>();
+
+	public bool _isFreeSpinning;
+	public double _lastBetAmount;
+
+	public List<CustomMechanics> _customMechanics = new List<CustomMechanics>();
+
+	// Called with the spin count after each spin.
+	public Action<int> _onSlotMachineSpin;
+	// Called with the count of bonus games played.
+	public Action<int> _onBonusGamePlayed;
+	// Called with the count of regular wins.
+	public Action<int> _onSlotMachineWinRegular;
+
+	public event Action<SlotMachineSpinResolverModel.RawSpinResults> OnBeforeDetermineBestResultOnPayline;
+	public event Action<List<PaylineResult>, SpinResultSummary> OnPostProcessSpinResults;
+
+	public double _betAmount;
+	int _freeSpins;
+	bool _simulatorRunning;
+
+	/// <summary>
+	/// The first loaded mechanic of type T, or null when the machine has none.
+	/// </summary>
+	public T GetCustomMechanics<T>() where T : CustomMechanics
+	{
+		for (int i = 0; i < _customMechanics.Count; ++i)
+		{
+			T mechanic = _customMechanics[i] as T;
+			if (mechanic != null)
+			{
+				return mechanic;
+			}
+		}
+		return null;
+	}
+
+	public void SetFreeSpins(int freeSpins)
+	{
+		_freeSpins = freeSpins;
+	}
+
+	public double GetBetAmount(bool forDisplay)
+	{
+		return _betAmount;
+	}
+
+	public bool SimulatorRunning()
+	{
+		return _simulatorRunning;
+	}
 }

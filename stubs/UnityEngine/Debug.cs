@@ -16,6 +16,7 @@ namespace UnityEngine
             string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "[warning] " : "[error] ";
             lock (typeof(Debug)) Console.Out.WriteLine(prefix + text);
             LogWritten?.Invoke(type, text);
+            Application.RaiseLogMessage(text, type);
         }
 
         public static void Log(object message) { Write(LogType.Log, message); }

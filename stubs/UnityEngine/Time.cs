@@ -54,6 +54,10 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static string loadedLevelName { get { return "Main"; } }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        /// <summary>Raised for every line logged (Debug raises it).</summary>
+        public static event LogCallback logMessageReceived;
+        internal static void RaiseLogMessage(string text, LogType type) { logMessageReceived?.Invoke(text, "", type); }
     }
 
     public static class Input

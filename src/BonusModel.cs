@@ -1,0 +1,6 @@
+/// <summary>
+/// The state of the bonus game.
+/// </summary>
+public class BonusModel
+{
+}

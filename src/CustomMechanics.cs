@@ -1,0 +1,23 @@
+/// <summary>
+/// Base of a theme's custom mechanic (free spins with multipliers, wild multipliers, ...), held by
+/// the SlotMachineModel and found through GetCustomMechanics.
+/// </summary>
+public class CustomMechanics
+{
+	public SlotMachineModel _model;
+	public Brain _brain;
+
+	/// <summary>
+	/// Hooks the mechanic into the model once _model and _brain are set.
+	/// </summary>
+	protected virtual void Init()
+	{
+	}
+
+	/// <summary>
+	/// Unhooks what Init hooked.
+	/// </summary>
+	public virtual void Unload()
+	{
+	}
+}

@@ -1,0 +1,11 @@
+namespace Cymetec
+{
+    /// <summary>
+    /// Sent as an int in each event.
+    /// </summary>
+    public enum AnalyticsEventPriority
+    {
+        Medium,
+        High
+    }
+}

@@ -1,0 +1,144 @@
+namespace Cymetec
+{
+    using System.Collections.Generic;
+    using UnityEngine;
+
+    /// <summary>
+    /// The maker's platform object: the game's entry to analytics. Its Track calls hand on to
+    /// AnalyticsService.Instance; before that service has started they are dropped with a warning.
+    /// It owns the background worker the analytics service uses.
+    /// </summary>
+    public class CymetecPlatform : MonoBehaviour
+    {
+        private static CymetecPlatform instance;
+        private BackgroundWork backgroundWork;
+        private float lastFteFlowTime;
+
+        public static CymetecPlatform Instance
+        {
+            get { return instance; }
+        }
+
+        public BackgroundWork BackgroundWork
+        {
+            get { return backgroundWork; }
+        }
+
+        /// <summary>
+        /// Null until the advertising id is known; "none" or "" when the device has none.
+        /// </summary>
+        public string GooglePlayAdId { get; set; }
+
+        /// <summary>
+        /// The player's level as last kept for the platform (sent with app opens and to support).
+        /// </summary>
+        public string PersistedPlayerLevel { get; set; }
+
+        void Awake()
+        {
+            instance = this;
+            backgroundWork = gameObject.AddComponent<BackgroundWork>();
+            lastFteFlowTime = Time.realtimeSinceStartup;
+        }
+
+        public void TrackAppOpen()
+        {
+            AnalyticsService analytics = Analytics("TrackAppOpen");
+            if (analytics != null)
+            {
+                analytics.TrackAppOpen(PersistedPlayerLevel);
+            }
+        }
+
+        public void StartupComplete()
+        {
+            SPBenchmarker.Instance.MarkMilestone("CymetecPlatform.StartupComplete");
+        }
+
+        public void TrackAd(AdEvent adEvent, bool isBackfill, string adFailureReason, string adNetwork, AdType adType)
+        {
+            AnalyticsService analytics = Analytics("TrackAd");
+            if (analytics != null)
+            {
+                analytics.TrackAd(adEvent, isBackfill, adFailureReason, adNetwork, adType);
+            }
+        }
+
+        /// <summary>
+        /// A first-time-experience step, with the whole seconds since the previous step (or since
+        /// the platform started).
+        /// </summary>
+        public void TrackFteFlow(int step)
+        {
+            int duration = Mathf.FloorToInt(Time.realtimeSinceStartup - lastFteFlowTime);
+            lastFteFlowTime = Time.realtimeSinceStartup;
+            AnalyticsService analytics = Analytics("TrackFteFlow");
+            if (analytics != null)
+            {
+                analytics.TrackFirstTimeExperienceFlow(step, false, false, duration);
+            }
+        }
+
+        /// <summary>
+        /// levelType names the kind of level (e.g. "xp_level"); it goes as the parameter level_type.
+        /// </summary>
+        public void TrackLevelUp(string previousLevel, string levelType, string level)
+        {
+            AnalyticsService analytics = Analytics("TrackLevelUp");
+            if (analytics != null)
+            {
+                analytics.TrackLevelUp(previousLevel, level, "level_type", levelType);
+            }
+        }
+
+        /// <summary>
+        /// A game event named eventName with each entry of data as a parameter.
+        /// </summary>
+        public void TrackCustomEvent(string eventName, Dictionary<string, object> data)
+        {
+            AnalyticsService analytics = Analytics("TrackCustomEvent");
+            if (analytics == null)
+            {
+                return;
+            }
+            object[] parameters = new object[data.Count * 2];
+            int i = 0;
+            foreach (KeyValuePair<string, object> entry in data)
+            {
+                parameters[i++] = entry.Key;
+                parameters[i++] = entry.Value;
+            }
+            analytics.TrackEvent(AnalyticsEventType.Game, eventName, AnalyticsEventPriority.Medium, parameters);
+        }
+
+        public void TrackPayment(bool success, string error, int amountLocal, int amountUs,
+            string localCurrencyName, string special, string specialId, string storeSku,
+            string gameSku, string paymentId, string context)
+        {
+            AnalyticsService analytics = Analytics("TrackPayment");
+            if (analytics != null)
+            {
+                analytics.TrackPayment(success, error, amountLocal, amountUs, localCurrencyName, special, specialId, storeSku, gameSku, paymentId, context);
+            }
+        }
+
+        public void TrackGameTransaction(string transactionType, string context, string ledgerId, string memo,
+            string[] itemIds, string[] itemCategoryIds, int[] itemBalances, int[] itemBalanceChanges)
+        {
+            AnalyticsService analytics = Analytics("TrackGameTransaction");
+            if (analytics != null)
+            {
+                analytics.TrackGameTransaction(transactionType, context, ledgerId, memo, itemIds, itemCategoryIds, itemBalances, itemBalanceChanges);
+            }
+        }
+
+        private AnalyticsService Analytics(string call)
+        {
+            if (AnalyticsService.Instance == null)
+            {
+                FC.Debug.LogWarning("CymetecPlatform." + call + ": analytics has not started - dropped");
+            }
+            return AnalyticsService.Instance;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Cymetec
+{
+    /// <summary>
+    /// Adds no behaviour of its own; everything comes from FileBasedEventBatchRepository.
+    /// </summary>
+    public class iOSEventBatchRepository : FileBasedEventBatchRepository
+    {
+        public iOSEventBatchRepository() : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A sound effect, as a theme config or the global audio set names it.
+/// </summary>
+[System.Serializable]
+public class FCSoundClip
+{
+}

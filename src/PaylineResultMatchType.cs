@@ -1,0 +1,6 @@
+public enum PaylineResultMatchType
+{
+	None,
+	InARow,
+	Scatter
+}

@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// The reel movement of one ReelSpinBlock (issue 9).
+/// </summary>
+[Serializable]
+public class ReelSpinMovement
+{
+}

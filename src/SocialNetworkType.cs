@@ -1,0 +1,7 @@
+/// <summary>
+/// The social networks a player's account can be linked to.
+/// </summary>
+public enum SocialNetworkType
+{
+    Facebook,
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// TrackingEvent.cat.
+/// </summary>
+public enum TrackingEventCategory
+{
+	ftue,
+	play,
+	tournament,
+	debug,
+	channel
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A text box drawn three times (text, outline and shadow).
+/// </summary>
+public class TripleTextBox : MonoBehaviour
+{
+}

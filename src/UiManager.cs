@@ -1,0 +1,154 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Which screen is showing (lobby or slot machine), the windows and dialogs over it, and unloading
+/// unused assets.
+/// </summary>
+public class UiManager : MonoBehaviour
+{
+    public static UiManager instance;
+
+    public UiState _state = UiState.Lobby;
+    public bool _inStateTransition;
+    public bool _loaded;
+    /// <summary>
+    /// True while a different save is being downloaded; saves and pop-ups wait for it.
+    /// </summary>
+    public bool _getNewestSave;
+    public bool _enteringLobbyAnimationsPlaying;
+    public GameObject _currentFullScreenWindow;
+    public System.Action _pendingExpManagerStars;
+    public bool _blackShown;
+
+    private void Awake()
+    {
+        instance = this;
+    }
+
+    private void Start()
+    {
+        _loaded = true;
+    }
+
+    public static bool IsInLobby()
+    {
+        return instance != null && instance._state == UiState.Lobby;
+    }
+
+    public static string GetFirstTheme()
+    {
+        SlotMachineLobbyConfig[] themes = GameSettings.instance._themes;
+        return themes != null && themes.Length > 0 ? themes[0]._id : null;
+    }
+
+    public UiState GetCurrentGameState()
+    {
+        return _state;
+    }
+
+    public string GetCurrentGameStateTheme()
+    {
+        return _state == UiState.SlotMachine ? HelperMethods.CurrentSlotMachineName : string.Empty;
+    }
+
+    public bool IsThemeValidForGame(string theme)
+    {
+        foreach (SlotMachineLobbyConfig config in GameSettings.instance._themes)
+        {
+            if (config._id == theme)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// One step back: from the slot machine to the lobby. In the lobby there is nothing to go
+    /// back to.
+    /// </summary>
+    public void GoBack()
+    {
+        if (_state != UiState.SlotMachine)
+        {
+            FC.Debug.Log("UiManager.GoBack: already in " + _state);
+            return;
+        }
+
+        _inStateTransition = true;
+        if (SlotMachine.instance != null)
+        {
+            SlotMachine.instance.gameObject.SetActive(false);
+        }
+        _state = UiState.Lobby;
+        if (UILobby.instance != null)
+        {
+            UILobby.instance.Show();
+        }
+        _inStateTransition = false;
+        FC.Debug.Log("UiManager.GoBack: SlotMachine -> Lobby");
+    }
+
+    public void SpinReels()
+    {
+        FC.Debug.Log("UiManager.SpinReels");
+    }
+
+    /// <summary>
+    /// After delay seconds, unloads assets nothing uses (and collects garbage if asked).
+    /// </summary>
+    public Coroutine UnloadAssets(float delay, bool collectGarbage = false)
+    {
+        return StartCoroutine(UnloadAssetsRoutine(delay, collectGarbage));
+    }
+
+    private IEnumerator UnloadAssetsRoutine(float delay, bool collectGarbage)
+    {
+        if (delay > 0f)
+        {
+            yield return new WaitForSeconds(delay);
+        }
+        yield return Resources.UnloadUnusedAssets();
+        if (collectGarbage)
+        {
+            System.GC.Collect();
+        }
+    }
+
+    public string GetCloudSyncSaveInfoString(string title)
+    {
+        PersistedData data = DataPersister.instance != null ? DataPersister.instance._data : null;
+        return string.Format("{0}: {1}", title, data != null ? data.GetSaveInfo() : "no save");
+    }
+
+    public void ShowGenericDialog(string title, string message, System.Action onButtonCb, string buttonText, string secondButtonText)
+    {
+        FC.Debug.Log(string.Format("UiManager.ShowGenericDialog: {0} [{1}] [{2}]", title, buttonText, secondButtonText));
+        DownloadingAndErrorDialog.ShowDialog(DownloadingAndErrorDialog.DialogState.Info, message, onButtonCb, buttonText, message, title, false, false);
+    }
+
+    /// <summary>
+    /// Shows or hides the black cover over the screen.
+    /// </summary>
+    public void SetBlackStatus(bool show, bool fade, float fadeTime, float delay)
+    {
+        _blackShown = show;
+    }
+
+    public bool ShowPromoPopup(Promo promo, System.Action noPurchaseCloseCb, string source, Transform tile)
+    {
+        FC.Debug.Log("UiManager.ShowPromoPopup: no promo window to show (" + source + ")");
+        return false;
+    }
+
+    public void ShowDailyBonusWindow()
+    {
+        FC.Debug.Log("UiManager.ShowDailyBonusWindow");
+    }
+
+    public void ShowGiftBoxWindow()
+    {
+        FC.Debug.Log("UiManager.ShowGiftBoxWindow");
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// The screen the player is on.
+/// </summary>
+public enum UiState
+{
+    Lobby,
+    SlotMachine,
+}

@@ -1,0 +1,29 @@
+/// <summary>
+/// The player's VIP status. Creating it registers it with Brain.
+/// </summary>
+public class VipManagerModel
+{
+    private Brain _brain;
+
+    public VipManagerModel(Brain brain)
+    {
+        _brain = brain;
+        brain._vipManagerModel = this;
+    }
+
+    /// <summary>
+    /// Shows the VIP sync pop-up when it is due; the pop-up belongs to the store job.
+    /// </summary>
+    public void TryShowVipSyncPopUp()
+    {
+        ConditionallyShowVipSyncPopUp();
+    }
+
+    /// <summary>
+    /// Returns whether the VIP sync pop-up was shown.
+    /// </summary>
+    public bool ConditionallyShowVipSyncPopUp()
+    {
+        return false;
+    }
+}
