@@ -53,6 +53,7 @@ public static class Program
             long wait = (long)(frame * FrameSeconds * 1000) - clock.ElapsedMilliseconds;
             if (wait > 0) Thread.Sleep((int)wait);
         }
+        EngineHost.Quit();
         return 0;
     }
 
@@ -65,6 +66,8 @@ public static class Program
             case "quit": return false;
             case "space": EngineHost.PressKey(KeyCode.Space); break;
             case "escape": EngineHost.PressKey(KeyCode.Escape); break;
+            case "pause": EngineHost.Pause(true); break;
+            case "resume": EngineHost.Pause(false); break;
             case "frames": framesToRun = int.Parse(parts[1]); break;
             case "click":
                 if (parts.Length < 2 || !EngineHost.Click(line.Substring(6).Trim())) Console.WriteLine("host: nothing to click named '" + (parts.Length < 2 ? "" : line.Substring(6).Trim()) + "'");
