@@ -1,6 +1,7 @@
 // The start: does the engine player's part. It sets the screen size and persistentDataPath,
-// creates the first scene's root object (GameLoadingManager) and runs frames at 60 per second of
-// real time, taking typed lines as input until standard input closes or "quit".
+// starts the game server stand-in (or points the game at --server), creates the first scene's
+// root object (GameLoadingManager) and runs frames at 60 per second of real time, taking typed
+// lines as input until standard input closes or "quit".
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -13,6 +14,9 @@ public static class Program
 
     public static int Main(string[] args)
     {
+        string server = null;
+        int port = 0;
+        bool badHash = false;
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             string value = args[i + 1];
@@ -21,9 +25,19 @@ public static class Program
                 case "--width": Screen.width = int.Parse(value); break;
                 case "--height": Screen.height = int.Parse(value); break;
                 case "--data": Application.persistentDataPath = value; break;
+                case "--server": server = value; break;
+                case "--port": port = int.Parse(value); break;
+                case "--server-bad-hash": badHash = value == "1"; break;
                 default: Console.Error.WriteLine("unknown setting " + args[i]); return 2;
             }
         }
+
+        // The game's servers: the stand-in, started here unless --server points elsewhere. Every
+        // URL the code names goes there.
+        GameServer standIn = server == null ? new GameServer(port) { BadHash = badHash }.Start() : null;
+        server = server ?? standIn.Url;
+        WWW.RedirectBase = server;
+        RemoteSaves.SetServerAddress(server);
 
         new GameObject("GameLoadingManager").AddComponent<GameLoadingManager>();
 
@@ -54,6 +68,7 @@ public static class Program
             if (wait > 0) Thread.Sleep((int)wait);
         }
         EngineHost.Quit();
+        standIn?.Dispose();
         return 0;
     }
 

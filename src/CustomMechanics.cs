@@ -8,6 +8,16 @@ public class CustomMechanics
 	public Brain _brain;
 
 	/// <summary>
+	/// Joins the mechanic to the machine's model and hooks it in.
+	/// </summary>
+	public void Load(SlotMachineModel model, Brain brain)
+	{
+		_model = model;
+		_brain = brain;
+		Init();
+	}
+
+	/// <summary>
 	/// Hooks the mechanic into the model once _model and _brain are set.
 	/// </summary>
 	protected virtual void Init()

@@ -785,8 +785,7 @@ public class DataPersister
 	/// <returns>The until next server save in seconds.</returns>
 	public float SecondsUntilNextServerSave()
 	{
-		// Returns elapsed minus due time, so the value is negative while a save is still pending.
-		return Time.realtimeSinceStartup - _nextServerSaveTime;
+		return _nextServerSaveTime - Time.realtimeSinceStartup;
 	}
 
 	public void WriteToDisk(string path, string contents, string hash = null)

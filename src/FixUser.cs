@@ -28,9 +28,16 @@ public static class FixUser
     }
 
     /// <summary>
-    /// Free spins left over in a save; the free-spins job fills this in.
+    /// A free-spins round does not survive a restart, so the multiplier options left over in a
+    /// save are cleared.
     /// </summary>
     public static void ResetFreeSpins(PersistedData data)
     {
+        if (data.genericKeyValueCollection == null)
+        {
+            return;
+        }
+        data.genericKeyValueCollection.Remove(PersistedDataChangeInfoCustomFreeSpinsMultiplier.STARTING_OPTION_KEY);
+        data.genericKeyValueCollection.Remove(PersistedDataChangeInfoCustomFreeSpinsMultiplier.BETWEEN_SPINS_OPTION_KEY);
     }
 }

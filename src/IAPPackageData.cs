@@ -21,8 +21,8 @@ public class IAPPackageData
 	}
 
 	/// <summary>
-	/// The extra coins for the player's VIP level. The VIP bonus rate is the store job's to join
-	/// (VipManagerModel has none yet), so no bonus is added until then.
+	/// The extra coins for the player's VIP level. The game's files define no VIP levels or bonus
+	/// rates (VipManagerModel keeps none), so there is no bonus to add.
 	/// </summary>
 	public double GetVipAddCoinAmount(VipManagerModel vipManagerModel)
 	{

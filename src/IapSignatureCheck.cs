@@ -1,12 +1,23 @@
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
 
 /// <summary>
-/// Checks one store purchase: the purchase data and signature the store sends before the purchase
-/// completes, then the completed purchase. Verify returns true when the check is finished.
+/// Checks one store purchase as Google Play billing means it: the purchase data the store sends is
+/// signed (RSA with SHA1) by the store and checked against the app's base64 public key. Purchase
+/// data that is missing, badly signed or for another purchase is refused, and so is a receipt
+/// (order id) already used. A verified purchase gives its goods once and uploads its events.
+/// Verify returns true when the check is finished.
 /// </summary>
 public class IapSignatureCheck
 {
+	/// <summary>
+	/// The base64 RSA public key (X.509) signatures are checked against: the key IAPManager inits the
+	/// store with. The game ships a placeholder, so no signature verifies until a real key is set.
+	/// </summary>
+	public static string _publicKey = "YOUR_BASE64_RSA_PUBLIC_KEY";
+
 	public string token;
 	public string orderId;
 	public string sku;
@@ -44,31 +55,78 @@ public class IapSignatureCheck
 	}
 
 	/// <summary>
-	/// Verifies the completed purchase's receipt. The receipt check with the server is the store
-	/// job's; until it is joined no receipt counts as verified: the fail callback runs and the check
-	/// ends.
+	/// Verifies the completed purchase against the signed data kept by the first Verify. If it holds,
+	/// the receipt is recorded, onVerified runs, the sku is recorded as purchased, its goods are given
+	/// and the events uploaded (which records the verified spend); otherwise onFailed runs.
 	/// </summary>
 	public bool Verify(GooglePurchase purchase, Action<GooglePurchase> onVerified, Action<string> onFailed, List<TrackingEvent> events)
 	{
-		if (purchase != null)
+		IAPManager iap = IAPManager.instance;
+		string error = null;
+		if (purchase == null || string.IsNullOrEmpty(json))
 		{
-			if (string.IsNullOrEmpty(orderId))
-			{
-				orderId = purchase.orderId;
-			}
-			if (string.IsNullOrEmpty(sku))
-			{
-				sku = purchase.productId;
-			}
+			error = "no signed purchase data";
+		}
+		else if (!SignatureIsValid())
+		{
+			error = "bad signature";
+		}
+		else if (orderId != purchase.orderId || sku != purchase.productId)
+		{
+			error = "signed data is for another purchase";
+		}
+		else if (!iap.IsUniqueReceipt(orderId))
+		{
+			error = "repeated receipt";
 		}
 
-		FC.Debug.LogWarning("IapSignatureCheck: receipt verification is not joined yet, receipt not verified: " + sku);
-		if (onFailed != null)
+		if (error != null)
 		{
-			onFailed("Your purchase could not be verified. Please try again.");
+			PersistedData data = DataPersister.instance._data;
+			if (json != null)
+			{
+				data.shady = true;   // signed data that does not hold up
+			}
+			if (data.owedSkus != null)
+			{
+				data.owedSkus.Remove(sku);   // a refused purchase is owed nothing
+			}
+			RemoteSaves.instance.UploadUserError("IAP", string.Format("IapSignatureCheck: purchase refused ({0}): sku({1}) order({2})", error, sku, orderId), false);
+			if (onFailed != null)
+			{
+				onFailed("Your purchase could not be verified.");
+			}
+			return true;
 		}
 
+		FC.Debug.Log("IapSignatureCheck: purchase verified: " + sku + " " + orderId);
+		iap.AddReceipt(orderId);
+		if (onVerified != null)
+		{
+			onVerified(purchase);
+		}
+		iap.AddPurchasedSkuUnverified(sku);
+		PersistedDataChangeInfoPurchase.GiveGoodsForSku(sku, json, Brain.instance, ServerTimeManager.instance.GetServerTimeUtcNow(true), iap._packageData);
+		iap.SendEvents(true, events);
+		DataPersister.instance.SaveData(true, false);
 		return true;
+	}
+
+	private bool SignatureIsValid()
+	{
+		try
+		{
+			using (RSA rsa = RSA.Create())
+			{
+				rsa.ImportSubjectPublicKeyInfo(Convert.FromBase64String(_publicKey), out _);
+				return rsa.VerifyData(Encoding.UTF8.GetBytes(json), Convert.FromBase64String(signature ?? ""), HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1);
+			}
+		}
+		catch (Exception e)
+		{
+			FC.Debug.LogError("IapSignatureCheck: can't check the signature: " + e.Message);
+			return false;
+		}
 	}
 
 	private static string GetString(Dictionary<string, object> data, string key, string defaultValue)

@@ -103,7 +103,7 @@ public static class Migrations
     public static PersistedData UpgradeFromOldSaveFile( PersistedDataOld oldData )
     {
         // remove any old asset downloads, the .svo are for version v1.05
-        FCDiskUtility p = new FCDiskUtility( true );
+        FCDiskUtility p = FCDiskUtility.instanceCache ?? new FCDiskUtility( true );
         // Old downloaded assets are deleted before any data is copied, so they are gone even if
         // the copy below throws.
         p.DeleteDirectory( "images" );

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Text;
+using JsonFx.Json;
 using UnityEngine;
 
 /// <summary>
@@ -32,6 +34,7 @@ public class SlotMachine : MonoBehaviour
 
 	public bool _isAutoSpinning;
 	public bool _isSpinning;
+	bool _stopRequested;
 
 	public Func<bool> ShouldPlayWinLineWhooshSound;
 
@@ -85,6 +88,19 @@ public class SlotMachine : MonoBehaviour
 	{
 		instance = this;
 		_t = transform;
+		Brain.instance._slotMachine = this;
+		_model = Brain.instance._slotMachineModel;
+		_model._symbolCollectionManagerModel._collection = _symbolCollectionManager._collection;
+		_symbolCollectionManager._model = _model._symbolCollectionManagerModel;
+	}
+
+	void OnDisable()
+	{
+		if (OnBeforeDisable != null)
+		{
+			OnBeforeDisable();
+		}
+		_isSpinning = false;
 	}
 
 	/// <summary>
@@ -93,5 +109,247 @@ public class SlotMachine : MonoBehaviour
 	public SlotReelSymbol GetSymbolForPosition(int reel, int row)
 	{
 		return _reels[reel]._symbolsFromTopToBottom[row];
+	}
+
+	/// <summary>
+	/// Loads a theme's machine (Resources/machines/&lt;themeId&gt;, with its spin config asset
+	/// machines/&lt;themeId&gt;_spin when there is one) onto the reels. False when it has none.
+	/// </summary>
+	public bool Load(string themeId)
+	{
+		_loadingProgress = 0f;
+		TextAsset file = Resources.Load<TextAsset>("machines/" + themeId);
+		if (file == null)
+		{
+			FC.Debug.LogError("SlotMachine.Load: no machine data for " + themeId);
+			return false;
+		}
+		_id = themeId;
+		_themeConfig._id = themeId;
+		_themeConfig._name = SlotMachineThemeConfig.GetThemeNameFromId(themeId);
+		_themeConfig._spinConfig = Resources.Load<SlotMachineSpinConfigAsset>("machines/" + themeId + "_spin");
+		SlotMachineModel.MachineData data = JsonReader.Deserialize<SlotMachineModel.MachineData>(file.text);
+		_model.Load(data, _themeConfig);
+		LoadReelSpinList(data._reelSpinBlocks);
+		_paylineAnimTime = _themeConfig._paylineAnimationTime;
+		_loadingProgress = 0.5f;
+
+		List<Symbol> symbols = new List<Symbol>();
+		foreach (PayoutTable.Entry entry in _model._spinResolver._payoutTable._entries)
+		{
+			symbols.Add(new Symbol { _value = entry._symbol });
+		}
+		_themeConfig._symbols = symbols.ToArray();
+
+		_symbolPositions = new Vector3[_model._numReels, _model._reels[0]._numSymbolsVisible];
+		for (int reel = 0; reel < _model._numReels; ++reel)
+		{
+			_model._reels[reel]._view = _reels[reel];
+			_reels[reel]._model = _model._reels[reel];
+			_reels[reel].Stop();
+			for (int row = 0; row < _symbolPositions.GetLength(1); ++row)
+			{
+				_symbolPositions[reel, row] = GetSymbolForPosition(reel, row + SlotReelModel.EXTRA_SYMBOLS_TOP)._t.position;
+			}
+		}
+		_loadingProgress = 1f;
+		FC.Debug.Log(string.Format("SlotMachine.Load: {0} ({1} reels, {2} {3}, bet {4:N0})", themeId, _model._numReels,
+			_model._spinResolver._numPayLines, _themeConfig._use1024Paylines ? "ways" : "lines", _model._betAmount));
+		if (OnLoad != null)
+		{
+			OnLoad();
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// The theme's ReelSpinList as its prefab holds it: a ReelSpinBlock child, with its condition
+	/// block, for each block of the data. None when the data has none.
+	/// </summary>
+	void LoadReelSpinList(List<SlotMachineModel.ReelSpinBlockData> blocks)
+	{
+		if (_themeConfig._reelSpinList != null)
+		{
+			Destroy(_themeConfig._reelSpinList.gameObject);
+			_themeConfig._reelSpinList = null;
+		}
+		if (blocks.Count == 0)
+		{
+			return;
+		}
+		GameObject list = new GameObject("ReelSpinList");
+		list.transform.SetParent(_t, false);
+		_themeConfig._reelSpinList = list.AddComponent<ReelSpinList>();
+		foreach (SlotMachineModel.ReelSpinBlockData blockData in blocks)
+		{
+			GameObject go = new GameObject("ReelSpinBlock");
+			go.transform.SetParent(list.transform, false);
+			ReelSpinBlock block = go.AddComponent<ReelSpinBlock>();
+			ReelSpinConditionBlock conditions = go.AddComponent<ReelSpinConditionBlock>();
+			block._time = blockData._time;
+			conditions._conditions = blockData._conditions;
+			conditions._negate = blockData._negate;
+			conditions._or = blockData._or;
+			block._conditions = new[] { conditions };
+		}
+	}
+
+	/// <summary>
+	/// Spins: the model takes the bet and scores the stops at once, then the reels stop one after
+	/// another. A call while spinning stops the reels early when the spin config allows it.
+	/// </summary>
+	public void Spin()
+	{
+		if (_isSpinning)
+		{
+			_stopRequested = true;
+			return;
+		}
+		bool wasFreeSpinning = _model._isFreeSpinning;
+		SpinResultSummary summary = _model.Spin();
+		if (summary == null)
+		{
+			FC.Debug.Log(string.Format("SlotMachine.Spin: the balance {0:N0} can't cover the bet {1:N0}", Brain.instance._credits.GetCredits(), _model._betAmount));
+			return;
+		}
+		StartCoroutine(SpinRoutine(summary, wasFreeSpinning));
+	}
+
+	IEnumerator SpinRoutine(SpinResultSummary summary, bool wasFreeSpinning)
+	{
+		_isSpinning = true;
+		_stopRequested = false;
+		if (OnResetForSpin != null)
+		{
+			OnResetForSpin();
+		}
+		if (OnSpinStart != null)
+		{
+			OnSpinStart();
+		}
+
+		SlotMachineSpinConfig config = GetSpinConfig();
+		float speed = _themeConfig._reelConfigId == SlotReelModel.ReelConfigId.Config4x5 ? config._spinSpeed4x5 :
+			_themeConfig._reelConfigId == SlotReelModel.ReelConfigId.Config3x3 ? config._spinSpeed3x3 : config._spinSpeed;
+		float[] stopTimes = Brain.instance._rsm.GetReelStopTimes(config, _model, _reels, _themeConfig._reelSpinList);
+		FC.Debug.Log("SlotMachine: reels stop after " + string.Join(", ", Array.ConvertAll(stopTimes, t => t.ToString("0.00"))) + " s");
+		for (int reel = 0; reel < _model._numReels; ++reel)
+		{
+			_reels[reel].StartSpin(speed);
+		}
+
+		float start = Time.time;
+		for (int reel = 0; reel < _model._numReels; ++reel)
+		{
+			while (Time.time - start < stopTimes[reel])
+			{
+				if (_stopRequested && config._allowForceStop)
+				{
+					_stopRequested = false;
+					for (int i = reel; i < stopTimes.Length; ++i)
+					{
+						stopTimes[i] = Mathf.Min(stopTimes[i], Time.time - start + config._timeForSuddenStop);
+					}
+				}
+				yield return null;
+			}
+			_reels[reel].Stop();
+			if (OnReelStop != null)
+			{
+				OnReelStop(reel);
+			}
+			if (OnReelStopLate != null)
+			{
+				OnReelStopLate(reel);
+			}
+		}
+
+		if (OnReelsStopBlocking != null)
+		{
+			foreach (Func<IEnumerator> blocking in OnReelsStopBlocking.GetInvocationList())
+			{
+				yield return StartCoroutine(blocking());
+			}
+		}
+		if (OnReelsStopped != null)
+		{
+			OnReelsStopped();
+		}
+		LogSpin(summary, wasFreeSpinning);
+
+		if (!wasFreeSpinning && _model._isFreeSpinning)
+		{
+			FC.Debug.Log("SlotMachine: free spins start: " + _model._freeSpins);
+			if (OnStartFreeSpins != null)
+			{
+				OnStartFreeSpins(_model._freeSpins);
+			}
+		}
+		else if (wasFreeSpinning && !_model._isFreeSpinning)
+		{
+			FC.Debug.Log(string.Format("SlotMachine: free spins end: won {0:N0}", _model._freeSpinsWin));
+			if (OnEndFreeSpins != null)
+			{
+				OnEndFreeSpins(_model._freeSpinsWin);
+			}
+		}
+		if (_model._isFreeSpinning)
+		{
+			_uiManagerSlotMachine.SetSpinButtonText(_model._freeSpins);
+		}
+		DataPersister.instance.SaveData();
+		_isSpinning = false;
+	}
+
+	/// <summary>
+	/// Logs the board (top row first), each paying line with its coins, and the balance.
+	/// </summary>
+	void LogSpin(SpinResultSummary summary, bool freeSpin)
+	{
+		SymbolSpriteData[,] board = _model._symbolCollectionManagerModel._finalBoard;
+		StringBuilder sb = new StringBuilder("SlotMachine: board");
+		for (int row = 0; row < board.GetLength(1); ++row)
+		{
+			sb.Append("\n   ");
+			for (int reel = 0; reel < board.GetLength(0); ++reel)
+			{
+				sb.Append(" " + board[reel, row]._symbolValue.ToString().PadRight(10));
+			}
+		}
+		FC.Debug.Log(sb.ToString());
+		foreach (PaylineResult result in _model._lastResults)
+		{
+			string what = result._match == PaylineResultMatchType.Scatter ? "scatter" :
+				result._paylineId >= 0 ? "line " + (result._paylineId + 1) : result._accumulate + " ways";
+			FC.Debug.Log(string.Format("SlotMachine: {0}: {1} = {2:N0} coins", what, result.ToFancyString(), result._payOut * _model._lastBetAmount));
+		}
+		FC.Debug.Log(string.Format("SlotMachine: {0} {1:N0}, won {2:N0}, balance {3:N0}", freeSpin ? "free spin at bet" : "bet",
+			_model._lastBetAmount, summary._totalPayout, Brain.instance._credits.GetCredits()));
+	}
+
+	/// <summary>
+	/// The default spin config with the fields the theme's spin config asset overrides.
+	/// </summary>
+	SlotMachineSpinConfig GetSpinConfig()
+	{
+		SlotMachineSpinConfig config = new SlotMachineSpinConfig();
+		SlotMachineSpinConfigAsset asset = _themeConfig._spinConfig;
+		if (asset == null)
+		{
+			return config;
+		}
+		SlotMachineSpinConfigOverrides use = asset._overrides;
+		SlotMachineSpinConfig over = asset._config;
+		if (use._spinSpeed) config._spinSpeed = over._spinSpeed;
+		if (use._spinSpeed4x5) config._spinSpeed4x5 = over._spinSpeed4x5;
+		if (use._spinSpeed3x3) config._spinSpeed3x3 = over._spinSpeed3x3;
+		if (use._firstReelSpinTime) config._firstReelSpinTime = over._firstReelSpinTime;
+		if (use._delayBeforeFirstReelStartSpin) config._delayBeforeFirstReelStartSpin = over._delayBeforeFirstReelStartSpin;
+		if (use._spinTimeDelta) config._spinTimeDelta = over._spinTimeDelta;
+		if (use._suspenseTimeDelta) config._suspenseTimeDelta = over._suspenseTimeDelta;
+		if (use._suspenseReelMultiplier) config._suspenseReelMultiplier = over._suspenseReelMultiplier;
+		if (use._timeForSuddenStop) config._timeForSuddenStop = over._timeForSuddenStop;
+		if (use._allowForceStop) config._allowForceStop = over._allowForceStop;
+		return config;
 	}
 }

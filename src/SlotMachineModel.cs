@@ -375,6 +375,40 @@ public class PaylineSymbolPositions
 /// </summary>
 public class SlotMachineModel
 {
+	/// <summary>
+	/// One machine's data file (Resources/machines/&lt;themeId&gt;.json): theme settings, reel strips,
+	/// paylines (the visible row on each reel), payout table and bets.
+	/// </summary>
+	public class MachineData
+	{
+		public SlotReelModel.ReelConfigId _reelConfigId;
+		public int _numSymbolsVisible = 3;
+		public bool _use1024Paylines;
+		public bool _useMinBet;
+		public int _minBet;
+		public int _scatterWinCountFreeSpins = 3;
+		public int _freeSpinsAwarded;
+		public SymbolValue _extraSuspenseSymbol;
+		public string[] _customMechanicsTypes = new string[0];
+		public string[] _customMechanicsSerialized = new string[0];
+		public List<SymbolValue[]> _reels = new List<SymbolValue[]>();
+		public List<int[]> _payLines = new List<int[]>();
+		public List<PayoutTable.Entry> _payouts = new List<PayoutTable.Entry>();
+		public List<double> _betAmounts = new List<double>();
+		public List<ReelSpinBlockData> _reelSpinBlocks = new List<ReelSpinBlockData>();
+	}
+
+	/// <summary>
+	/// A block of the theme's ReelSpinList: its extra spin time and one condition block.
+	/// </summary>
+	public class ReelSpinBlockData
+	{
+		public float _time;
+		public ReelSpinConditionBlock.ReelSpinCondition[] _conditions = new ReelSpinConditionBlock.ReelSpinCondition[0];
+		public bool _negate;
+		public bool _or;
+	}
+
 	public SlotMachineSpinResolverModel _spinResolver;
 	public SymbolCollectionManagerModel _symbolCollectionManagerModel;
 	public SlotMachineThemeConfig _themeConfig;
@@ -384,6 +418,9 @@ public class SlotMachineModel
 
 	public bool _isFreeSpinning;
 	public double _lastBetAmount;
+	// Coins won in the free spins so far.
+	public double _freeSpinsWin;
+	public List<PaylineResult> _lastResults = new List<PaylineResult>();
 
 	public List<CustomMechanics> _customMechanics = new List<CustomMechanics>();
 
@@ -398,8 +435,169 @@ public class SlotMachineModel
 	public event Action<List<PaylineResult>, SpinResultSummary> OnPostProcessSpinResults;
 
 	public double _betAmount;
-	int _freeSpins;
+	public int _freeSpins;
+	public int _freeSpinsAwarded;
 	bool _simulatorRunning;
+	Brain _brain;
+
+	public SlotMachineModel(Brain brain)
+	{
+		_brain = brain;
+		_spinResolver = new SlotMachineSpinResolverModel(this);
+		_symbolCollectionManagerModel = new SymbolCollectionManagerModel();
+		if (SlotMachineSpinStats.instance == null)
+		{
+			new SlotMachineSpinStats();
+		}
+	}
+
+	/// <summary>
+	/// Takes a machine's data: the theme's settings onto themeConfig, the reels, paylines, payout
+	/// table and bets, and the theme's custom mechanics (the old ones unloaded).
+	/// </summary>
+	public void Load(MachineData data, SlotMachineThemeConfig themeConfig)
+	{
+		_themeConfig = themeConfig;
+		themeConfig._reelConfigId = data._reelConfigId;
+		themeConfig._use1024Paylines = data._use1024Paylines;
+		themeConfig._useMinBet = data._useMinBet;
+		themeConfig._minBet = data._minBet;
+		themeConfig._scatterWinCountFreeSpins = data._scatterWinCountFreeSpins;
+		themeConfig._extraSuspenseSymbol = data._extraSuspenseSymbol;
+		themeConfig._customMechanicsTypes = data._customMechanicsTypes;
+		themeConfig._customMechanicsSerialized = data._customMechanicsSerialized;
+		_freeSpinsAwarded = data._freeSpinsAwarded;
+		_isFreeSpinning = false;
+		_freeSpins = 0;
+
+		_reels.Clear();
+		foreach (SymbolValue[] strip in data._reels)
+		{
+			_reels.Add(new SlotReelModel(strip, data._numSymbolsVisible));
+		}
+		_numReels = _reels.Count;
+
+		_spinResolver._payoutTable = new PayoutTable();
+		_spinResolver._payoutTable._entries = data._payouts;
+		_spinResolver._payLines = data._payLines;
+		_spinResolver._numPayLines = data._use1024Paylines ? (int)Math.Pow(data._numSymbolsVisible, _numReels) : data._payLines.Count;
+
+		BetAmountManager._betAmounts = data._betAmounts;
+		_betAmount = data._betAmounts.Count > 0 ? data._betAmounts[0] : 0;
+
+		foreach (CustomMechanics mechanic in _customMechanics)
+		{
+			mechanic.Unload();
+		}
+		_customMechanics.Clear();
+		for (int i = 0; i < data._customMechanicsTypes.Length; ++i)
+		{
+			string json = i < data._customMechanicsSerialized.Length && !string.IsNullOrEmpty(data._customMechanicsSerialized[i]) ? data._customMechanicsSerialized[i] : "{}";
+			_customMechanics.Add((CustomMechanics)typeof(JsonFx.Json.JsonReader).GetMethod("Deserialize").MakeGenericMethod(Type.GetType(data._customMechanicsTypes[i])).Invoke(null, new object[] { json }));
+		}
+		foreach (CustomMechanics mechanic in _customMechanics)
+		{
+			mechanic.Load(this, _brain);
+		}
+	}
+
+	/// <summary>
+	/// One spin: the bet taken (a free spin takes none and counts one down), the reels stopped at
+	/// stops (random when null), the results scored and the win paid. Null when the balance can't
+	/// cover the bet.
+	/// </summary>
+	public SpinResultSummary Spin(int[] stops = null)
+	{
+		bool freeSpin = _isFreeSpinning;
+		if (freeSpin)
+		{
+			--_freeSpins;
+		}
+		else if (!_brain._credits.TakeBet(_betAmount))
+		{
+			return null;
+		}
+		else
+		{
+			_lastBetAmount = _betAmount;
+		}
+
+		SpinResultSummary summary = new SpinResultSummary();
+		_lastResults = ResolveSpin(stops ?? _spinResolver.GetRandomStops(), summary);
+		_brain._credits.AddWin(summary._totalPayout);
+
+		if (freeSpin)
+		{
+			_freeSpinsWin += summary._totalPayout;
+		}
+		if (summary._freeSpins > 0)
+		{
+			if (!_isFreeSpinning)
+			{
+				_freeSpinsWin = 0;
+			}
+			_freeSpins += summary._freeSpins;
+			_isFreeSpinning = true;
+		}
+		else if (freeSpin && _freeSpins <= 0)
+		{
+			_isFreeSpinning = false;
+		}
+
+		SlotMachineSpinStats.instance.AddStatsForBoard(_symbolCollectionManagerModel._finalBoard);
+		SlotMachineSpinStats.instance.AddSpinResult(_lastResults);
+
+		PersistedData pd = _brain._pd;
+		pd.numSpins++;
+		if (_onSlotMachineSpin != null)
+		{
+			_onSlotMachineSpin(pd.numSpins);
+		}
+		if (summary._totalPayout > 0)
+		{
+			pd.wins++;
+			if (_onSlotMachineWinRegular != null)
+			{
+				_onSlotMachineWinRegular(pd.wins);
+			}
+		}
+		return summary;
+	}
+
+	/// <summary>
+	/// Stops the reels at stops and scores the board: every line (or way) and the scatters, the
+	/// mechanics' hooks run while results may change. The summary gets the coins won at the last bet.
+	/// </summary>
+	public List<PaylineResult> ResolveSpin(int[] stops, SpinResultSummary summary)
+	{
+		SlotMachineSpinResolverModel.RawSpinResults raw = _spinResolver.GetRawResults(stops);
+		if (OnBeforeDetermineBestResultOnPayline != null)
+		{
+			OnBeforeDetermineBestResultOnPayline(raw);
+		}
+		List<PaylineResult> results = _spinResolver.DetermineBestResults(raw, summary);
+		if (OnPostProcessSpinResults != null)
+		{
+			OnPostProcessSpinResults(results, summary);
+		}
+		_spinResolver._isProcessingResults = false;
+
+		foreach (PaylineResult result in results)
+		{
+			summary._totalPayout += result._payOut * _lastBetAmount;
+		}
+
+		SymbolSpriteData[,] finalBoard = new SymbolSpriteData[raw._board.GetLength(0), raw._board.GetLength(1)];
+		for (int reel = 0; reel < finalBoard.GetLength(0); ++reel)
+		{
+			for (int row = 0; row < finalBoard.GetLength(1); ++row)
+			{
+				finalBoard[reel, row] = _symbolCollectionManagerModel.GetSpriteData(raw._board[reel, row]);
+			}
+		}
+		_symbolCollectionManagerModel._finalBoard = finalBoard;
+		return results;
+	}
 
 	/// <summary>
 	/// The first loaded mechanic of type T, or null when the machine has none.

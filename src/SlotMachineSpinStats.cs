@@ -121,6 +121,7 @@ public class SlotMachineSpinStats
 	}
 
 	void WriteToFile(string name, string data) {
+		System.IO.File.WriteAllText(GetFileName(name), data);
 	}
 
 	string GetFileName(string name) {

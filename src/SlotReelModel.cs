@@ -20,4 +20,25 @@ public class SlotReelModel
 	// Index of the middle symbol in _view._symbolsFromTopToBottom.
 	public int _middleSymbol;
 	public SlotReelDistance _view;
+
+	// The reel strip, and the strip index shown in the first visible row.
+	public SymbolValue[] _strip;
+	public int _stopPosition;
+
+	public SlotReelModel(SymbolValue[] strip, int numSymbolsVisible)
+	{
+		_strip = strip;
+		_numSymbolsVisible = numSymbolsVisible;
+		_numSymbols = EXTRA_SYMBOLS_TOP + numSymbolsVisible + EXTRA_SYMBOLS_BOT;
+		_middleSymbol = EXTRA_SYMBOLS_TOP + numSymbolsVisible / 2;
+	}
+
+	/// <summary>
+	/// The symbol at a strip index; the strip wraps round both ways.
+	/// </summary>
+	public SymbolValue GetSymbol(int index)
+	{
+		int len = _strip.Length;
+		return _strip[(index % len + len) % len];
+	}
 }

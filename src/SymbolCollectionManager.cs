@@ -6,4 +6,6 @@ using UnityEngine;
 public class SymbolCollectionManager : MonoBehaviour
 {
 	public SymbolCollectionManagerModel _model;
+	// The theme's symbol sprites, one named after each symbol.
+	public tk2dSpriteCollectionData _collection;
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 /// <summary>
 /// The board of the last spin and the odds the next spins are forced to.
 /// </summary>
@@ -5,6 +7,9 @@ public class SymbolCollectionManagerModel
 {
 	// The stopped board, [reel, visible row].
 	public SymbolSpriteData[,] _finalBoard;
+	// The sprites of the symbols, one named after each symbol.
+	public tk2dSpriteCollectionData _collection;
+	Dictionary<SymbolValue, SymbolSpriteData> _sprites = new Dictionary<SymbolValue, SymbolSpriteData>();
 
 	// Dynamic tuning: better (or worse) odds for the next _forcedRespins spins (issue 9 applies them).
 	public bool _forcedPositiveInfluence;
@@ -16,5 +21,22 @@ public class SymbolCollectionManagerModel
 		_forcedPositiveInfluence = positiveInfluence;
 		_forcedRespins = numRespins;
 		_forcedSegmentName = segmentName;
+	}
+
+	/// <summary>
+	/// The symbol's sprite in the collection (the first sprite when there is no collection).
+	/// </summary>
+	public SymbolSpriteData GetSpriteData(SymbolValue symbol)
+	{
+		SymbolSpriteData data;
+		if (!_sprites.TryGetValue(symbol, out data))
+		{
+			data = new SymbolSpriteData();
+			data._symbolValue = symbol;
+			data._collection = _collection;
+			data._spriteId = _collection != null ? _collection.GetSpriteIdByName(symbol.ToString()) : 0;
+			_sprites[symbol] = data;
+		}
+		return data;
 	}
 }

@@ -1,16 +1,56 @@
 using UnityEngine;
 
 /// <summary>
-/// The running tournament. Tournaments belong to the server job; until then there is none.
+/// The running tournament (_data; none until the server names one): the player's scores go to the
+/// server and its ranks come back into the model.
 /// </summary>
 public class TournamentDataManager : MonoBehaviour
 {
     public static TournamentDataManager instance;
     public static Tournament _data;
 
+    public TournamentDataManagerModel _model = new TournamentDataManagerModel();
+    private float _nextRanksTime;
+
     private void Awake()
     {
         instance = this;
+    }
+
+    private void Update()
+    {
+        if (_data != null && Time.time >= _nextRanksTime)
+        {
+            _nextRanksTime = Time.time + TournamentDataManagerModel.TOURNAMENT_REFRESH_TIME_SECONDS;
+            RefreshRanks();
+        }
+    }
+
+    public void RefreshRanks()
+    {
+        RemoteSaves.instance.GetLeaderboard(_data.key, response =>
+        {
+            if (response.r != null)
+            {
+                _model.GotTournamentRanks(response.r.ToArray());
+            }
+        });
+    }
+
+    /// <summary>
+    /// Sends the player's score in the running tournament; the ranks are asked for once it is in.
+    /// </summary>
+    public void SendScore(double score, double bet)
+    {
+        PersistedData pd = DataPersister.instance._data;
+        _model._lastSentScore = score;
+        _model._lastSentBet = bet;
+        LeaderboardScore entry = new LeaderboardScore { g = pd.guid, s = score, k = _data.key, b = bet, d = DataPersister.instance._FirstName, m = HelperMethods.CurrentSlotMachineName };
+        RemoteSaves.instance.PostScore(entry, userScore =>
+        {
+            FC.Debug.Log("TournamentDataManager: " + userScore);
+            RefreshRanks();
+        });
     }
 
     /// <summary>

@@ -20,6 +20,7 @@ public class UiManager : MonoBehaviour
     public GameObject _currentFullScreenWindow;
     public System.Action _pendingExpManagerStars;
     public bool _blackShown;
+    public SlotMachine _slotMachinePrefab;
 
     private void Awake()
     {
@@ -28,6 +29,11 @@ public class UiManager : MonoBehaviour
 
     private void Start()
     {
+        // the game opens in the lobby
+        if (UILobby.instance != null)
+        {
+            UILobby.instance.Show();
+        }
         _loaded = true;
     }
 
@@ -90,9 +96,56 @@ public class UiManager : MonoBehaviour
         FC.Debug.Log("UiManager.GoBack: SlotMachine -> Lobby");
     }
 
+    /// <summary>
+    /// Plays a theme (the lobby's tile, or `send UiManager PlayTheme &lt;themeId&gt;`): the slot machine,
+    /// made from its prefab the first time, loads the theme's machine and the slot machine state
+    /// is entered. A locked or unknown theme is not played.
+    /// </summary>
+    public void PlayTheme(string themeId)
+    {
+        if (_state != UiState.Lobby || _inStateTransition)
+        {
+            FC.Debug.Log("UiManager.PlayTheme: not in the lobby (" + _state + ")");
+            return;
+        }
+        if (!IsThemeValidForGame(themeId) || !DataPersister.instance._data.IsMachineUnlocked(themeId))
+        {
+            FC.Debug.Log("UiManager.PlayTheme: " + themeId + " is unknown or locked");
+            return;
+        }
+
+        _inStateTransition = true;
+        SlotMachine slotMachine = SlotMachine.instance;
+        if (slotMachine == null)
+        {
+            slotMachine = Instantiate(_slotMachinePrefab);
+            slotMachine.gameObject.name = "SlotMachine";
+        }
+        slotMachine.gameObject.SetActive(true);
+        if (slotMachine.Load(themeId))
+        {
+            if (UILobby.instance != null)
+            {
+                UILobby.instance.Hide();
+            }
+            _state = UiState.SlotMachine;
+            DataPersister.instance._log.lastSlotMachine = themeId;
+            FC.Debug.Log("UiManager.PlayTheme: Lobby -> SlotMachine (" + themeId + ")");
+        }
+        else
+        {
+            slotMachine.gameObject.SetActive(false);
+        }
+        _inStateTransition = false;
+    }
+
     public void SpinReels()
     {
         FC.Debug.Log("UiManager.SpinReels");
+        if (_state == UiState.SlotMachine)
+        {
+            SlotMachine.instance.Spin();
+        }
     }
 
     /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
+using System.Reflection.Emit;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -12,8 +12,14 @@ using UnityEngine;
 /// </summary>
 public static class Engine
 {
+    /// <summary>The game server stand-in of the running test, if it started one.</summary>
+    public static GameServer Server;
+
     public static string Fresh()
     {
+        Server?.Dispose();
+        Server = null;
+        WWW.RedirectBase = null;
         EngineHost.Reset();
         ResetStatics(typeof(Brain).Assembly);
         foreach (Type t in typeof(EngineHost).Assembly.GetTypes())
@@ -24,9 +30,21 @@ public static class Engine
         return dir;
     }
 
-    /// <summary>Starts the game as the host does and runs frames until it is fully loaded.</summary>
-    public static void StartGame(int maxFrames = 600)
+    /// <summary>Starts the server stand-in and points the game at it, as the host does.</summary>
+    public static GameServer StartServer()
     {
+        Server?.Dispose();
+        Server = new GameServer().Start();
+        WWW.RedirectBase = Server.Url;
+        RemoteSaves.SetServerAddress(Server.Url);
+        return Server;
+    }
+
+    /// <summary>Starts the game as the host does (with the server stand-in unless told not to)
+    /// and runs frames until it is fully loaded.</summary>
+    public static void StartGame(int maxFrames = 600, bool withServer = true)
+    {
+        if (withServer && Server == null) StartServer();
         new GameObject("GameLoadingManager").AddComponent<GameLoadingManager>();
         for (int i = 0; i < maxFrames && !Brain._fullyLoaded; i++) EngineHost.Frame(1f / 60f);
     }
@@ -47,6 +65,12 @@ public static class Engine
         if (t.ContainsGenericParameters) return;
         foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-        t.TypeInitializer?.Invoke(null, null);
+        if (t.TypeInitializer == null) return;
+        // ConstructorInfo.Invoke does not run a static constructor twice: call it from IL
+        var rerun = new DynamicMethod("cctor", null, Type.EmptyTypes, t.Module, true);
+        ILGenerator il = rerun.GetILGenerator();
+        il.Emit(OpCodes.Call, t.TypeInitializer);
+        il.Emit(OpCodes.Ret);
+        rerun.Invoke(null, null);
     }
 }

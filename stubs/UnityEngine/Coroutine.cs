@@ -67,6 +67,7 @@ namespace UnityEngine
                 }
                 if (!more)
                 {
+                    if (_done) return;   // it stopped itself (StopCoroutine from inside)
                     _stack.Pop();
                     continue;
                 }

@@ -1,0 +1,129 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using JsonFx.Json;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The player's data on disk, through DataPersister.Start as the game's start joins it.
+/// </summary>
+public class SaveTests
+{
+    static PersistedData Data { get { return DataPersister.instance._data; } }
+
+    // A new process on the same persistentDataPath.
+    static void Restart(string dir, bool quit = true)
+    {
+        if (quit) EngineHost.Quit();
+        Engine.Fresh();
+        Application.persistentDataPath = dir;
+        Engine.StartGame();
+    }
+
+    [Fact]
+    public void NewPlayerIsSavedAndLoadedAtTheNextStart()
+    {
+        string dir = Engine.Fresh();
+        Engine.StartGame();
+        Assert.Equal(GameSettings.instance.startCoins, (double)Data.numCoins);
+        Assert.Equal(GameConsts.instance.START_KEYS, (float)Data.keyCount);
+        Assert.Equal(1, (int)Data.xpLevel);
+        Assert.Equal<string>(GameConsts.instance.INITIAL_THEMES, Data.unlockedMachines);
+        // the load's forced upload opens the next server-save window
+        Assert.InRange(DataPersister.instance.SecondsUntilNextServerSave(), 29f, 30f);
+
+        Data.guid = "guid-1";   // as the server's reply names the player
+        Data.numCoins = 4321;
+        PersistedDataChangeInfoBonusWheel.AdvanceOneDay(Brain.instance);
+        PersistedDataChangeInfoCustomFreeSpinsMultiplier.SetMultipliers(Brain.instance, FreeSpinsWithMultipliers.Multipliers.x3x5x8);
+        DataPersister.instance.SaveData();
+        Restart(dir);
+
+        Assert.Equal("guid-1", Data.guid);
+        Assert.Equal(4321, (double)Data.numCoins);
+        Assert.Equal<string>(new[] { "bonus_wheel_advanced_day" }, Data.genericKeyValueCollection._values.Keys);   // free-spin options reset at load
+    }
+
+    [Fact]
+    public void EditedSaveIsRefusedAndTheNewestGoodSlotLoads()
+    {
+        string dir = Engine.Fresh();
+        Engine.StartGame();
+        Data.guid = "guid-2";
+        for (int coins = 100; coins <= 700; coins += 100)
+        {
+            Data.numCoins = coins;
+            DataPersister.instance.SaveData();
+        }
+        string[] slots = Directory.GetFiles(dir, "Save_?.exe");
+        Assert.Equal(5, slots.Length);
+        string newest = System.Array.Find(slots, f => File.ReadAllText(f).Contains("\"numCoins\":700.0"));
+        File.WriteAllText(newest, File.ReadAllText(newest).Replace("\"numCoins\":700.0", "\"numCoins\":999999.0"));
+        Restart(dir);
+
+        Assert.Equal(600, (double)Data.numCoins);   // the 6th save
+    }
+
+    [Fact]
+    public void OldFormatSaveIsUpgraded()
+    {
+        string dir = Engine.Fresh();
+        var old = new PersistedDataOld
+        {
+            guid = "old-guid", numCoins = 12345, xpLevel = 7, completedCollections = 2, collectionItemsReceived = 15,
+            completedObjectives = new HashSet<int> { 5, 700, 702 },
+        };
+        old.SetHash();
+        File.WriteAllText(Path.Combine(dir, "Save_Log.exe"), "{\"version\":40,\"fileId\":0}");
+        File.WriteAllText(Path.Combine(dir, "Save_0.exe"), JsonWriter.Serialize(old));
+        Engine.StartGame();
+
+        Assert.True(DataPersister._upgradeFromOldSV);
+        Assert.Equal("old-guid", Data.guid);
+        Assert.Equal(12345, (double)Data.numCoins);
+        Assert.Equal(7, (int)Data.xpLevel);
+        Assert.Equal(5f, (float)Data.keyCount);   // 1 + 15 items - (4 + 7) for the two finished collections
+        Assert.Equal<string>(new[] { "Tropical", "Underwater", "Egypt" }, Data.unlockedMachines);
+        Assert.Equal<int>(new[] { 700, 702 }, Data.completedObjectives);
+        Assert.Equal(65, DataPersister.instance._log.version);
+        Assert.False(CrashReported());   // the upgrade's cache clean-up is no crash
+    }
+
+    [Fact]
+    public void UncleanExitIsReportedAtTheNextStart()
+    {
+        string dir = Engine.Fresh();
+        Engine.StartGame();
+        Restart(dir, quit: false);
+        Assert.True(CrashReported());
+
+        Restart(dir);
+        Assert.False(CrashReported());
+    }
+
+    // Whether the start's events, once they are at the server, tell of a crash.
+    static bool CrashReported()
+    {
+        List<Newtonsoft.Json.Linq.JObject> events = Engine.Server.Events;
+        for (int i = 0; i < 500 && !events.Exists(e => (string)e["sub1"] == "startup_time"); i++)
+        {
+            Engine.Frames(1, 1f);   // events go up every 10 s, after the startup event's batch
+            Thread.Sleep(10);
+        }
+        return events.Exists(e => (string)e["sub1"] == "app_crash");
+    }
+
+    [Fact]
+    public void DiskErrorShowsTheErrorDialog()
+    {
+        string dir = Engine.Fresh();
+        Engine.StartGame();
+        var disk = new FCDiskUtility(true);
+        File.WriteAllText(Path.Combine(dir, "cache", "themes"), "a file where a folder is needed");
+
+        Assert.False(disk.Add("themes/Tropical.bundle", new byte[] { 1 }));
+        Assert.Equal(DownloadingAndErrorDialog.DialogState.GenericError, DownloadingAndErrorDialog.instance._dialogState);
+        Assert.True(DownloadingAndErrorDialog.instance.gameObject.activeSelf);
+    }
+}
