@@ -14,9 +14,9 @@ public static class Program
 
     public static int Main(string[] args)
     {
-        string server = null;
+        string server = null, serverData = null;
         int port = 0;
-        bool badHash = false;
+        bool badHash = false, collectorStopped = false;
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             string value = args[i + 1];
@@ -28,13 +28,16 @@ public static class Program
                 case "--server": server = value; break;
                 case "--port": port = int.Parse(value); break;
                 case "--server-bad-hash": badHash = value == "1"; break;
+                case "--collector-stopped": collectorStopped = value == "1"; break;
+                case "--server-data": serverData = value; break;
+                case "--memory": SystemInfo.systemMemorySize = int.Parse(value); break;
                 default: Console.Error.WriteLine("unknown setting " + args[i]); return 2;
             }
         }
 
         // The game's servers: the stand-in, started here unless --server points elsewhere. Every
         // URL the code names goes there.
-        GameServer standIn = server == null ? new GameServer(port) { BadHash = badHash }.Start() : null;
+        GameServer standIn = server == null ? new GameServer(port, serverData) { BadHash = badHash, CollectorStopped = collectorStopped }.Start() : null;
         server = server ?? standIn.Url;
         WWW.RedirectBase = server;
         RemoteSaves.SetServerAddress(server);

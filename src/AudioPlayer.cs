@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Plays the game's music and sound effects. No sound device is driven: it keeps the music playing
-/// and its volume, each group's mixer level and the last sound effect. A group is on when the
-/// player's options (PersistedData.music, .sounds) say so.
+/// Plays the game's music and sound effects. The music plays on an AudioSource whose volume is the
+/// clip's volume times the music group's mixer level; it keeps the last sound effect. A group is on
+/// when the player's options (PersistedData.music, .sounds) say so.
 /// </summary>
 public class AudioPlayer : MonoBehaviour
 {
@@ -23,13 +23,14 @@ public class AudioPlayer : MonoBehaviour
 	{
 		public FCSoundClip[] _winLineWoosh;
 		public FCSoundClip _unlockLockSpin;
+		public FCMusicClip _lobbyMusic;
 	}
 
 	public static AudioPlayer instance;
 
 	public GlobalAudio _globalAudio = new GlobalAudio();
 
-	private FCMusicClip _music;
+	private AudioSource _musicSource;
 	private float _musicVolume = 1f;
 	private FCSoundClip _lastSoundEffect;
 	private Dictionary<SoundGroup, float> _mixerLevels = new Dictionary<SoundGroup, float>();
@@ -38,6 +39,8 @@ public class AudioPlayer : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
+		_musicSource = gameObject.AddComponent<AudioSource>();
+		_musicSource.loop = true;
 	}
 
 	public bool GetGroupEnabled(SoundGroup group)
@@ -74,10 +77,11 @@ public class AudioPlayer : MonoBehaviour
 
 	private void SetMusic(FCMusicClip music, float volume)
 	{
-		_music = music;
 		_musicVolume = volume;
-		string name = (music != null && music._audioClip != null) ? music._audioClip.name : "none";
-		FC.Debug.Log("AudioPlayer: playing music " + name + " at volume " + volume);
+		_musicSource.clip = music._audioClip;
+		_musicSource.volume = _musicVolume * GetMixerLevel(SoundGroup.Music);
+		_musicSource.Play();
+		FC.Debug.Log("AudioPlayer: playing music " + (music._audioClip != null ? music._audioClip.name : "none") + " at volume " + volume);
 	}
 
 	/// <summary>
@@ -102,12 +106,21 @@ public class AudioPlayer : MonoBehaviour
 		float elapsed = 0f;
 		while (elapsed < time)
 		{
-			_mixerLevels[group] = Mathf.Lerp(start, target, elapsed / time);
+			SetMixerLevel(group, Mathf.Lerp(start, target, elapsed / time));
 			yield return null;
 			elapsed += Time.deltaTime;
 		}
-		_mixerLevels[group] = target;
+		SetMixerLevel(group, target);
 		_fades[group] = null;
+	}
+
+	private void SetMixerLevel(SoundGroup group, float level)
+	{
+		_mixerLevels[group] = level;
+		if (group == SoundGroup.Music)
+		{
+			_musicSource.volume = _musicVolume * level;
+		}
 	}
 
 	private float GetMixerLevel(SoundGroup group)

@@ -24,12 +24,33 @@ public class ExpManagerModel
 	}
 
 	/// <summary>
-	/// The level table comes from the tuning data; TuningData has no level table yet, so joining it
-	/// is the XP job's. Until then the table stays as it is.
+	/// The level table comes from the tuning data (expLevels); tuning without one keeps the table.
 	/// </summary>
 	public void LoadTuningData(TuningData tuning)
 	{
+		if (tuning.expLevels != null && tuning.expLevels.Count > 0)
+		{
+			_expLevels = tuning.expLevels;
+		}
 		UpdateNextExpAmount();
+	}
+
+	/// <summary>
+	/// A paid spin's experience: a point for each coin bet, added to the save and the bar. Reaching
+	/// the next level's threshold starts the level-up. Returns the experience given.
+	/// </summary>
+	public double AddExperienceForBet(double bet)
+	{
+		_expAmount += bet;
+		DataPersister.instance._data.xpAmount += bet;
+		_expManager.AddExperienceToView(bet);
+		FC.Debug.Log(string.Format("ExpManagerModel: +{0:N0} xp, level {1}, {2}", bet, _expLevel,
+			_expManager._expText != null ? _expManager._expText.text : ""));
+		if (_expManager.WillLevelUp())
+		{
+			_expManager.ActivateJackpot();
+		}
+		return bet;
 	}
 
 	public void RestoreFromDataPersister(PersistedData data)
@@ -40,8 +61,8 @@ public class ExpManagerModel
 	}
 
 	/// <summary>
-	/// Moves up one level, carrying the experience over the threshold into the new level, and keeps
-	/// the save in step.
+	/// Moves up one level, carrying the experience over the threshold into the new level, shows it
+	/// on the bar and saves.
 	/// </summary>
 	public void IncrementLevel()
 	{
@@ -55,21 +76,19 @@ public class ExpManagerModel
 		++_expLevel;
 		UpdateNextExpAmount();
 
-		if (DataPersister.instance != null && DataPersister.instance._data != null)
-		{
-			DataPersister.instance._data.xpLevel = _expLevel;
-			DataPersister.instance._data.xpAmount = _expAmount;
-		}
+		DataPersister.instance._data.xpLevel = _expLevel;
+		DataPersister.instance._data.xpAmount = _expAmount;
+		FC.Debug.Log(string.Format("ExpManagerModel: level up to {0} ({1:N0} of {2:N0} xp)", _expLevel, _expAmount, _nextExpAmount));
 
 		if (_onLevelIncreased != null)
 		{
 			_onLevelIncreased(_expLevel);
 		}
 
-		if (_expManager != null)
-		{
-			_expManager.IncrementLevel();
-		}
+		// the bar shows the new level once ExpManager.IncrementLevel ends the level-up
+		_expManager.ResetBar(false);
+		_expManager.IncrementLevel();
+		DataPersister.instance.SaveData(true);
 	}
 
 	/// <summary>

@@ -18,7 +18,8 @@ public class JackpotCounterManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Registers a counter under a key; an amount of 0 or more overrides the key's amount.
+    /// Registers a counter under a key; an amount of 0 or more overrides the key's amount, which
+    /// every counter of the key then shows.
     /// </summary>
     public void SetCounter(string key, JackpotCounter counter, double amountOverride = -1)
     {
@@ -39,6 +40,15 @@ public class JackpotCounterManager : MonoBehaviour
         if (amountOverride >= 0)
         {
             _amountOverrides[key] = amountOverride;
+        }
+
+        double amount;
+        if (_amountOverrides.TryGetValue(key, out amount))
+        {
+            foreach (JackpotCounter c in list)
+            {
+                c.SetAmount(amount);
+            }
         }
     }
 }

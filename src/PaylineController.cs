@@ -268,9 +268,7 @@ public class PaylineController : MonoBehaviour
                 {
                     firstAnim = false;
                     state._firstLoop = _firstAnimLoop;
-                    // firstAnim was just cleared, so the first item is always marked as not first
-                    // here.
-                    state._firstItem = firstAnim;
+                    state._firstItem = true;
 
                     if ( _skipFirstPaylineText )
                     {

@@ -11,11 +11,21 @@ public class Reel3dSymbolSlot : MonoBehaviour
 
 	public void TurnOff(bool immediate)
 	{
-		_isOn = false;
+		SetOn(false);
 	}
 
 	public void TurnOn(bool immediate)
 	{
-		_isOn = true;
+		SetOn(true);
+	}
+
+	// The slot's renderers show only while it is on.
+	void SetOn(bool on)
+	{
+		_isOn = on;
+		foreach (Renderer r in GetComponentsInChildren<Renderer>(true))
+		{
+			r.enabled = on;
+		}
 	}
 }

@@ -106,9 +106,11 @@ public class RemoteSaves : MonoBehaviour
         {
             DataPersister.instance.ReplaceDataWithDownloadedSave(gr.pdJson, gr.guid, 0);
         }
-        else
+        else if (DataPersister.instance._data.guid != gr.guid)
         {
+            // a new player's save can be written once it has its guid
             DataPersister.instance._data.guid = gr.guid;
+            Brain.instance.SaveSoon();
         }
         if (reply.t == null)
         {

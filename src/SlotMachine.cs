@@ -32,9 +32,18 @@ public class SlotMachine : MonoBehaviour
 	public float _symbolWidth;
 	public float _symbolHeight;
 
+	// Spin, bet and win-frequency telemetry of the paid spins.
+	public SpinTracking _spinTracking = new SpinTracking();
 	public bool _isAutoSpinning;
 	public bool _isSpinning;
 	bool _stopRequested;
+	// The payline renderers the prefab holds (inactive); the theme's data names the one used.
+	public List<PaylineController> _paylineRenderers = new List<PaylineController>();
+	// The symbols' win animation (blank art, one for every symbol).
+	public SymbolAnimation _symbolAnimationPrefab;
+	// Coins hitting the win display.
+	public CoinHitAnimation _coinHit;
+	bool _paylinesShown;
 
 	public Func<bool> ShouldPlayWinLineWhooshSound;
 
@@ -101,6 +110,8 @@ public class SlotMachine : MonoBehaviour
 			OnBeforeDisable();
 		}
 		_isSpinning = false;
+		// leaving the machine: back to the lobby's music
+		MusicController.instance.Play(AudioPlayer.instance._globalAudio._lobbyMusic);
 	}
 
 	/// <summary>
@@ -130,14 +141,23 @@ public class SlotMachine : MonoBehaviour
 		_themeConfig._spinConfig = Resources.Load<SlotMachineSpinConfigAsset>("machines/" + themeId + "_spin");
 		SlotMachineModel.MachineData data = JsonReader.Deserialize<SlotMachineModel.MachineData>(file.text);
 		_model.Load(data, _themeConfig);
+		_themeConfig._music = FCMusicClip.Load(data._music);
 		LoadReelSpinList(data._reelSpinBlocks);
+		foreach (PaylineController paylines in _paylineRenderers)
+		{
+			paylines.gameObject.SetActive(paylines.GetType().Name == data._paylineRenderer);
+			if (paylines.gameObject.activeSelf)
+			{
+				PaylineController.instance = paylines;
+			}
+		}
 		_paylineAnimTime = _themeConfig._paylineAnimationTime;
 		_loadingProgress = 0.5f;
 
 		List<Symbol> symbols = new List<Symbol>();
 		foreach (PayoutTable.Entry entry in _model._spinResolver._payoutTable._entries)
 		{
-			symbols.Add(new Symbol { _value = entry._symbol });
+			symbols.Add(new Symbol { _value = entry._symbol, _symbolAnimation = _symbolAnimationPrefab });
 		}
 		_themeConfig._symbols = symbols.ToArray();
 
@@ -155,6 +175,9 @@ public class SlotMachine : MonoBehaviour
 		_loadingProgress = 1f;
 		FC.Debug.Log(string.Format("SlotMachine.Load: {0} ({1} reels, {2} {3}, bet {4:N0})", themeId, _model._numReels,
 			_model._spinResolver._numPayLines, _themeConfig._use1024Paylines ? "ways" : "lines", _model._betAmount));
+		MusicController.instance.SetSlotMachineRef(this);
+		MusicController.instance.SetFreeSpinsMusic(FCMusicClip.Load(data._freeSpinsMusic));
+		MusicController.instance.PlayMusic();
 		if (OnLoad != null)
 		{
 			OnLoad();
@@ -212,6 +235,10 @@ public class SlotMachine : MonoBehaviour
 			FC.Debug.Log(string.Format("SlotMachine.Spin: the balance {0:N0} can't cover the bet {1:N0}", Brain.instance._credits.GetCredits(), _model._betAmount));
 			return;
 		}
+		if (!wasFreeSpinning)
+		{
+			_spinTracking.AddSpinResult((float)_model._lastBetAmount, summary);
+		}
 		StartCoroutine(SpinRoutine(summary, wasFreeSpinning));
 	}
 
@@ -219,6 +246,12 @@ public class SlotMachine : MonoBehaviour
 	{
 		_isSpinning = true;
 		_stopRequested = false;
+		if (_paylinesShown)
+		{
+			_paylinesShown = false;
+			PaylineController.instance.Hide();
+			FC.Debug.Log("SlotMachine: the last spin's paylines are hidden");
+		}
 		if (OnResetForSpin != null)
 		{
 			OnResetForSpin();
@@ -276,10 +309,17 @@ public class SlotMachine : MonoBehaviour
 			OnReelsStopped();
 		}
 		LogSpin(summary, wasFreeSpinning);
+		if (_model._lastResults.Count > 0 && PaylineController.instance != null)
+		{
+			_paylinesShown = true;
+			PaylineController.instance.ShowPaylineResults(_model._lastResults);
+			_coinHit.Play();
+		}
 
 		if (!wasFreeSpinning && _model._isFreeSpinning)
 		{
 			FC.Debug.Log("SlotMachine: free spins start: " + _model._freeSpins);
+			MusicController.instance.PlayFreeSpinsMusic();
 			if (OnStartFreeSpins != null)
 			{
 				OnStartFreeSpins(_model._freeSpins);
@@ -288,6 +328,7 @@ public class SlotMachine : MonoBehaviour
 		else if (wasFreeSpinning && !_model._isFreeSpinning)
 		{
 			FC.Debug.Log(string.Format("SlotMachine: free spins end: won {0:N0}", _model._freeSpinsWin));
+			MusicController.instance.PlayMusic();
 			if (OnEndFreeSpins != null)
 			{
 				OnEndFreeSpins(_model._freeSpinsWin);

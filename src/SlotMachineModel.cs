@@ -388,6 +388,8 @@ public class SlotMachineModel
 		public int _minBet;
 		public int _scatterWinCountFreeSpins = 3;
 		public int _freeSpinsAwarded;
+		// the theme's music and free-spins music (Resources/music/<name>)
+		public string _music, _freeSpinsMusic;
 		public SymbolValue _extraSuspenseSymbol;
 		public string[] _customMechanicsTypes = new string[0];
 		public string[] _customMechanicsSerialized = new string[0];
@@ -396,6 +398,9 @@ public class SlotMachineModel
 		public List<PayoutTable.Entry> _payouts = new List<PayoutTable.Entry>();
 		public List<double> _betAmounts = new List<double>();
 		public List<ReelSpinBlockData> _reelSpinBlocks = new List<ReelSpinBlockData>();
+		// The payline renderer the theme's wins are drawn with: PaylineMesh, PaylineRageSpline or
+		// PaylineVectrosity.
+		public string _paylineRenderer;
 	}
 
 	/// <summary>
@@ -523,8 +528,17 @@ public class SlotMachineModel
 		}
 
 		SpinResultSummary summary = new SpinResultSummary();
+		if (stops == null && _symbolCollectionManagerModel._forcedRespins > 0)
+		{
+			summary._forcedResult = "dynamic tuning " + _symbolCollectionManagerModel._forcedSegmentName;
+		}
 		_lastResults = ResolveSpin(stops ?? _spinResolver.GetRandomStops(), summary);
 		_brain._credits.AddWin(summary._totalPayout);
+		if (!freeSpin)
+		{
+			summary._totalXp = _brain._xp.AddExperienceForBet(_lastBetAmount);
+			_brain._tdm.AddPointsForBet(_lastBetAmount, summary);
+		}
 
 		if (freeSpin)
 		{

@@ -33,9 +33,35 @@ public class SlotMachineSpinResolverModel
 
 	/// <summary>
 	/// A stop on each reel's strip, from the tuning-seeded random source once tuning data has come
-	/// (Brain.GotTuningData), else from Brain's own.
+	/// (Brain.GotTuningData), else from Brain's own. Forced odds (dynamic tuning) spin the reels
+	/// again _forcedRespins times for this spin and keep the board that pays most (positive) or
+	/// least.
 	/// </summary>
 	public int[] GetRandomStops()
+	{
+		int[] stops = RollStops();
+		SymbolCollectionManagerModel odds = _model._symbolCollectionManagerModel;
+		if (odds._forcedRespins > 0)
+		{
+			double pays = GetPayout(stops);
+			for (int i = 0; i < odds._forcedRespins; ++i)
+			{
+				int[] respin = RollStops();
+				double respinPays = GetPayout(respin);
+				if (odds._forcedPositiveInfluence ? respinPays > pays : respinPays < pays)
+				{
+					stops = respin;
+					pays = respinPays;
+				}
+			}
+			FC.Debug.Log(string.Format("SlotMachineSpinResolverModel: forced odds ({0}, {1}, {2} respins): the board pays {3:0.##}x the bet",
+				odds._forcedSegmentName, odds._forcedPositiveInfluence ? "positive" : "negative", odds._forcedRespins, pays));
+			odds._forcedRespins = 0;
+		}
+		return stops;
+	}
+
+	int[] RollStops()
 	{
 		UnityRandom rnd = Brain.instance._secureRnd ?? Brain.instance._rnd;
 		int[] stops = new int[_model._numReels];
@@ -44,6 +70,17 @@ public class SlotMachineSpinResolverModel
 			stops[i] = rnd.Range(0, _model._reels[i]._strip.Length);
 		}
 		return stops;
+	}
+
+	// What the board at these stops pays, in bets, before the mechanics' hooks.
+	double GetPayout(int[] stops)
+	{
+		double pays = 0;
+		foreach (PaylineResult result in DetermineBestResults(GetRawResults(stops), new SpinResultSummary()))
+		{
+			pays += result._payOut;
+		}
+		return pays;
 	}
 
 	/// <summary>

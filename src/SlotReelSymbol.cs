@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Holoville.HOTween;
 using UnityEngine;
 
 /// <summary>
@@ -21,29 +23,74 @@ public class SlotReelSymbol : MonoBehaviour
 	public SlotReelSymbol _attachedTallSymbolOwner;
 	public bool _wasModifiedDuringExpanding;
 
+	// The symbols that played a win animation since the last StopAllAnimations.
+	static List<SlotReelSymbol> _animating = new List<SlotReelSymbol>();
+	Tweener _hop;
+
 	void Awake()
 	{
 		_t = transform;
 	}
 
 	/// <summary>
-	/// Plays the symbol's win animation with the given highlight (issue 10).
+	/// Plays the symbol's win animation: the highlight (border and masked effect) over the symbol,
+	/// and the symbol's animation seen through an off-screen camera.
 	/// </summary>
 	public void PlaySymbolAnim(SymbolHighlight highlight, PaylineController.PaylineAnimationState state)
 	{
+		SlotMachine machine = SlotMachine.instance;
+		if (highlight != null)
+		{
+			PaylineController lines = PaylineController.instance;
+			Vector3 pos = _t.position;
+			pos.z = 0f;
+			highlight.Setup(pos, _reelId, _row - SlotReelModel.EXTRA_SYMBOLS_TOP);
+			highlight.SetupEffectMaterial(_symbolValue, machine._model._symbolCollectionManagerModel.GetSpriteData(_symbolValue),
+				lines._defaultSymbolAnimShaderSlow, lines._defaultSymbolAnimData != null ? lines._defaultSymbolAnimData._mask : null);
+			highlight.PlaySymbolEffect_HighlightMask();
+			SlotMachineThemeConfig theme = machine._themeConfig;
+			highlight.ShowSymbolBorder(theme._useCustomPaylinesColor ? theme._customPaylinesColor : Color.white, _reelId);
+		}
+		Symbol symbol = System.Array.Find(machine._themeConfig._symbols, s => s._value == _symbolValue);
+		if (symbol != null && OffScreenCameras.instance != null)
+		{
+			OffScreenCameras.instance.PlayAnimation(this, symbol, OffScreenCameras.AnimationSource.Normal, state);
+		}
+		if (!_animating.Contains(this))
+		{
+			_animating.Add(this);
+		}
 	}
 
 	/// <summary>
-	/// Highlights the symbol on a payline after the delay (issue 10).
+	/// After the delay the symbol's sprite hops up and back (HidePayline puts it back at 0).
 	/// </summary>
 	public void PaylineHighlight(float delay)
 	{
+		_hop = HOTween.To(_sprite.transform, 0.2f, new TweenParms().Prop("localPosition", new Vector3(0f, 12f, 0f))
+			.Loops(2, LoopType.Yoyo).Ease(EaseType.Linear).Delay(delay));
+		if (!_animating.Contains(this))
+		{
+			_animating.Add(this);
+		}
 	}
 
 	/// <summary>
-	/// Stops every symbol's win animation (issue 10).
+	/// Stops every symbol's win animation: the hops, and the off-screen cameras and animations.
 	/// </summary>
 	public static void StopAllAnimations()
 	{
+		foreach (SlotReelSymbol symbol in _animating)
+		{
+			if (symbol != null && symbol._hop != null)
+			{
+				symbol._hop.Kill();
+			}
+		}
+		_animating.Clear();
+		if (OffScreenCameras.instance != null)
+		{
+			OffScreenCameras.instance.ResetForSpin();
+		}
 	}
 }

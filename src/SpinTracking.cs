@@ -39,12 +39,11 @@ public class SpinTracking
 	}
 
 	/// <summary>
-	/// The tournament key, length and points and the win-frequency counters survive a reset, so a
-	/// tournament runs across several batches.
+	/// The last bet, the tournament key, length and points and the win-frequency counters survive a
+	/// reset, so a tournament runs across several batches.
 	/// </summary>
 	public void Reset()
 	{
-		_betPerSpin = 0;
 		_betCnt = 0;
 		_betAmt = 0;
 		_winCnt = 0;
@@ -71,8 +70,8 @@ public class SpinTracking
 			hasTourneyChanged = true;
 		}
 
-		// A zero last bet means a fresh batch or object, so the bet change is logged without
-		// flushing an empty batch.
+		// A zero last bet means a fresh object, so the bet change is logged without flushing an
+		// empty batch.
 		if (_betPerSpin == 0)
 		{
 			hasBetChanged = true;

@@ -20,22 +20,36 @@ public class SymbolAnimation : MonoBehaviour
 	public UsedCamera _usedCamera = UsedCamera.Reels;
 	public FCSymbolMask _mask;
 
+	// Seconds played since the last rewind; it runs on while playing.
+	public float _time;
+	public bool _playing;
+
 	void Awake()
 	{
 		_t = transform;
 	}
 
-	/// <summary>
-	/// Plays the animation for a payline pulse (issue 10).
-	/// </summary>
-	public void Play(PaylineController.PaylineAnimationState state)
+	void Update()
 	{
+		if (_playing)
+		{
+			_time += Time.deltaTime;
+		}
 	}
 
 	/// <summary>
-	/// Puts the animation back at its start (issue 10).
+	/// Plays the animation on from where it is (Rewind puts it at its start).
+	/// </summary>
+	public void Play(PaylineController.PaylineAnimationState state)
+	{
+		_playing = true;
+	}
+
+	/// <summary>
+	/// Puts the animation back at its start.
 	/// </summary>
 	public void Rewind()
 	{
+		_time = 0f;
 	}
 }

@@ -11,7 +11,8 @@ public class SymbolCollectionManagerModel
 	public tk2dSpriteCollectionData _collection;
 	Dictionary<SymbolValue, SymbolSpriteData> _sprites = new Dictionary<SymbolValue, SymbolSpriteData>();
 
-	// Dynamic tuning: better (or worse) odds for the next _forcedRespins spins (issue 9 applies them).
+	// Dynamic tuning: the next spin's board is the best (or worst) of it and _forcedRespins more
+	// (SlotMachineSpinResolverModel.GetRandomStops).
 	public bool _forcedPositiveInfluence;
 	public int _forcedRespins;
 	public string _forcedSegmentName;

@@ -11,6 +11,9 @@ public class TournamentDataManager : MonoBehaviour
 
     public TournamentDataManagerModel _model = new TournamentDataManagerModel();
     private float _nextRanksTime;
+    private float _nextScoreTime;
+    private double _bet;
+    private bool _scorePending;
 
     private void Awake()
     {
@@ -24,6 +27,29 @@ public class TournamentDataManager : MonoBehaviour
             _nextRanksTime = Time.time + TournamentDataManagerModel.TOURNAMENT_REFRESH_TIME_SECONDS;
             RefreshRanks();
         }
+        if (_data != null && _scorePending && Time.time >= _nextScoreTime)
+        {
+            _scorePending = false;
+            _nextScoreTime = Time.time + TournamentDataManagerModel.SEND_SCORE_TIME;
+            SendScore(_model._lastUpdateScore, _bet);
+        }
+    }
+
+    /// <summary>
+    /// A paid spin's points in the running tournament (none before tournaments unlock): they go
+    /// into the spin's summary and the score, which is sent at most every SEND_SCORE_TIME seconds.
+    /// </summary>
+    public void AddPointsForBet(double bet, SpinResultSummary summary)
+    {
+        if (_data == null || !TournamentDataManagerModel.TournamentsUnlocked())
+        {
+            return;
+        }
+        summary._tournamentKey = _data.key;
+        summary._tournamentPoints = TournamentDataManagerModel.GetNormalPointsForBet(bet);
+        _model._lastUpdateScore += summary._tournamentPoints;
+        _bet = bet;
+        _scorePending = true;
     }
 
     public void RefreshRanks()

@@ -15,6 +15,11 @@ public class TuningData
     /// The XP level tournaments unlock at (0: never).
     /// </summary>
     public int tournaments;
+    /// <summary>
+    /// The level table: expLevels[n] is the experience needed to go from level n-1 to level n, so
+    /// the highest level is expLevels.Count - 1.
+    /// </summary>
+    public List<double> expLevels;
     public List<string> promoSkus;
     /// <summary>
     /// The coin packages, as the text PersistedDataChangeInfoPurchase.UpdateCoinPackages reads.

@@ -1,9 +1,11 @@
+using System.Collections;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
 /// <summary>
 /// One tile of the tiled lobby: a theme's card, or the promo tile. Its collider meets the lobby's
-/// loading and middle triggers as the grid scrolls.
+/// loading and middle triggers as the grid scrolls. The tile's object is named after its theme id.
 /// </summary>
 [RequireComponent(typeof(BoxCollider2D))]
 public class UITileNew : MonoBehaviour, IPointerClickHandler
@@ -11,15 +13,29 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler
     public SlotMachineLobbyConfig _theme;
     public bool _isPromo;
     public bool _addToQueue;
+    public bool _locked;
 
     /// <summary>
     /// The tile's index in the lobby's tile list, promo tile included.
     /// </summary>
     public int _siblingIndex;
 
+    // the tile prefab's parts: the card art goes under _artRoot while the tile is loaded
+    public Transform _artRoot;
+    public GameObject _lockIcon;
+    public ThemeSelectorTags _tags;
+    public ThemeSelectorCardObs _cardPrefab;
+    public ThemeSelectorAnimation _loadingAnimationPrefab;
+
+    public ThemeSelectorCardObs _card;
+    private ThemeSelectorCardBorder _border;
     private int _themeIndex;
-    private bool _artLoaded;
     private GameObject _promoArt;
+    // the machine is starting from this tile: its card stays for the loading overlay
+    private bool _launching;
+
+    // the overlay's sides take this long to open over the machine (ClassicLoadingAnimation.OnMachineLoad)
+    private const float MACHINE_REVEAL_TIME = 1.5f;
 
     public void SetTileInitial(SlotMachineLobbyConfig theme, int index)
     {
@@ -28,6 +44,9 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler
         _themeIndex = index;
         _siblingIndex = index;
         gameObject.name = theme._id;
+        // the collider covers the tile's cell, which UILobby sizes for the device
+        GetComponent<BoxCollider2D>().size = UILobby.instance._tilesGrid.cellSize;
+        ResetLockedStatus();
 
         // the promo tile goes in front of the themes, which moves every theme tile up by one
         UILobby.instance.OnPromoTileAddedOrRemoved += UpdateSiblingIndex;
@@ -51,7 +70,11 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler
         _isPromo = true;
         _siblingIndex = index;
         gameObject.name = name;
-        // the promo art itself is the lobby job's (issue 8)
+        GetComponent<BoxCollider2D>().size = UILobby.instance._tilesGrid.cellSize;
+
+        _promoArt = new GameObject(name);
+        _promoArt.transform.SetParent(_artRoot, false);
+        _promoArt.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(name);
     }
 
     /// <summary>
@@ -81,63 +104,206 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler
         return x + halfTile < middle - halfScreen || x - halfTile > middle + halfScreen;
     }
 
+    /// <summary>
+    /// Puts the tile's art one screen height below its place, ready to slide in.
+    /// </summary>
     public void SetUpForSlideIn()
     {
-        // the slide-in is the lobby job's (issue 8)
+        UiManager.instance._enteringLobbyAnimationsPlaying = true;
+        _artRoot.localPosition = new Vector3(0f, -Brain.GetMiddleScreenPosition().y * 2f, 0f);
     }
 
+    /// <summary>
+    /// Slides the art back into place; the last tile ends the lobby's entering animations.
+    /// </summary>
     public void SlideIn(float time, bool isLast = false)
     {
-        // the slide-in is the lobby job's (issue 8)
+        Tweener slide = DOTween.To(() => _artRoot.localPosition, x => _artRoot.localPosition = x, Vector3.zero, time).SetEase(Ease.OutCubic);
+        if (isLast)
+        {
+            slide.OnComplete(() => UiManager.instance._enteringLobbyAnimationsPlaying = false);
+        }
     }
 
+    /// <summary>
+    /// Makes the theme's card (its art, grey and unlock states and border) under the tile.
+    /// </summary>
     public void SetThemeTileArt()
     {
         _addToQueue = false;
-        if (_artLoaded)
+        if (_card != null || _isPromo)
         {
             return;
         }
 
-        // making the card art from the theme is the lobby job's (issue 8)
-        _artLoaded = true;
+        _card = Utils.InstantiateAsChild(_cardPrefab.transform, _artRoot).GetComponent<ThemeSelectorCardObs>();
+        _card._rotatorIndex = _themeIndex;
+        _card._rotatorTotal = GameSettings.instance._themes.Length;
+        _card.ResetRotator();
+        foreach (ThemeSelectorCardRotator rotator in _card.GetComponentsInChildren<ThemeSelectorCardRotator>(true))
+        {
+            rotator.tile = this;
+        }
+        if (_card._borderPrefab != null)
+        {
+            _border = Utils.InstantiateAsChild(_card._borderPrefab, _card.transform).GetComponent<ThemeSelectorCardBorder>();
+        }
+
+        // the theme's art (a downloaded theme would bring its own card)
+        Sprite art = Resources.Load<Sprite>("lobby/" + _theme._id);
+        foreach (ThemeSelectorCard card in _card.GetComponentsInChildren<ThemeSelectorCard>(true))
+        {
+            card._animationRoot.GetComponent<SpriteRenderer>().sprite = art;
+        }
+        foreach (ThemeSelectorCardExtraData data in _card.GetComponentsInChildren<ThemeSelectorCardExtraData>(true))
+        {
+            data._title = Resources.Load<Sprite>("lobby/" + _theme._id + "_title");
+            data._description = _theme._name;
+        }
+
+        ResetLockedStatus();
+        ResetTag();
         UILobby.instance._tilesLoaded++;
+        FC.Debug.Log("UITileNew: art set for " + _theme._id);
     }
 
     public void ClearTile(bool hiding)
     {
         _addToQueue = false;
-        if (!_artLoaded)
+        if (_card == null || _launching)
         {
             return;
         }
 
-        // removing the card art is the lobby job's (issue 8)
-        _artLoaded = false;
+        Destroy(_card.gameObject);
+        _card = null;
+        _border = null;
         UILobby.instance._tilesLoaded--;
+        FC.Debug.Log("UITileNew: art cleared for " + _theme._id + (hiding ? " (lobby hidden)" : string.Empty));
     }
 
+    /// <summary>
+    /// Locked unless the save has the theme unlocked (or every theme is, GameSettings
+    /// _allThemesUnlocked): the lock shows, the card goes grey and its border fades. A theme that
+    /// has just been unlocked plays its unlock state.
+    /// </summary>
     public void ResetLockedStatus()
     {
-        // the lock from the save's unlocked themes is the lobby job's (issue 8)
+        if (_isPromo)
+        {
+            return;
+        }
+
+        bool wasLocked = _locked;
+        _locked = !DataPersister.instance._data.IsMachineUnlocked(_theme._id);
+        _lockIcon.SetActive(_locked);
+        if (_card == null)
+        {
+            return;
+        }
+
+        if (_locked)
+        {
+            _card.MakeGrayed();
+        }
+        else if (wasLocked)
+        {
+            _card.MakeUnlock();
+        }
+        else
+        {
+            _card.MakeAnimated();
+        }
+
+        if (_border != null)
+        {
+            if (_locked)
+            {
+                _border.Fade();
+            }
+            else
+            {
+                _border.Restore();
+            }
+        }
     }
 
     public void ResetTag()
     {
-        // showing the theme's tags is the lobby job's (issue 8)
+        if (!_isPromo)
+        {
+            _tags.SetTags(_theme._TagType, _theme._SecondaryTagType);
+        }
     }
 
     /// <summary>
-    /// A tap on the tile; UILobby passes null once it has centred a tile it was told to play.
+    /// A tap centres the tile (UILobby.SelectTheme); once it is centred the lobby calls this again
+    /// with null, and the machine starts. A locked theme does not start.
     /// </summary>
     public void OnPointerClick(PointerEventData eventData)
     {
-        if (_isPromo || _theme == null || UILobby.instance._locked)
+        UILobby lobby = UILobby.instance;
+        if (_isPromo || _theme == null || lobby._locked || lobby._themeIsDownloading)
         {
             return;
         }
 
-        // starting the machine, or saying why it is locked, is the lobby job's (issue 8)
-        FC.Debug.Log("UITileNew: clicked theme " + _theme._id);
+        if (_locked)
+        {
+            FC.Debug.Log("UITileNew: " + _theme._id + " is locked: it is not among the save's unlocked themes");
+            return;
+        }
+
+        if (eventData != null)
+        {
+            // a tap on a fast-moving lobby only stops it
+            if (lobby._speed < lobby._movementSettings._thresholdForHighSpeedClicks)
+            {
+                lobby.SelectTheme(_theme._id, true, 0.3f);
+            }
+            return;
+        }
+
+        lobby._startPlayingAfterJump = false;
+        lobby._lastThemeIndex = _siblingIndex;
+        lobby.SetLockStatus(true);
+        // a theme's bundle would be downloaded here first (issue 12); for now the machine starts at once
+        UiManager.instance.StartCoroutine(StartMachine());
+    }
+
+    /// <summary>
+    /// The loading overlay over the card while the machine loads, then the machine is shown.
+    /// Runs on UiManager, since the lobby is hidden on the way.
+    /// </summary>
+    private IEnumerator StartMachine()
+    {
+        SetThemeTileArt();
+        _launching = true;
+        FC.Debug.Log("UITileNew: loading " + _theme._id);
+        ThemeSelectorAnimation overlay = Instantiate(_loadingAnimationPrefab);
+        overlay.PlayAnimation(_card.transform);
+        yield return null;
+
+        UiManager.instance.PlayTheme(_theme._id);
+        bool playing = UiManager.instance._state == UiState.SlotMachine;
+        if (playing)
+        {
+            UiManager.instance._inStateTransition = true;
+            overlay.OnMachineLoad();
+            yield return new WaitForSeconds(MACHINE_REVEAL_TIME);
+            UiManager.instance._inStateTransition = false;
+        }
+        overlay.StopAnimation();
+        _launching = false;
+        FC.Debug.Log("UITileNew: loading overlay done for " + _theme._id);
+
+        if (!playing)
+        {
+            UILobby.instance.SetLockStatus(false);
+        }
+        else if (!UILobby.instance.gameObject.activeSelf)
+        {
+            ClearTile(true);
+        }
     }
 }

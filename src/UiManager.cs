@@ -91,6 +91,9 @@ public class UiManager : MonoBehaviour
         if (UILobby.instance != null)
         {
             UILobby.instance.Show();
+            // the tiles on screen slide in one after another
+            UILobby.instance.GetVisibleTilesForSlideIn();
+            UILobby.instance.StartCoroutine(UILobby.instance.SlideInVisibleTiles());
         }
         _inStateTransition = false;
         FC.Debug.Log("UiManager.GoBack: SlotMachine -> Lobby");

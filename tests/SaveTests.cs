@@ -102,16 +102,19 @@ public class SaveTests
         Assert.False(CrashReported());
     }
 
-    // Whether the start's events, once they are at the server, tell of a crash.
+    // Whether the start's events at the server tell of a crash: polled until its startup event
+    // is there, then a second more (the batches may arrive in either order).
     static bool CrashReported()
     {
         List<Newtonsoft.Json.Linq.JObject> events = Engine.Server.Events;
-        for (int i = 0; i < 500 && !events.Exists(e => (string)e["sub1"] == "startup_time"); i++)
+        for (int i = 0, after = 0; i < 500 && after < 50; i++)
         {
-            Engine.Frames(1, 1f);   // events go up every 10 s, after the startup event's batch
-            Thread.Sleep(10);
+            Engine.Frames(1, 1f);   // events go up every 10 s
+            Thread.Sleep(20);
+            if (events.Exists(e => (string)e["sub1"] == "app_crash")) return true;
+            if (events.Exists(e => (string)e["sub1"] == "startup_time")) after++;
         }
-        return events.Exists(e => (string)e["sub1"] == "app_crash");
+        return false;
     }
 
     [Fact]
@@ -119,7 +122,7 @@ public class SaveTests
     {
         string dir = Engine.Fresh();
         Engine.StartGame();
-        var disk = new FCDiskUtility(true);
+        FCDiskUtility disk = FCDiskUtility.instanceCache;   // the download cache the start made
         File.WriteAllText(Path.Combine(dir, "cache", "themes"), "a file where a folder is needed");
 
         Assert.False(disk.Add("themes/Tropical.bundle", new byte[] { 1 }));

@@ -136,6 +136,7 @@ public class SpinTests
         Engine.StartGame();
         PersistedData pd = Brain.instance._pd;
         pd.numCoins = 1000;
+        UiManager.instance.PlayTheme("Tropical");   // dynamic tuning reads the machine's state
         SlotMachineModel model = Machine(false, Brain.instance._slotMachineModel);
 
         model.Spin(new[] { 2, 3, 1, 6, 6 });

@@ -10,6 +10,7 @@ namespace Cymetec
     /// </summary>
     public class CymetecPlatform : MonoBehaviour
     {
+        private const string levelPrefKey = "Cymetec.PlayerLevel";
         private static CymetecPlatform instance;
         private BackgroundWork backgroundWork;
         private float lastFteFlowTime;
@@ -30,15 +31,44 @@ namespace Cymetec
         public string GooglePlayAdId { get; set; }
 
         /// <summary>
-        /// The player's level as last kept for the platform (sent with app opens and to support).
+        /// The player's level as last kept for the platform (PlayerPrefs, so an app open reports the
+        /// last run's level; sent with app opens and to support).
         /// </summary>
-        public string PersistedPlayerLevel { get; set; }
+        public string PersistedPlayerLevel
+        {
+            get { return PlayerPrefs.HasKey(levelPrefKey) ? PlayerPrefs.GetString(levelPrefKey) : null; }
+            set { PlayerPrefs.SetString(levelPrefKey, value); }
+        }
 
+        /// <summary>
+        /// Customer support (Helpshift), set by the start.
+        /// </summary>
+        public HelpManager HelpManager { get; set; }
+
+        /// <summary>
+        /// The help screen (FAQs, then contact), for the UI to open.
+        /// </summary>
+        public void ShowHelp()
+        {
+            HelpManager.ShowHelp();
+        }
+
+        /// <summary>
+        /// Starts the background worker and the analytics service with the settings asset's key and modes.
+        /// </summary>
         void Awake()
         {
             instance = this;
             backgroundWork = gameObject.AddComponent<BackgroundWork>();
             lastFteFlowTime = Time.realtimeSinceStartup;
+
+            CymetecPlatformConfig config = CymetecPlatformConfig.LoadFromResources();
+            AnalyticsService.ApiKey = config.AnalyticsApiKey;
+            AnalyticsService.BuildType = config.ProductionMode ? AnalyticsBuildType.Production : AnalyticsBuildType.Development;
+            AnalyticsService.ReportMetrics = config.AnalyticsReportMetrics;
+            AnalyticsService.OnDeviceTokenReceived += token => FC.Debug.Log("CymetecPlatform: device token " + token);
+            AnalyticsService.Instantiate(gameObject);
+            AnalyticsService.Instance.IsVerbose = config.AnalyticsVerbose;
         }
 
         public void TrackAppOpen()

@@ -19,6 +19,12 @@ namespace Cymetec
         /// </summary>
         public string HelpshiftAndroidAppId;
         public string LeanplumGcmSenderId;
+        /// <summary>
+        /// The analytics collector's API key (also the first part of its host names).
+        /// </summary>
+        public string AnalyticsApiKey;
+        public bool AnalyticsVerbose;
+        public bool AnalyticsReportMetrics;
 
         /// <summary>
         /// Without the asset, a config with every setting empty (not production) is returned.

@@ -169,7 +169,7 @@ namespace Cymetec
             if (PlayerPrefs.HasKey("CymetecProfile.P")) {
                 lifetimeSpendSum = PlayerPrefs.GetInt("CymetecProfile.P");
                 float lifetimeSpend = lifetimeSpendSum/100.0f;
-                string lifetimeSpendString = String.Format("{0:C}", lifetimeSpend);
+                string lifetimeSpendString = String.Format(System.Globalization.CultureInfo.GetCultureInfo("en-US"), "{0:C}", lifetimeSpend);
                 this.helpshiftMetadata.Add("lifetime_spend", lifetimeSpendString);
                 HelpshiftCampaigns.getInstance().AddProperty("lifetime_spend", lifetimeSpendString);
 

@@ -6,7 +6,8 @@
 // GetHashMessage. Tuning, dynamic tuning, promos and gifts come from GameServer/data.json beside
 // the program; GET /content/<file> serves GameServer/content/. Each request logs one "server:" line.
 // Paths (a JSON body in, a JSON reply out): /save /time /events /errors /dau /social /gifts
-// /gifts/claim /score /leaderboard /ping.
+// /gifts/claim /score /leaderboard /ping; the analytics collector's /register and /event (msgpack,
+// Collector.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,7 +20,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-public sealed class GameServer : IDisposable
+public sealed partial class GameServer : IDisposable
 {
 	public readonly Dictionary<string, string> Saves = new Dictionary<string, string>();      // guid -> checksum + save json
 	public readonly Dictionary<string, string> DeviceGuids = new Dictionary<string, string>(); // device id -> guid
@@ -37,8 +38,8 @@ public sealed class GameServer : IDisposable
 
 	readonly HttpListener _listener = new HttpListener();
 
-	/// <summary>Port 0: a free port.</summary>
-	public GameServer(int port = 0)
+	/// <summary>Port 0: a free port. dataFile: JSON merged over data.json, its arrays replacing (the host's --server-data).</summary>
+	public GameServer(int port = 0, string dataFile = null)
 	{
 		if (port == 0)
 		{
@@ -49,6 +50,7 @@ public sealed class GameServer : IDisposable
 		}
 		Url = "http://127.0.0.1:" + port;
 		Data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameServer", "data.json")));
+		if (dataFile != null) Data.Merge(JObject.Parse(File.ReadAllText(dataFile)), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
 		_listener.Prefixes.Add(Url + "/");
 	}
 
@@ -80,6 +82,7 @@ public sealed class GameServer : IDisposable
 		try
 		{
 			if (path.StartsWith("/content/")) { ServeFile(ctx, path.Substring(9)); return; }
+			if (path == "/register" || path == "/event") { ServeCollector(ctx, path); return; }
 			JObject q = new JObject();
 			if (ctx.Request.HasEntityBody)
 				using (var reader = new StreamReader(ctx.Request.InputStream)) q = JObject.Parse(reader.ReadToEnd());
@@ -139,7 +142,7 @@ public sealed class GameServer : IDisposable
 				{
 					e["user"] = q["user"];
 					Events.Add(e);
-					names.Add(e["cat"] + "/" + e["sub1"]);
+					names.Add(e["cat"] + "/" + ((string)e["evt"] != "none" ? e["evt"] : (string)e["sub2"] != "none" ? e["sub2"] : e["sub1"]));
 				}
 				Log(string.Format("events guid={0} n={1}: {2}", q["user"]?["guid"], names.Count, string.Join(" ", names)));
 				return new JObject();

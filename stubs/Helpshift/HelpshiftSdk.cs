@@ -58,7 +58,11 @@ namespace Helpshift
 		public void updateMetaData(Dictionary<string, object> metaData)
 		{
 			MetaData = metaData;
-			Record("updateMetaData " + Keys(metaData));
+			var entries = new List<string>();
+			if (metaData != null)
+				foreach (var pair in metaData)
+					entries.Add(pair.Key + "=" + (pair.Value is string[] tags ? "[" + string.Join(",", tags) + "]" : pair.Value));
+			Record("updateMetaData " + string.Join(", ", entries));
 		}
 	}
 }

@@ -10,7 +10,13 @@ namespace UnityEngine
     /// <summary>This machine's values where .NET knows them; there is no graphics device here.</summary>
     public static class SystemInfo
     {
-        public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
+        static int _memorySize;
+        /// <summary>MB; set (host --memory, tests) to stand for a smaller device, 0 for this machine's.</summary>
+        public static int systemMemorySize
+        {
+            get { return _memorySize > 0 ? _memorySize : (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); }
+            set { _memorySize = value; }
+        }
         public static int graphicsMemorySize { get { return 0; } }
         public static string graphicsDeviceName { get { return "Null Device"; } }
         public static string graphicsDeviceVendor { get { return "None"; } }

@@ -132,9 +132,13 @@ namespace UnityEngine
         {
             for (Type t = src.GetType(); t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
             {
+                // the engine's and libraries' own components keep all their state (sizes, sprites,
+                // colours, enabled), as Unity serialises it natively
+                bool native = t.Assembly == typeof(Object).Assembly && t != typeof(Component) && t != typeof(MonoBehaviour);
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (IsSerialized(f)) f.SetValue(dst, CopyValue(f.GetValue(src), map));
+                    if (IsSerialized(f) || (native && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType)))
+                        f.SetValue(dst, CopyValue(f.GetValue(src), map));
                 }
             }
         }

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        Material _material;
+        [SerializeField] Material _material;
         bool _instanced;
 
         public bool enabled { get; set; } = true;
@@ -36,7 +36,8 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        public Mesh sharedMesh { get; set; }
+        [SerializeField] Mesh _sharedMesh;
+        public Mesh sharedMesh { get { return _sharedMesh; } set { _sharedMesh = value; } }
     }
 
     /// <summary>Arrays are copied in and out, as Unity does.</summary>
