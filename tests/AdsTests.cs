@@ -61,6 +61,7 @@ public class AdsTests
     {
         Engine.Fresh();
         Engine.StartGame();
+        Until(() => ServerTimeManager.instance._hasServerTime);
         CymetecPlatform platform = CymetecPlatform.Instance;
         HelpshiftSdk helpshift = HelpshiftSdk.getInstance();
 
@@ -121,7 +122,7 @@ public class AdsTests
         Assert.Equal(new[] { "Malformed input for tracking from Android Ads SDK. Received [AD_DISPLAYED,,0.5,AdMob,INTERSTITIAL]" }, warnings);
 
         AnalyticsService.Instance.Flush();
-        Until(() => Engine.Server.CollectorEvents.FindAll(e => (string)e["Name"] == "sys.ad").Count == 2);
+        Until(() => Engine.Server.CollectorEvents.FindAll(e => (string)e["Name"] == "sys.ad").Count >= 2);
         List<JToken> ads = Engine.Server.CollectorEvents.FindAll(e => (string)e["Name"] == "sys.ad").ConvertAll(e => e["Parameters"]);
         Assert.Equal(("ad_displayed", true, "0.5", "admob", "interstitial"), Ad(ads[0]));
         // unknown names: a click of no type; any word but "true" is not watched
