@@ -14,7 +14,7 @@ public static class Program
 
     public static int Main(string[] args)
     {
-        string server = null, serverData = null;
+        string server = null, serverData = null, missingContent = null;
         int port = 0;
         bool badHash = false, collectorStopped = false;
         for (int i = 0; i + 1 < args.Length; i += 2)
@@ -30,6 +30,7 @@ public static class Program
                 case "--server-bad-hash": badHash = value == "1"; break;
                 case "--collector-stopped": collectorStopped = value == "1"; break;
                 case "--server-data": serverData = value; break;
+                case "--server-missing": missingContent = value; break;
                 case "--memory": SystemInfo.systemMemorySize = int.Parse(value); break;
                 default: Console.Error.WriteLine("unknown setting " + args[i]); return 2;
             }
@@ -37,7 +38,7 @@ public static class Program
 
         // The game's servers: the stand-in, started here unless --server points elsewhere. Every
         // URL the code names goes there.
-        GameServer standIn = server == null ? new GameServer(port, serverData) { BadHash = badHash, CollectorStopped = collectorStopped }.Start() : null;
+        GameServer standIn = server == null ? new GameServer(port, serverData) { BadHash = badHash, CollectorStopped = collectorStopped, MissingContent = missingContent }.Start() : null;
         server = server ?? standIn.Url;
         WWW.RedirectBase = server;
         RemoteSaves.SetServerAddress(server);

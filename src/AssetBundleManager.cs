@@ -1,18 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// Book-keeping of the asset bundles the game has loaded; DownloadRequest drops a bundle here
-/// before unloading it.
+/// The asset bundles' manager. Each DownloadRequest keeps its own loaded bundle and tells the
+/// manager here when it lets one go, before unloading it; the manager keeps no bundles itself.
 /// </summary>
 public class AssetBundleManager
 {
-	public AssetBundleManager()
-	{
-		// the list of loaded bundles is kept by the downloads job (issue 12)
-	}
-
 	public static void removeBundle(AssetBundle bundle)
 	{
-		// nothing is kept per bundle yet (downloads job, issue 12)
+		FC.Debug.Log("AssetBundleManager: removed bundle " + bundle.name);
 	}
 }

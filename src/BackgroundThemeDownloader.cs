@@ -1,10 +1,38 @@
+using System.Collections.Generic;
+
 /// <summary>
-/// Started once the game has fully loaded, to fetch the themes' bundles in the background.
+/// Started once the game has fully loaded: fetches, one at a time while nothing else downloads, the
+/// bundles of the themes the player has not unlocked yet, so that they start at once when unlocked
+/// (an unlocked theme is fetched when its tile is chosen). A theme whose download failed is not
+/// asked for again this run.
 /// </summary>
 public static class BackgroundThemeDownloader
 {
+	private static HashSet<string> _failed = new HashSet<string>();
+
 	public static void Start()
 	{
-		// background theme downloads are the downloads job (issue 12); nothing is fetched yet
+		DownloadManager.instance._onEmptyQueue += DownloadNext;
+		DownloadNext();
+	}
+
+	private static void DownloadNext()
+	{
+		DownloadManager downloads = DownloadManager.instance;
+		if (downloads.IsAnythingDownloading())
+		{
+			return;
+		}
+		foreach (SlotMachineLobbyConfig theme in GameSettings.instance._themes)
+		{
+			string id = theme._id;
+			if (!_failed.Contains(id) && !DataPersister.instance._data.IsMachineUnlocked(id) && !downloads.IsThemeDownloaded(id))
+			{
+				FC.Debug.Log("BackgroundThemeDownloader: downloading " + id);
+				DownloadRequest req = downloads.DownloadThemeInBackground(id);
+				req._callbacks[DownloadRequestSource.Dummy]._errorCb = failed => _failed.Add(id);
+				return;
+			}
+		}
 	}
 }

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The daily gift: whether today's gift has been checked and is ready to collect. The daily-gift
-/// work sets both; until then no gift is ready.
+/// The daily gift: whether today's gift has been checked and is ready to collect. The save keeps
+/// no daily gift, so once it is loaded the check is done and no gift is ready.
 /// </summary>
 public class DailyGiftController : MonoBehaviour
 {
@@ -14,5 +14,10 @@ public class DailyGiftController : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
+	}
+
+	void Start()
+	{
+		DataPersister.instance.AddOnDataLoadedCallback(data => _checkedDailyBonus = true);
 	}
 }

@@ -129,8 +129,7 @@ public class DownloadManager : MonoBehaviour
 
 	public bool IsAnythingDownloading()
 	{
-		// Returns true only when nothing is current and _downloads is empty.
-		return _currentDownload == null && _downloads.Count == 0;
+		return _currentDownload != null || _queue.Count > 0;
 	}
 
 	public DownloadRequest IsThemeDownloading(string theme)

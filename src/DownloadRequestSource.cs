@@ -5,5 +5,7 @@ public enum DownloadRequestSource
 {
 	Dummy,
 	Retry,
-	Promo
+	Promo,
+	/// <summary>a lobby tile: the theme's bundle before its machine starts</summary>
+	Lobby
 }

@@ -65,6 +65,7 @@ public class GameLoadingManager : MonoBehaviour
         yield return null;
         BuildUi();
         BuildAdsAndHelp();
+        BuildPromos();
         BuildLobby();
         BuildSlotMachine();
         BuildXpMusicAndTuning();
@@ -161,6 +162,16 @@ public class GameLoadingManager : MonoBehaviour
     }
 
     /// <summary>
+    /// The promo manager (it takes the server's promos from the save reply) and the daily gift
+    /// check that the lobby's pop-ups wait for.
+    /// </summary>
+    private void BuildPromos()
+    {
+        new GameObject("PromoManager").AddComponent<PromoManager>();
+        new GameObject("DailyGiftController").AddComponent<DailyGiftController>();
+    }
+
+    /// <summary>
     /// The managers without a view: console log, server client, pausing, server time, tuning,
     /// the platform and the save.
     /// </summary>
@@ -170,6 +181,7 @@ public class GameLoadingManager : MonoBehaviour
         new GameObject("RemoteSaves").AddComponent<RemoteSaves>();
         // the download cache; it marks the run (cache/wrekt.txt) and reports a crash of the last one
         new GameObject("DownloadManager").AddComponent<DownloadManager>();
+        new GameObject("AsynchronousLoadingManager").AddComponent<AsynchronousLoadingManager>();
         new GameObject("BrainForPausing").AddComponent<BrainForPausing>();
         new ServerTimeManager();
         new TuningDataManager();
@@ -295,6 +307,7 @@ public class GameLoadingManager : MonoBehaviour
         tilePrefab._tags._secondary = NewChild(tilePrefab._tags.gameObject, "SecondaryTag").AddComponent<SpriteRenderer>();
         tilePrefab._cardPrefab = NewLobbyCard();
         tilePrefab._loadingAnimationPrefab = NewLoadingOverlay();
+        tilePrefab._downloadLock = NewDownloadLock(tile);
 
         // joined while inactive, then woken as the scene would wake it
         GameObject root = new GameObject("UILobby");
@@ -390,6 +403,23 @@ public class GameLoadingManager : MonoBehaviour
     }
 
     /// <summary>
+    /// The lock over a tile while its theme downloads (hidden till then): key hole, rising edge,
+    /// two water levels and a shadow.
+    /// </summary>
+    private static DownloadAnimationController NewDownloadLock(GameObject tile)
+    {
+        GameObject go = NewChild(tile, "DownloadLock");
+        go.SetActive(false);
+        DownloadAnimationController downloadLock = go.AddComponent<DownloadAnimationController>();
+        downloadLock._keyHole = NewChild(go, "KeyHole").transform;
+        downloadLock._edge = NewChild(go, "Edge").transform;
+        downloadLock._water1 = NewChild(go, "Water1").transform;
+        downloadLock._water2 = NewChild(go, "Water2").transform;
+        downloadLock._shadow = NewChild(go, "Shadow").transform;
+        return downloadLock;
+    }
+
+    /// <summary>
     /// A 2D trigger box at the screen's middle.
     /// </summary>
     private static GameObject NewTrigger(GameObject parent, string name, Vector2 size)
@@ -462,6 +492,7 @@ public class GameLoadingManager : MonoBehaviour
         slotMachine._uiManagerSlotMachine = ui;
 
         BuildWinShow(slotMachine);
+        BuildFreeSpinsAndBanners(slotMachine);
 
         UiManager.instance._slotMachinePrefab = slotMachine;
     }
@@ -582,12 +613,58 @@ public class GameLoadingManager : MonoBehaviour
         };
         NewChild(go, "SuspenseAnimation").AddComponent<SuspenseAnimation>()._fxSuspensePrefab = NewEffect("FxSuspense", true).transform;
 
-        WinMultiplierAnimation multiplier = NewChild(go, "WinMultiplierAnimation").AddComponent<WinMultiplierAnimation>();
+        // the displays of a theme's mechanics, made when a theme with mechanics is played
+        GameObject mechanics = NewPrefab("CustomMechanics");
+        slotMachine._themeConfig._customMechanicsContainer = mechanics;
+        WinMultiplierAnimation multiplier = NewChild(mechanics, "WinMultiplierAnimation").AddComponent<WinMultiplierAnimation>();
         multiplier._animationContainerPrefab = NewPrefab("MultiplierContainer");
         multiplier._animationContainerStaticPrefab = NewPrefab("MultiplierContainerStatic");
         multiplier._animationPrefab = NewPrefab("WildsMultiplierAnimation").AddComponent<WildsMultiplierAnimation>();
+        multiplier._animationPrefab._text = multiplier._animationPrefab.gameObject.AddComponent<tk2dTextMesh>();
         multiplier._anchor = NewChild(multiplier.gameObject, "Anchor").transform;
         multiplier._anchor.localPosition = new Vector3(0f, 220f, 0f);
+    }
+
+    /// <summary>
+    /// The machine's free-spins banner with its label, the free spins' tier choice (a button per
+    /// tier, named by it) and the match tutorial banner with its arrows (blank art).
+    /// </summary>
+    private void BuildFreeSpinsAndBanners(SlotMachine slotMachine)
+    {
+        GameObject go = slotMachine.gameObject;
+        // the banners are laid out in screen space, centred on Brain._slotMachineMiddle
+        GameObject banners = NewChild(go, "Banners");
+        banners.transform.position = Vector3.zero;
+        Vector3 middle = Brain.GetMiddleScreenPosition();
+        SliderFreeSpins banner = NewChild(banners, "SliderFreeSpins").AddComponent<SliderFreeSpins>();
+        banner.transform.localPosition = new Vector3(middle.x, middle.y + 250f, -10f);
+        banner._text = banner.gameObject.AddComponent<TextBoxProxy>();
+        banner._labelT = NewChild(go, "FreeSpinsLabel").transform;
+        banner._labelT.localScale = Vector3.zero;
+        banner._glowFx = banner._labelT.gameObject.AddComponent<ParticleSystem>();
+
+        GameObject choice = NewChild(go, "FreeSpinsMultipliersChoice");
+        choice.SetActive(false);
+        for (FreeSpinsWithMultipliers.Multipliers m = 0; m < FreeSpinsWithMultipliers.Multipliers.END; m++)
+        {
+            NewChild(choice, m.ToString()).AddComponent<FreeSpinsMultipliersChoice>()._option = m;
+        }
+        slotMachine._freeSpinsMultipliersChoice = choice;
+
+        SliderOutOfBoosts tutorial = NewChild(banners, "SliderMatchTutorial").AddComponent<SliderOutOfBoosts>();
+        tutorial._type = SliderOutOfBoosts.SliderOutOfBoostsType.MatchTutorial;
+        tutorial.transform.localPosition = new Vector3(middle.x, middle.y - 250f, -10f);
+        tutorial._hideY = -150f;
+        tutorial._hideAfterNextSpin = true;
+        tutorial._text = tutorial.gameObject.AddComponent<TripleTextBox>();
+        tutorial._tk2dText = tutorial.gameObject.AddComponent<tk2dTextMesh>();
+        tutorial._tk2dText.text = "Match symbols from the left along a line to win!";
+        TripleArrow arrows = NewChild(tutorial.gameObject, "TripleArrow").AddComponent<TripleArrow>();
+        arrows._arrows = new tk2dSprite[3];
+        for (int i = 0; i < 3; i++)
+        {
+            arrows._arrows[i] = NewChild(arrows.gameObject, "Arrow" + i).AddComponent<tk2dSprite>();
+        }
     }
 
     /// <summary>

@@ -1,10 +1,13 @@
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
-/// The promo object on a downloaded promo prefab. PromoManager fills in its info when it is loaded.
+/// The promo object on a downloaded promo prefab: its window (shown over the lobby, closed by a
+/// click on it), what it does while active (_promoActions: a theme unlock of _validTheme, the lobby
+/// tile art _lobbyPromo) and the server's info, which PromoManager fills in when it is loaded.
 /// </summary>
-public class Promo : MonoBehaviour
+public class Promo : MonoBehaviour, IPointerClickHandler
 {
 	public PromoInfo _info;
 	public string _id;
@@ -16,9 +19,10 @@ public class Promo : MonoBehaviour
 	public GameObject _lobbyPromo;
 
 	private DateTime _lastShownTime = DateTime.MinValue;
+	private Action _noPurchaseCloseCb;
 
 	/// <summary>
-	/// Active, and not shown within the last _minutesBetweenShows minutes.
+	/// Active, and not shown yet, or last shown _minutesBetweenShows minutes ago (0: shown once).
 	/// </summary>
 	public bool ReadyToShow
 	{
@@ -28,25 +32,33 @@ public class Promo : MonoBehaviour
 			{
 				return false;
 			}
-			return _minutesBetweenShows <= 0 || DateTime.UtcNow >= _lastShownTime.AddMinutes(_minutesBetweenShows);
+			return _lastShownTime == DateTime.MinValue || (_minutesBetweenShows > 0 && DateTime.UtcNow >= _lastShownTime.AddMinutes(_minutesBetweenShows));
 		}
 	}
 
+	/// <summary>
+	/// The window stays hidden until it is shown. Loading the promo starts (or retriggers) the
+	/// player's instance of it in the seen log; then its actions take effect.
+	/// </summary>
 	public void InitializePromo()
 	{
+		gameObject.SetActive(false);
+		DateTime end = PromoManager.instance.GetAndSetEndTimeForPromoId(_info);
+		FC.Debug.Log("Promo: " + _id + " (" + _info._segmentName + ") loaded, active until " + end.ToString("u") + ", actions: " + string.Join(",", _promoActions));
 		PromoManager.instance.ProcessNewPromo(this);
 	}
 
 	public void DestroyPromo()
 	{
+		FC.Debug.Log("Promo: " + _id + " removed");
 		PromoManager.instance.ProcessDeletedPromo(this);
 		Destroy(gameObject);
 	}
 
-	// A promo past its end is removed.
+	// A promo whose instance is over (or whose promo has ended) is removed.
 	public void PotentiallyDeletePromo()
 	{
-		if (_info == null || !_info.IsCurrentlyValidPromo())
+		if (_info == null || !_info.IsCurrentlyActivePromo())
 		{
 			DestroyPromo();
 		}
@@ -57,23 +69,41 @@ public class Promo : MonoBehaviour
 		return _promoActions != null && Array.IndexOf(_promoActions, PromoActionType.ThemeUnlock) >= 0;
 	}
 
-	/// <summary>
-	/// Shows the promo's window when it is ready; showing it starts (or keeps) its seen time.
-	/// </summary>
 	public bool TryShowFullScreenWindow()
 	{
-		if (!ReadyToShow)
+		if (!ReadyToShow || !UiManager.instance.ShowPromoPopup(this, null, "auto", null))
 		{
 			return false;
 		}
-
-		if (!UiManager.instance.ShowPromoPopup(this, null, "auto", null))
-		{
-			return false;
-		}
-
-		PromoManager.instance.GetAndSetEndTimeForPromoId(_info);
 		_lastShownTime = DateTime.UtcNow;
 		return true;
+	}
+
+	/// <summary>
+	/// UiManager.ShowPromoPopup: the window opens; noPurchaseCloseCb runs if it is closed.
+	/// </summary>
+	public void ShowWindow(Action noPurchaseCloseCb)
+	{
+		_noPurchaseCloseCb = noPurchaseCloseCb;
+		gameObject.SetActive(true);
+	}
+
+	/// <summary>
+	/// The window's close button: the window closes, PromoManager hears it, and the lobby's next
+	/// pop-up may show.
+	/// </summary>
+	public void OnPointerClick(PointerEventData eventData)
+	{
+		gameObject.SetActive(false);
+		UiManager.instance._currentFullScreenWindow = null;
+		FC.Debug.Log("Promo: window closed: " + _id);
+		Action cb = _noPurchaseCloseCb;
+		_noPurchaseCloseCb = null;
+		if (cb != null)
+		{
+			cb();
+		}
+		PromoManager.instance.OnPromoWindowClosed(this);
+		PromoManager.instance.TryShowingLobbyPopUps();
 	}
 }

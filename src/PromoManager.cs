@@ -446,7 +446,7 @@ public class PromoManager : MonoBehaviour
 			// Clear out all downloaded promos when we refresh the promo list
 			if (_promos != null)
 			{
-				for (int i = 0; i < _promos.Count; i++)
+				for (int i = _promos.Count - 1; i >= 0; i--)
 				{
 					_promos[i].PotentiallyDeletePromo();
 				}
@@ -963,8 +963,8 @@ public class PromoManager : MonoBehaviour
 	public static bool ShouldShowPromo()
 	{
         // Needs the daily bonus check done, plus either more than one session or a slot machine id
-        // set.
-        return (DailyGiftController.instance._checkedDailyBonus && (DataPersister.instance._data.numSessions > 1 || !string.IsNullOrEmpty(SlotMachine.instance._id)));		
+        // set (none before the first machine is made).
+        return (DailyGiftController.instance._checkedDailyBonus && (DataPersister.instance._data.numSessions > 1 || !string.IsNullOrEmpty(HelperMethods.CurrentSlotMachineName)));		
     }
 
     public void OnPromoWindowClosed(Promo promo)

@@ -44,6 +44,10 @@ public class SlotMachine : MonoBehaviour
 	// Coins hitting the win display.
 	public CoinHitAnimation _coinHit;
 	bool _paylinesShown;
+	// The free spins' tier choice of a theme with free spins with multipliers (shown when they start).
+	public GameObject _freeSpinsMultipliersChoice;
+	// The displays of the theme's mechanics (_themeConfig._customMechanicsContainer) while it is played.
+	GameObject _customMechanicsDisplays;
 
 	public Func<bool> ShouldPlayWinLineWhooshSound;
 
@@ -110,6 +114,11 @@ public class SlotMachine : MonoBehaviour
 			OnBeforeDisable();
 		}
 		_isSpinning = false;
+		_model.UnloadCustomMechanics();
+		Destroy(_customMechanicsDisplays);
+		_freeSpinsMultipliersChoice.SetActive(false);
+		SliderFreeSpins.instance.Hide();
+		SliderFreeSpins.instance.HideLabel();
 		// leaving the machine: back to the lobby's music
 		MusicController.instance.Play(AudioPlayer.instance._globalAudio._lobbyMusic);
 	}
@@ -141,6 +150,10 @@ public class SlotMachine : MonoBehaviour
 		_themeConfig._spinConfig = Resources.Load<SlotMachineSpinConfigAsset>("machines/" + themeId + "_spin");
 		SlotMachineModel.MachineData data = JsonReader.Deserialize<SlotMachineModel.MachineData>(file.text);
 		_model.Load(data, _themeConfig);
+		if (data._customMechanicsTypes.Length > 0)
+		{
+			_customMechanicsDisplays = Instantiate(_themeConfig._customMechanicsContainer, _t);
+		}
 		_themeConfig._music = FCMusicClip.Load(data._music);
 		LoadReelSpinList(data._reelSpinBlocks);
 		foreach (PaylineController paylines in _paylineRenderers)
@@ -226,6 +239,11 @@ public class SlotMachine : MonoBehaviour
 		if (_isSpinning)
 		{
 			_stopRequested = true;
+			return;
+		}
+		if (_freeSpinsMultipliersChoice.activeSelf)
+		{
+			FC.Debug.Log("SlotMachine.Spin: the free spins' tier is not chosen yet");
 			return;
 		}
 		bool wasFreeSpinning = _model._isFreeSpinning;
@@ -324,6 +342,17 @@ public class SlotMachine : MonoBehaviour
 			{
 				OnStartFreeSpins(_model._freeSpins);
 			}
+			SliderFreeSpins.instance.ShowLabel();
+			if (_model.GetCustomMechanics<FreeSpinsWithMultipliers>() != null)
+			{
+				// the choice sets the spins and shows the banner
+				_freeSpinsMultipliersChoice.SetActive(true);
+				FC.Debug.Log("SlotMachine: choose the free spins' tier (click x2x3x5, x3x5x8, x5x8x10, x8x10x15 or x10x15x30)");
+			}
+			else
+			{
+				ShowFreeSpinsBanner(SliderFreeSpins.Mode.YouWonFreeSpins);
+			}
 		}
 		else if (wasFreeSpinning && !_model._isFreeSpinning)
 		{
@@ -333,6 +362,13 @@ public class SlotMachine : MonoBehaviour
 			{
 				OnEndFreeSpins(_model._freeSpinsWin);
 			}
+			SliderFreeSpins.instance.Hide();
+			SliderFreeSpins.instance.HideLabel();
+			FC.Debug.Log("SlotMachine: free spins banner hidden");
+		}
+		else if (wasFreeSpinning)
+		{
+			ShowFreeSpinsBanner(SliderFreeSpins.Mode.FreeSpinsRemaining);
 		}
 		if (_model._isFreeSpinning)
 		{
@@ -340,6 +376,15 @@ public class SlotMachine : MonoBehaviour
 		}
 		DataPersister.instance.SaveData();
 		_isSpinning = false;
+	}
+
+	/// <summary>
+	/// Shows the free spins left on the banner.
+	/// </summary>
+	public void ShowFreeSpinsBanner(SliderFreeSpins.Mode mode)
+	{
+		SliderFreeSpins.instance.Show(mode, _model._freeSpins);
+		FC.Debug.Log("SlotMachine: free spins banner: " + SliderFreeSpins.instance._text.text);
 	}
 
 	/// <summary>

@@ -490,11 +490,7 @@ public class SlotMachineModel
 		BetAmountManager._betAmounts = data._betAmounts;
 		_betAmount = data._betAmounts.Count > 0 ? data._betAmounts[0] : 0;
 
-		foreach (CustomMechanics mechanic in _customMechanics)
-		{
-			mechanic.Unload();
-		}
-		_customMechanics.Clear();
+		UnloadCustomMechanics();
 		for (int i = 0; i < data._customMechanicsTypes.Length; ++i)
 		{
 			string json = i < data._customMechanicsSerialized.Length && !string.IsNullOrEmpty(data._customMechanicsSerialized[i]) ? data._customMechanicsSerialized[i] : "{}";
@@ -627,6 +623,18 @@ public class SlotMachineModel
 			}
 		}
 		return null;
+	}
+
+	/// <summary>
+	/// Unhooks and drops the theme's mechanics (a new theme loaded, or the machine left).
+	/// </summary>
+	public void UnloadCustomMechanics()
+	{
+		foreach (CustomMechanics mechanic in _customMechanics)
+		{
+			mechanic.Unload();
+		}
+		_customMechanics.Clear();
 	}
 
 	public void SetFreeSpins(int freeSpins)

@@ -26,6 +26,8 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler
     public ThemeSelectorTags _tags;
     public ThemeSelectorCardObs _cardPrefab;
     public ThemeSelectorAnimation _loadingAnimationPrefab;
+    // shown over the tile while its theme's bundle downloads, filling with the download's progress
+    public DownloadAnimationControllerBase _downloadLock;
 
     public ThemeSelectorCardObs _card;
     private ThemeSelectorCardBorder _border;
@@ -75,6 +77,7 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler
         _promoArt = new GameObject(name);
         _promoArt.transform.SetParent(_artRoot, false);
         _promoArt.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(name);
+        FC.Debug.Log("UITileNew: promo tile " + name);
     }
 
     /// <summary>
@@ -90,6 +93,7 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler
         _promoArt = Instantiate(prefab);
         _promoArt.transform.SetParent(transform, false);
         _promoArt.transform.localPosition = Vector3.zero;
+        FC.Debug.Log("UITileNew: promo tile art " + prefab.name);
     }
 
     /// <summary>
@@ -195,7 +199,8 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler
         }
 
         bool wasLocked = _locked;
-        _locked = !DataPersister.instance._data.IsMachineUnlocked(_theme._id);
+        // a theme-unlock promo opens a locked theme while it is active
+        _locked = !DataPersister.instance._data.IsMachineUnlocked(_theme._id) && !PromoManager.instance.IsThemeUnlocked(_theme._id);
         _lockIcon.SetActive(_locked);
         if (_card == null)
         {
@@ -243,6 +248,12 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler
     public void OnPointerClick(PointerEventData eventData)
     {
         UILobby lobby = UILobby.instance;
+        if (_isPromo && !lobby._locked)
+        {
+            // the promo tile opens the active sale or coin-store promo
+            PromoManager.instance.PromoTileClicked(transform);
+            return;
+        }
         if (_isPromo || _theme == null || lobby._locked || lobby._themeIsDownloading)
         {
             return;
@@ -267,8 +278,57 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler
         lobby._startPlayingAfterJump = false;
         lobby._lastThemeIndex = _siblingIndex;
         lobby.SetLockStatus(true);
-        // a theme's bundle would be downloaded here first (issue 12); for now the machine starts at once
+        LoadThemeBundle();
+    }
+
+    /// <summary>
+    /// The theme's bundle: on disk, the machine starts at once; otherwise it is downloaded first,
+    /// the lock showing its progress, and a failed download shows an error. The bundle is loaded
+    /// for the machine (UiManager.GoBack lets it go).
+    /// </summary>
+    private void LoadThemeBundle()
+    {
+        DownloadRequestCallbackGroup callbacks = new DownloadRequestCallbackGroup();
+        if (!DownloadManager.instance.IsThemeDownloaded(_theme._id))
+        {
+            FC.Debug.Log("UITileNew: " + _theme._id + " is not on disk: downloading it");
+            UILobby.instance._themeIsDownloading = true;
+            _downloadLock._parentTile = this;
+            _downloadLock.gameObject.SetActive(true);
+            _downloadLock.progress = 0;
+            callbacks._statusCb = percent =>
+            {
+                FC.Debug.Log("UITileNew: " + _theme._id + " download " + percent + "%");
+                _downloadLock.progress = percent;
+            };
+        }
+        callbacks._successCb = OnThemeOnDisk;
+        callbacks._assetBundleLoadedCb = req => FC.Debug.Log("UITileNew: " + _theme._id + " bundle loaded (" + req._assetBundle.LoadAllAssets().Length + " assets)");
+        callbacks._errorCb = OnThemeDownloadError;
+        DownloadManager.instance.DownloadTheme(_theme._id, DownloadRequestSource.Lobby, callbacks);
+    }
+
+    private bool OnThemeOnDisk(DownloadRequest req)
+    {
+        if (UILobby.instance._themeIsDownloading)
+        {
+            UILobby.instance._themeIsDownloading = false;
+            _downloadLock.AnimateOnUnlock();
+        }
+        req.LoadAssetBundle(DownloadRequestSource.Lobby);
         UiManager.instance.StartCoroutine(StartMachine());
+        return true;
+    }
+
+    private void OnThemeDownloadError(DownloadRequest req)
+    {
+        FC.Debug.Log("UITileNew: " + _theme._id + " could not be downloaded: " + req._error);
+        UILobby.instance._themeIsDownloading = false;
+        _downloadLock.ShowError(_theme._name);
+        _downloadLock.OnHide();
+        _downloadLock.gameObject.SetActive(false);
+        UILobby.instance.SetLockStatus(false);
+        Brain.instance.ShowGenericErrorMessage("Error: " + _theme._name + " could not be downloaded. Please ensure you have a working internet connection.", null, "OK");
     }
 
     /// <summary>
@@ -294,6 +354,7 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler
             UiManager.instance._inStateTransition = false;
         }
         overlay.StopAnimation();
+        _downloadLock.gameObject.SetActive(false);
         _launching = false;
         FC.Debug.Log("UITileNew: loading overlay done for " + _theme._id);
 

@@ -86,6 +86,12 @@ public class UiManager : MonoBehaviour
         if (SlotMachine.instance != null)
         {
             SlotMachine.instance.gameObject.SetActive(false);
+            // the theme's bundle (its lobby tile loaded it) is let go: unloaded once nothing uses it
+            DownloadRequest themeBundle;
+            if (DownloadManager.instance._downloads.TryGetValue(DownloadManager.GetThemePackageFilename(SlotMachine.instance._id), out themeBundle))
+            {
+                themeBundle.DoneWithAssetBundle(DownloadRequestSource.Lobby);
+            }
         }
         _state = UiState.Lobby;
         if (UILobby.instance != null)
@@ -97,6 +103,17 @@ public class UiManager : MonoBehaviour
         }
         _inStateTransition = false;
         FC.Debug.Log("UiManager.GoBack: SlotMachine -> Lobby");
+        StartCoroutine(LobbyPopUpsAfterEntering());
+    }
+
+    // back in the lobby, its pop-ups (promos) may show once the tiles have slid in
+    private IEnumerator LobbyPopUpsAfterEntering()
+    {
+        while (_enteringLobbyAnimationsPlaying)
+        {
+            yield return null;
+        }
+        PromoManager.instance.TryShowingLobbyPopUps(true);
     }
 
     /// <summary>
@@ -111,7 +128,7 @@ public class UiManager : MonoBehaviour
             FC.Debug.Log("UiManager.PlayTheme: not in the lobby (" + _state + ")");
             return;
         }
-        if (!IsThemeValidForGame(themeId) || !DataPersister.instance._data.IsMachineUnlocked(themeId))
+        if (!IsThemeValidForGame(themeId) || !(DataPersister.instance._data.IsMachineUnlocked(themeId) || PromoManager.instance.IsThemeUnlocked(themeId)))
         {
             FC.Debug.Log("UiManager.PlayTheme: " + themeId + " is unknown or locked");
             return;
@@ -192,10 +209,20 @@ public class UiManager : MonoBehaviour
         _blackShown = show;
     }
 
+    /// <summary>
+    /// Opens the promo's window over the screen, unless another window is open.
+    /// </summary>
     public bool ShowPromoPopup(Promo promo, System.Action noPurchaseCloseCb, string source, Transform tile)
     {
-        FC.Debug.Log("UiManager.ShowPromoPopup: no promo window to show (" + source + ")");
-        return false;
+        if (promo == null || _currentFullScreenWindow != null)
+        {
+            FC.Debug.Log("UiManager.ShowPromoPopup: not shown (" + source + "): " + (promo == null ? "no promo" : "a window is open"));
+            return false;
+        }
+        _currentFullScreenWindow = promo.gameObject;
+        promo.ShowWindow(noPurchaseCloseCb);
+        FC.Debug.Log("UiManager.ShowPromoPopup: " + promo._id + " (" + source + ")");
+        return true;
     }
 
     public void ShowDailyBonusWindow()

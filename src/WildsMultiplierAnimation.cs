@@ -1,3 +1,4 @@
+using Holoville.HOTween;
 using UnityEngine;
 
 /// <summary>
@@ -7,6 +8,8 @@ public class WildsMultiplierAnimation : MonoBehaviour
 {
 	[HideInInspector]
 	public Transform _t;
+	public tk2dTextMesh _text;
+	public float _animTime = 0.4f;
 
 	void Awake()
 	{
@@ -14,9 +17,16 @@ public class WildsMultiplierAnimation : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Animates the multiplier value (issue 11).
+	/// Shows "xN", popping in from nothing unless immediate.
 	/// </summary>
 	public void AnimateX(int multiplier, bool immediate)
 	{
+		_text.text = "x" + multiplier;
+		FC.Debug.Log("WildsMultiplierAnimation: " + _text.text);
+		_t.localScale = immediate ? Vector3.one : Vector3.zero;
+		if (!immediate)
+		{
+			HOTween.To(_t, _animTime, new TweenParms().Prop("localScale", Vector3.one).Ease(EaseType.EaseOutBack));
+		}
 	}
 }

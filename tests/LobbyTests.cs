@@ -36,7 +36,11 @@ public class LobbyTests : IDisposable
         }
         GameSettings.instance._themes = list.ToArray();
         GameSettings.instance._itemsPerColumn = perColumn;
+        GameSettings.instance._isSlotsVacation = true; // the themes' tiles only: no promo tile
         for (int i = 0; i < 600 && !Brain._fullyLoaded; i++) Engine.Frames(1);
+        // the locked themes' bundles, fetched in the background from the start, are on disk first
+        DownloadManager downloads = DownloadManager.instance;
+        for (int i = 0; i < 1000 && !(downloads.IsThemeDownloaded("Underwater") && downloads.IsThemeDownloaded("Egypt")); i++) { System.Threading.Thread.Sleep(2); Engine.Frames(1); }
         return UILobby.instance;
     }
 
@@ -74,6 +78,8 @@ public class LobbyTests : IDisposable
         foreach (int memory in new[] { 300, 600 })
         {
             UILobby lobby = StartLobby(30, memory);
+            // the first build's secondary trigger waits for the lobby's promo pop-ups to be done
+            for (int i = 0; i < 600 && memory >= 400 && !lobby._secondaryLoadingTrigger.gameObject.activeSelf; i++) Engine.Frames(1);
             Engine.Frames(60);
             Func<TileLoadingTrigger> trigger = () => lobby._loadingTrigger.gameObject.activeSelf ? lobby._loadingTrigger : lobby._secondaryLoadingTrigger;
             Action artOnlyInsideTrigger = () =>

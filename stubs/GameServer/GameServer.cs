@@ -34,6 +34,8 @@ public sealed partial class GameServer : IDisposable
 	public bool BadHash;
 	public readonly JObject Data;
 	public string ContentFolder = Path.Combine(AppContext.BaseDirectory, "GameServer", "content");
+	/// <summary>Content files whose path holds this text are missing (the host's --server-missing, e.g. "tropical").</summary>
+	public string MissingContent;
 	public readonly string Url;
 
 	readonly HttpListener _listener = new HttpListener();
@@ -116,7 +118,7 @@ public sealed partial class GameServer : IDisposable
 	{
 		string root = Path.GetFullPath(ContentFolder) + Path.DirectorySeparatorChar;
 		string file = Path.GetFullPath(Path.Combine(root, Uri.UnescapeDataString(name)));
-		bool found = file.StartsWith(root) && File.Exists(file);
+		bool found = file.StartsWith(root) && File.Exists(file) && (string.IsNullOrEmpty(MissingContent) || !name.Contains(MissingContent));
 		Log("content " + name + (found ? "" : " (not found)"));
 		Send(ctx, found ? 200 : 404, found ? File.ReadAllBytes(file) : Encoding.UTF8.GetBytes("not found"));
 	}

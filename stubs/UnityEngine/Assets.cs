@@ -9,7 +9,10 @@
 // "type" is one of GameObject, Texture2D, Sprite, TextAsset, AudioClip, Material. Art is blank:
 // Texture2D and Sprite have only a size ("width"/"height", 64 each if left out). A GameObject is a
 // template (a child of an inactive holder, so it never runs) carrying the components named in
-// "components" (a type's full name); Instantiate makes live copies of it.
+// "components" (a type's full name, or { "type": name, "<field>": value ... } with the values of
+// its serialized fields; a field of an engine object type takes the name of a GameObject of the
+// prefab or of another asset in the bundle) and the child objects in "children" (entries like this
+// one); Instantiate makes live copies of it.
 //
 // Resources.Load(path): <folder>/<path>.txt, .json or .bytes gives a TextAsset; <path>.prefab (a
 // JSON object like one entry above, "{}" at least) gives a GameObject; <path>.asset (JSON of its
@@ -110,16 +113,19 @@ namespace UnityEngine
                 return null;
             }
             var bundle = new AssetBundle { name = bundleName };
+            var links = new List<Action<List<Object>>>();
             if (root["assets"] is JArray assets)
                 foreach (JObject entry in assets)
                 {
-                    Object asset = MakeAsset((string)entry["type"], (string)entry["name"], entry);
+                    Object asset = MakeAsset((string)entry["type"], (string)entry["name"], entry, links);
                     if (asset != null) bundle._assets.Add(asset);
                 }
+            foreach (var link in links) link(bundle._assets);
             return bundle;
         }
 
-        internal static Object MakeAsset(string type, string name, JObject entry)
+        // links: field values naming other objects, set once every asset of the bundle is made
+        internal static Object MakeAsset(string type, string name, JObject entry, List<Action<List<Object>>> links = null)
         {
             int width = (int?)entry["width"] ?? 64, height = (int?)entry["height"] ?? 64;
             switch (type)
@@ -129,28 +135,59 @@ namespace UnityEngine
                 case "TextAsset": return new TextAsset((string)entry["text"]) { name = name };
                 case "AudioClip": return new AudioClip { name = name };
                 case "Material": return new Material((Shader)null) { name = name };
-                case "GameObject": return MakeTemplate(name, entry["components"] as JArray);
+                case "GameObject":
+                {
+                    var own = links ?? new List<Action<List<Object>>>();
+                    if (_templates == null)
+                    {
+                        _templates = new GameObject("(asset templates)");
+                        _templates.SetActive(false);
+                    }
+                    GameObject go = MakeTemplate(name, entry, _templates.transform, null, own);
+                    if (links == null) foreach (var link in own) link(new List<Object>());
+                    return go;
+                }
             }
             Debug.LogWarning("AssetBundle: unknown asset type '" + type + "' for '" + name + "'");
             return null;
         }
 
-        static GameObject MakeTemplate(string name, JArray components)
+        static GameObject MakeTemplate(string name, JObject entry, Transform parent, GameObject root, List<Action<List<Object>>> links)
         {
-            if (_templates == null)
-            {
-                _templates = new GameObject("(asset templates)");
-                _templates.SetActive(false);
-            }
             var go = new GameObject(name);
-            go.transform.SetParent(_templates.transform, false);
-            foreach (JToken c in components ?? new JArray())
+            go.transform.SetParent(parent, false);
+            root = root ?? go;
+            foreach (JToken c in entry["components"] as JArray ?? new JArray())
             {
-                Type t = FindType((string)c);
-                if (t != null && typeof(Component).IsAssignableFrom(t)) go.AddComponent(t);
-                else Debug.LogWarning("AssetBundle: no component type '" + c + "' for '" + name + "'");
+                JObject fields = c as JObject;
+                Type t = FindType((string)(fields != null ? fields["type"] : c));
+                if (t == null || !typeof(Component).IsAssignableFrom(t))
+                {
+                    Debug.LogWarning("AssetBundle: no component type '" + c + "' for '" + name + "'");
+                    continue;
+                }
+                Component added = go.AddComponent(t);
+                if (fields != null) links.Add(bundleAssets => SetFields(added, fields, root, bundleAssets));
             }
+            foreach (JObject child in entry["children"] as JArray ?? new JArray())
+                MakeTemplate((string)child["name"], child, go.transform, root, links);
             return go;
+        }
+
+        static void SetFields(Component component, JObject fields, GameObject root, List<Object> bundleAssets)
+        {
+            foreach (var pair in fields)
+            {
+                if (pair.Key == "type") continue;
+                System.Reflection.FieldInfo f = component.GetType().GetField(pair.Key);
+                if (f == null) { Debug.LogWarning("AssetBundle: no field '" + pair.Key + "' in " + component.GetType().Name); continue; }
+                if (!typeof(Object).IsAssignableFrom(f.FieldType)) { f.SetValue(component, pair.Value.ToObject(f.FieldType)); continue; }
+                string wanted = (string)pair.Value;
+                Object named = Array.Find(root.GetComponentsInChildren<Transform>(true), t => t.name == wanted)?.gameObject;
+                named = named ?? bundleAssets.Find(a => a.name == wanted);
+                if (named is GameObject go && typeof(Component).IsAssignableFrom(f.FieldType)) named = go.GetComponent(f.FieldType);
+                f.SetValue(component, named);
+            }
         }
 
         static Type FindType(string fullName)

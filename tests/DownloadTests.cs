@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class DownloadTests : IDisposable
+{
+    const string TropicalFile = "packages/6/tropical/tropical_standalone.unity3d";
+    const string UnderwaterFile = "packages/6/underwater/underwater_standalone.unity3d";
+    readonly List<string> _log = new List<string>();
+
+    public DownloadTests() { UnityEngine.Debug.LogWritten += Keep; }
+    public void Dispose() { UnityEngine.Debug.LogWritten -= Keep; }
+    void Keep(LogType type, string text) { _log.Add(text); }
+
+    // frames of `seconds` each, with a short real pause for the HTTP replies, until done
+    static void FramesUntil(Func<bool> done, float seconds = 1f / 60f)
+    {
+        for (int i = 0; i < 1000 && !done(); i++) { Thread.Sleep(3); Engine.Frames(1, seconds); }
+    }
+
+    static UITileNew ClickTropical()
+    {
+        Assert.True(EngineHost.Click("Tropical"));
+        FramesUntil(() => UILobby.instance._locked);
+        return GameObject.Find("Tropical").GetComponent<UITileNew>();
+    }
+
+    [Fact]
+    public void AThemeNotOnDiskIsDownloadedBeforeItsMachineStartsAndTheNextStartTakesItFromTheCache()
+    {
+        string data = Engine.Fresh();
+        Engine.StartGame();
+        UITileNew tile = ClickTropical();
+        Assert.True(tile._downloadLock.gameObject.activeSelf);
+        FramesUntil(() => UiManager.instance._state == UiState.SlotMachine);
+        Assert.Equal(100f, tile._downloadLock.progress);
+        Assert.Contains("DownloadFile: started download. " + RemoteSaves.VERSION_HOST + "/" + TropicalFile, _log);
+        Assert.Contains("UITileNew: Tropical bundle loaded (3 assets)", _log);
+        Assert.True(File.Exists(Path.Combine(data, "cache", TropicalFile)));
+
+        _log.Clear();
+        Engine.Fresh();
+        Application.persistentDataPath = data;
+        Engine.StartGame();
+        tile = ClickTropical();
+        Assert.Contains("DownloadFile: already downloaded. source(Lobby) file(" + TropicalFile + ")", _log);
+        Assert.False(tile._downloadLock.gameObject.activeSelf);
+        FramesUntil(() => UiManager.instance._state == UiState.SlotMachine);
+        Assert.DoesNotContain(_log, l => l.StartsWith("DownloadFile: started download") && l.EndsWith(TropicalFile));
+    }
+
+    [Fact]
+    public void ARequestForTheFileDownloadingJoinsItAnotherFileIsQueuedAndAFileOnDiskIsServedAtOnce()
+    {
+        Engine.Fresh();
+        Engine.StartServer();
+        DownloadManager downloads = new GameObject("DownloadManager").AddComponent<DownloadManager>();
+        var calls = new List<string>();
+        var statuses = new List<string>();
+        Func<string, DownloadRequestCallbackGroup> callbacks = name => new DownloadRequestCallbackGroup
+        {
+            _statusCb = percent => statuses.Add(name + " " + percent),
+            _successCb = req => { calls.Add(name + " got " + req._filename); return true; }
+        };
+
+        DownloadRequest first = downloads.DownloadFile(TropicalFile, DownloadRequestSource.Dummy, callbacks("a"), DownloadFlags.AssetBundle);
+        Assert.Same(first, downloads.DownloadFile(TropicalFile, DownloadRequestSource.Lobby, callbacks("b"), DownloadFlags.AssetBundle));
+        DownloadRequest second = downloads.DownloadFile(UnderwaterFile, DownloadRequestSource.Promo, callbacks("c"), DownloadFlags.AssetBundle);
+        Assert.Equal(new[] { "c 0" }, statuses);   // queued: its progress starts from empty
+        Assert.Equal(new[] { second }, downloads._queue.ToArray());
+
+        FramesUntil(() => calls.Count == 3);
+        Assert.Equal(new[] { "a got " + TropicalFile, "b got " + TropicalFile, "c got " + UnderwaterFile }, calls);
+        Assert.Equal(2, _log.FindAll(l => l.StartsWith("DownloadFile: started download")).Count);
+        Assert.False(downloads.IsAnythingDownloading());
+
+        downloads.DownloadFile(TropicalFile, DownloadRequestSource.Retry, callbacks("d"), DownloadFlags.AssetBundle);
+        Assert.Equal("d got " + TropicalFile, calls[3]);
+    }
+
+    [Fact]
+    public void AFileMissingOnTheServerIsRetriedAfterARandomWaitThenTheErrorDialogShows()
+    {
+        Engine.Fresh();
+        Engine.StartGame();
+        Engine.Server.MissingContent = "tropical";
+        UITileNew tile = ClickTropical();
+        FramesUntil(() => _log.Contains("DownloadFile: fail! file(" + TropicalFile + ")"));
+
+        string retry = "DownloadFile: got next item off queue. file(" + TropicalFile + ") retries(1)";
+        Engine.Frames(4, 1f);
+        Assert.DoesNotContain(retry, _log);
+        Engine.Frames(12, 1f);
+        Assert.Contains(retry, _log);
+
+        FramesUntil(() => !UILobby.instance._themeIsDownloading, 20f);
+        Assert.Equal(6, _log.FindAll(l => l.StartsWith("DownloadFile: started download") && l.EndsWith(TropicalFile)).Count);
+        Assert.Contains("UITileNew: Tropical could not be downloaded: 404 Not Found", _log);
+        Assert.Contains(_log, l => l.StartsWith("ShowDownloadingAndErrorDialog: GenericError, Error: Tropical Paradise could not be downloaded"));
+        Assert.False(UILobby.instance._locked);
+        Assert.False(tile._downloadLock.gameObject.activeSelf);
+        Assert.Equal(UiState.Lobby, UiManager.instance._state);
+    }
+}
