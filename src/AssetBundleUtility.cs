@@ -23,18 +23,8 @@ public static class AssetBundleUtility
 	/// </summary>
 	public static string GetAssetBundleFileName(string name, string folder, string platform, bool isPromo, string suffix)
 	{
-		if (folder == null)
-		{
-			folder = GetAssetBundleFolder(name, isPromo);
-		}
-
-		string file = name + "_" + platform;
-		if (!string.IsNullOrEmpty(suffix))
-		{
-			file += "_" + suffix;
-		}
-
-		return folder + "/" + file + BUNDLE_EXTENSION;
+		return (folder ?? GetAssetBundleFolder(name, isPromo)) + "/" + name + "_" + platform
+			+ (string.IsNullOrEmpty(suffix) ? string.Empty : "_" + suffix) + BUNDLE_EXTENSION;
 	}
 
 	public static string GetAssetBundleFolder(string name, bool isPromo)

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the game's music and sound effects. The music plays on an AudioSource whose volume is the
-/// clip's volume times the music group's mixer level; it keeps the last sound effect. A group is on
+/// clip's volume times the music group's mixer level. A group is on
 /// when the player's options (PersistedData.music, .sounds) say so.
 /// </summary>
 public class AudioPlayer : MonoBehaviour
@@ -32,7 +32,6 @@ public class AudioPlayer : MonoBehaviour
 
 	private AudioSource _musicSource;
 	private float _musicVolume = 1f;
-	private FCSoundClip _lastSoundEffect;
 	private Dictionary<SoundGroup, float> _mixerLevels = new Dictionary<SoundGroup, float>();
 	private Dictionary<SoundGroup, IEnumerator> _fades = new Dictionary<SoundGroup, IEnumerator>();
 
@@ -129,13 +128,9 @@ public class AudioPlayer : MonoBehaviour
 		return _mixerLevels.TryGetValue(group, out level) ? level : 1f;
 	}
 
+	// Sound effects have no clip or output here.
 	public void PlaySoundEffect(FCSoundClip clip)
 	{
-		if (clip == null || !GetGroupEnabled(SoundGroup.SoundEffects))
-		{
-			return;
-		}
-		_lastSoundEffect = clip;
 	}
 
 	public void PlayRandomSoundEffect(FCSoundClip[] clips)

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Started once the game has fully loaded: fetches, one at a time while nothing else downloads, the
-/// bundles of the themes the player has not unlocked yet, so that they start at once when unlocked
-/// (an unlocked theme is fetched when its tile is chosen). A theme whose download failed is not
-/// asked for again this run.
+/// Once fully loaded, fetches the bundles of locked themes one at a time while nothing else
+/// downloads; a theme whose download failed is not asked for again this run.
 /// </summary>
 public static class BackgroundThemeDownloader
 {

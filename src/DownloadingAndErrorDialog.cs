@@ -17,11 +17,7 @@ public class DownloadingAndErrorDialog : MonoBehaviour, IPointerClickHandler
 
     public DialogState _dialogState;
     public string _internalError;
-    public string _genericError;
     public string _title;
-    public string _buttonText;
-    public bool _stillShowTopBar;
-    public bool _closeFromBlack;
     private System.Action _onOneButtonCb;
 
     private void Awake()
@@ -29,14 +25,8 @@ public class DownloadingAndErrorDialog : MonoBehaviour, IPointerClickHandler
         instance = this;
     }
 
-    public static void ShowDialog(DialogState dialogState,
-        string internalError,
-        System.Action onOneButtonCb = null,
-        string oneButtonText = null,
-        string genericError = null,
-        string customTitle = null,
-        bool stillShowTopBar = false,
-        bool closeFromBlack = false)
+    public static void ShowDialog(DialogState dialogState, string internalError, System.Action onOneButtonCb,
+        string oneButtonText, string genericError, string customTitle, bool stillShowTopBar, bool closeFromBlack)
     {
         if (instance == null)
         {
@@ -46,21 +36,12 @@ public class DownloadingAndErrorDialog : MonoBehaviour, IPointerClickHandler
         d.gameObject.SetActive(true);
         d._dialogState = dialogState;
         d._internalError = internalError;
-        d._genericError = genericError;
         d._title = customTitle;
-        d._buttonText = oneButtonText;
-        d._stillShowTopBar = stillShowTopBar;
-        d._closeFromBlack = closeFromBlack;
         d._onOneButtonCb = onOneButtonCb;
         FC.Debug.Log(string.Format("Dialog ({0}) {1}: {2} [{3}]", dialogState, customTitle, genericError ?? internalError, oneButtonText));
     }
 
     public void OnPointerClick(PointerEventData eventData)
-    {
-        OneButtonPressed();
-    }
-
-    public void OneButtonPressed()
     {
         gameObject.SetActive(false);
         System.Action cb = _onOneButtonCb;

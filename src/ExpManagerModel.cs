@@ -9,9 +9,14 @@ using System.Collections.Generic;
 public class ExpManagerModel
 {
 	public double _expAmount;
-	public double _nextExpAmount;
 	public int _expLevel;
 	public List<double> _expLevels = new List<double>();
+
+	// The next level's threshold (the last one at the highest level; 0 without a table).
+	public double _nextExpAmount
+	{
+		get { return _expLevels.Count == 0 ? 0 : _expLevels[Math.Min(_expLevel + 1, _expLevels.Count - 1)]; }
+	}
 
 	// Fired with the new level.
 	public event Action<int> _onLevelIncreased;
@@ -32,7 +37,6 @@ public class ExpManagerModel
 		{
 			_expLevels = tuning.expLevels;
 		}
-		UpdateNextExpAmount();
 	}
 
 	/// <summary>
@@ -57,7 +61,6 @@ public class ExpManagerModel
 	{
 		_expLevel = data.xpLevel;
 		_expAmount = data.xpAmount;
-		UpdateNextExpAmount();
 	}
 
 	/// <summary>
@@ -74,7 +77,6 @@ public class ExpManagerModel
 
 		_expAmount = Math.Max(0, _expAmount - _nextExpAmount);
 		++_expLevel;
-		UpdateNextExpAmount();
 
 		DataPersister.instance._data.xpLevel = _expLevel;
 		DataPersister.instance._data.xpAmount = _expAmount;
@@ -99,17 +101,5 @@ public class ExpManagerModel
 	{
 		int level = (useViewLevel && _expManager != null) ? _expManager._expLevelView : _expLevel;
 		return _expLevels.Count <= level + 1;
-	}
-
-	private void UpdateNextExpAmount()
-	{
-		if (_expLevel + 1 < _expLevels.Count)
-		{
-			_nextExpAmount = _expLevels[_expLevel + 1];
-		}
-		else if (_expLevels.Count > 0)
-		{
-			_nextExpAmount = _expLevels[_expLevels.Count - 1];
-		}
 	}
 }

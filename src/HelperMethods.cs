@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 using JsonFx.Json;
@@ -183,7 +184,7 @@ public static class HelperMethods
     public static StringBuilder AppendSpecial(this StringBuilder sb, DateTime dt)
     {
         DateTime utc = dt.Kind == DateTimeKind.Local ? dt.ToUniversalTime() : dt;
-        return sb.Append(utc.ToString("yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture));
+        return sb.Append(utc.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture));
     }
 
     public static StringBuilder AppendSpecial(this StringBuilder sb, HashSet<int> set, bool sort)
@@ -208,92 +209,49 @@ public static class HelperMethods
 
     public static StringBuilder AppendSpecial(this StringBuilder sb, List<int> list)
     {
-        if (list == null)
-            return sb;
-        for (int i = 0; i < list.Count; i++)
-        {
-            if (i > 0) sb.Append(";");
-            sb.Append(list[i].ToString(System.Globalization.CultureInfo.InvariantCulture));
-        }
-        return sb;
+        return AppendEach(sb, list, (b, i) => b.Append(i.ToString(CultureInfo.InvariantCulture)));
     }
 
     public static StringBuilder AppendSpecial(this StringBuilder sb, List<string> list)
     {
-        if (list == null)
-            return sb;
-        for (int i = 0; i < list.Count; i++)
-        {
-            if (i > 0) sb.Append(";");
-            sb.Append(list[i]);
-        }
-        return sb;
+        return AppendEach(sb, list, (b, x) => b.Append(x));
     }
 
     public static StringBuilder AppendSpecial(this StringBuilder sb, List<DateTime> list)
     {
-        if (list == null)
-            return sb;
-        for (int i = 0; i < list.Count; i++)
-        {
-            if (i > 0) sb.Append(";");
-            sb.AppendSpecial(list[i]);
-        }
-        return sb;
+        return AppendEach(sb, list, (b, dt) => b.AppendSpecial(dt));
     }
 
     public static StringBuilder AppendSpecial(this StringBuilder sb, Dictionary<string, int> dict)
     {
-        if (dict == null)
-            return sb;
-        bool first = true;
-        foreach (KeyValuePair<string, int> kv in dict)
-        {
-            if (!first) sb.Append(";");
-            first = false;
-            sb.Append(kv.Key).Append(":").Append(kv.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        }
-        return sb;
+        return AppendEach(sb, dict, (b, kv) => b.Append(kv.Key).Append(":").Append(kv.Value.ToString(CultureInfo.InvariantCulture)));
     }
 
     public static StringBuilder AppendSpecial(this StringBuilder sb, Dictionary<string, double> dict)
     {
-        if (dict == null)
-            return sb;
-        bool first = true;
-        foreach (KeyValuePair<string, double> kv in dict)
-        {
-            if (!first) sb.Append(";");
-            first = false;
-            sb.Append(kv.Key).Append(":").Append(kv.Value.ToString("r", System.Globalization.CultureInfo.InvariantCulture));
-        }
-        return sb;
+        return AppendEach(sb, dict, (b, kv) => b.Append(kv.Key).Append(":").Append(kv.Value.ToString("r", CultureInfo.InvariantCulture)));
     }
 
     public static StringBuilder AppendSpecial(this StringBuilder sb, Dictionary<string, DateTime> dict)
     {
-        if (dict == null)
-            return sb;
-        bool first = true;
-        foreach (KeyValuePair<string, DateTime> kv in dict)
-        {
-            if (!first) sb.Append(";");
-            first = false;
-            sb.Append(kv.Key).Append(":").AppendSpecial(kv.Value);
-        }
-        return sb;
+        return AppendEach(sb, dict, (b, kv) => b.Append(kv.Key).Append(":").AppendSpecial(kv.Value));
     }
 
     public static StringBuilder AppendSpecial(this StringBuilder sb, GenericKeyValueCollection collection)
     {
-        if (collection == null)
+        return AppendEach(sb, collection == null ? null : collection._values, (b, kv) => b.Append(kv.Key).Append(":").Append(kv.Value));
+    }
+
+    private static StringBuilder AppendEach<T>(StringBuilder sb, IEnumerable<T> items, Action<StringBuilder, T> append)
+    {
+        if (items == null)
             return sb;
         bool first = true;
-        foreach (KeyValuePair<string, string> kv in collection._values)
+        foreach (T item in items)
         {
             if (!first) sb.Append(";");
             first = false;
-            sb.Append(kv.Key).Append(":").Append(kv.Value);
+            append(sb, item);
         }
         return sb;
     }

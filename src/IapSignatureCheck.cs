@@ -4,11 +4,9 @@ using System.Security.Cryptography;
 using System.Text;
 
 /// <summary>
-/// Checks one store purchase as Google Play billing means it: the purchase data the store sends is
-/// signed (RSA with SHA1) by the store and checked against the app's base64 public key. Purchase
-/// data that is missing, badly signed or for another purchase is refused, and so is a receipt
-/// (order id) already used. A verified purchase gives its goods once and uploads its events.
-/// Verify returns true when the check is finished.
+/// Checks one Google Play purchase: its data must be signed (RSA/SHA1) for the app's public key,
+/// match the purchase and carry an unused order id. A verified purchase gives its goods once and
+/// uploads its events. Verify returns true when the check is finished.
 /// </summary>
 public class IapSignatureCheck
 {

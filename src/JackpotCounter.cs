@@ -7,11 +7,9 @@ using UnityEngine;
 public class JackpotCounter : MonoBehaviour
 {
     public TextBoxProxy _text;
-    public double _amount;
 
     public void SetAmount(double amount)
     {
-        _amount = amount;
         if (_text != null)
         {
             _text.text = amount.ToString("N0");

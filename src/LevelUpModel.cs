@@ -3,11 +3,8 @@
 /// </summary>
 public class LevelUpModel
 {
-	private Brain _brain;
-
 	public LevelUpModel(Brain brain)
 	{
-		_brain = brain;
-		_brain._levelUpModel = this;
+		brain._levelUpModel = this;
 	}
 }

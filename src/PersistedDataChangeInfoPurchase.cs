@@ -19,12 +19,6 @@ public class PersistedDataChangeInfoPurchase : PersistedDataChangeInfoBase
 		new IAPPackageData { sku = "coin1_99", dollarPrice = 1.99f, vipPoints = 20, coinAmount = 30000 },
 	};
 
-	public PersistedDataChangeInfoPurchase()
-		: base()
-	{
-		_isAsync = false;
-	}
-
 	/// <summary>
 	/// Reads the package list from the tuning data's JSON text. Empty or unreadable text keeps the
 	/// default packages.

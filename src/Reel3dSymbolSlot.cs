@@ -7,7 +7,6 @@ public class Reel3dSymbolSlot : MonoBehaviour
 {
 	public int _reel;
 	public int _row;
-	public bool _isOn = true;
 
 	public void TurnOff(bool immediate)
 	{
@@ -22,7 +21,6 @@ public class Reel3dSymbolSlot : MonoBehaviour
 	// The slot's renderers show only while it is on.
 	void SetOn(bool on)
 	{
-		_isOn = on;
 		foreach (Renderer r in GetComponentsInChildren<Renderer>(true))
 		{
 			r.enabled = on;

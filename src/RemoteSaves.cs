@@ -6,12 +6,9 @@ using UnityEngine;
 using JsonFx.Json;
 
 /// <summary>
-/// The game's client for its server: saves (the reply brings the guid, server time, tuning, dynamic
-/// tuning, promos, and the server's save when it holds a newer one), server time, uploaded events
-/// and errors, daily actives, account links, free gifts and tournament scores. Each request is a
-/// WWW run on this component's coroutines; a signed reply whose hash or rid does not check is
-/// refused and logged. Every server type uses the address the host's settings give
-/// (SetServerAddress); this machine by default.
+/// The game's client for its server: saves (the reply brings the guid, time, tuning, promos and any
+/// newer save), time, events, errors, daily actives, account links, gifts and tournament scores.
+/// A signed reply whose hash or rid does not check is refused. The address is SetServerAddress's.
 /// </summary>
 public class RemoteSaves : MonoBehaviour
 {
@@ -50,7 +47,6 @@ public class RemoteSaves : MonoBehaviour
     private const float UPLOAD_SECONDS = 10f;
     private const float RETRY_SECONDS = 60f;
 
-    public ServerType _serverType = ServerType.Production;
     public List<TrackingEvent> _pendingEvents = new List<TrackingEvent>();
     public List<Dictionary<string, string>> _pendingErrors = new List<Dictionary<string, string>>();
     private float _nextUploadTime;
@@ -81,7 +77,6 @@ public class RemoteSaves : MonoBehaviour
 
     public void SetServerType(ServerType serverType)
     {
-        _serverType = serverType;
         FC.Debug.Log(string.Format("RemoteSaves: server type {0} at {1}", serverType, _serverUrl));
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Text;
 using JsonFx.Json;
 using UnityEngine;
@@ -424,18 +425,14 @@ public class SlotMachine : MonoBehaviour
 		{
 			return config;
 		}
-		SlotMachineSpinConfigOverrides use = asset._overrides;
-		SlotMachineSpinConfig over = asset._config;
-		if (use._spinSpeed) config._spinSpeed = over._spinSpeed;
-		if (use._spinSpeed4x5) config._spinSpeed4x5 = over._spinSpeed4x5;
-		if (use._spinSpeed3x3) config._spinSpeed3x3 = over._spinSpeed3x3;
-		if (use._firstReelSpinTime) config._firstReelSpinTime = over._firstReelSpinTime;
-		if (use._delayBeforeFirstReelStartSpin) config._delayBeforeFirstReelStartSpin = over._delayBeforeFirstReelStartSpin;
-		if (use._spinTimeDelta) config._spinTimeDelta = over._spinTimeDelta;
-		if (use._suspenseTimeDelta) config._suspenseTimeDelta = over._suspenseTimeDelta;
-		if (use._suspenseReelMultiplier) config._suspenseReelMultiplier = over._suspenseReelMultiplier;
-		if (use._timeForSuddenStop) config._timeForSuddenStop = over._timeForSuddenStop;
-		if (use._allowForceStop) config._allowForceStop = over._allowForceStop;
+		foreach (FieldInfo use in typeof(SlotMachineSpinConfigOverrides).GetFields())
+		{
+			FieldInfo field = typeof(SlotMachineSpinConfig).GetField(use.Name);
+			if ((bool)use.GetValue(asset._overrides))
+			{
+				field.SetValue(config, field.GetValue(asset._config));
+			}
+		}
 		return config;
 	}
 }

@@ -442,7 +442,6 @@ public class SlotMachineModel
 	public double _betAmount;
 	public int _freeSpins;
 	public int _freeSpinsAwarded;
-	bool _simulatorRunning;
 	Brain _brain;
 
 	public SlotMachineModel(Brain brain)
@@ -647,8 +646,9 @@ public class SlotMachineModel
 		return _betAmount;
 	}
 
+	// No spin simulator runs in this build.
 	public bool SimulatorRunning()
 	{
-		return _simulatorRunning;
+		return false;
 	}
 }

@@ -1,16 +1,11 @@
 /// <summary>
 /// The game's side of the Facebook SDK: start-up, purchase logging and the login dialog's
-/// orientation. The SDK calls belong to the server job; until then the calls are logged and the
-/// state kept.
+/// orientation. The SDK calls belong to the server job; until then start-up and purchases are logged.
 /// </summary>
 public static class SocialNetworkFacebook
 {
-    public static bool _initialized;
-    public static bool _portraitEnabled;
-
     public static void FacebookInit()
     {
-        _initialized = true;
         FC.Debug.Log("Facebook: init");
     }
 
@@ -21,11 +16,9 @@ public static class SocialNetworkFacebook
 
     public static void SetPortraitEnabled()
     {
-        _portraitEnabled = true;
     }
 
     public static void SetPortraitDisabled()
     {
-        _portraitEnabled = false;
     }
 }

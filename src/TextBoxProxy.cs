@@ -5,11 +5,5 @@ using UnityEngine;
 /// </summary>
 public class TextBoxProxy : MonoBehaviour
 {
-	private string _text = string.Empty;
-
-	public string text
-	{
-		get { return _text; }
-		set { _text = value; }
-	}
+	public string text { get; set; } = string.Empty;
 }

@@ -19,7 +19,6 @@ public class UiManager : MonoBehaviour
     public bool _enteringLobbyAnimationsPlaying;
     public GameObject _currentFullScreenWindow;
     public System.Action _pendingExpManagerStars;
-    public bool _blackShown;
     public SlotMachine _slotMachinePrefab;
 
     private void Awake()
@@ -202,11 +201,10 @@ public class UiManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows or hides the black cover over the screen.
+    /// The black cover over the screen; nothing draws it here.
     /// </summary>
     public void SetBlackStatus(bool show, bool fade, float fadeTime, float delay)
     {
-        _blackShown = show;
     }
 
     /// <summary>

@@ -3,11 +3,8 @@
 /// </summary>
 public class VipManagerModel
 {
-    private Brain _brain;
-
     public VipManagerModel(Brain brain)
     {
-        _brain = brain;
         brain._vipManagerModel = this;
     }
 

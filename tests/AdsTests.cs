@@ -11,13 +11,6 @@ using Xunit;
 
 public class AdsTests
 {
-    // Replies come on other threads: frames run until done (10 s at most).
-    static void Until(Func<bool> done)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!done() && clock.ElapsedMilliseconds < 10000) { Engine.Frames(1); Thread.Sleep(1); }
-        Assert.True(done());
-    }
 
     static List<string> Logged(LogType type, Action run)
     {
@@ -61,7 +54,7 @@ public class AdsTests
     {
         Engine.Fresh();
         Engine.StartGame();
-        Until(() => ServerTimeManager.instance._hasServerTime);
+        Engine.Until(() => ServerTimeManager.instance._hasServerTime);
         CymetecPlatform platform = CymetecPlatform.Instance;
         HelpshiftSdk helpshift = HelpshiftSdk.getInstance();
 
@@ -100,7 +93,7 @@ public class AdsTests
     {
         Engine.Fresh();
         Engine.StartGame();
-        Until(() => AnalyticsService.Instance.DeviceToken != null);
+        Engine.Until(() => AnalyticsService.Instance.DeviceToken != null);
         lock (AndroidJavaObject.Calls) AndroidJavaObject.Calls.Clear();
 
         var android = new AdsManagerAndroid(GameObject.Find("AdsManager"));
@@ -122,7 +115,7 @@ public class AdsTests
         Assert.Equal(new[] { "Malformed input for tracking from Android Ads SDK. Received [AD_DISPLAYED,,0.5,AdMob,INTERSTITIAL]" }, warnings);
 
         AnalyticsService.Instance.Flush();
-        Until(() => Engine.Server.CollectorEvents.FindAll(e => (string)e["Name"] == "sys.ad").Count >= 2);
+        Engine.Until(() => Engine.Server.CollectorEvents.FindAll(e => (string)e["Name"] == "sys.ad").Count >= 2);
         List<JToken> ads = Engine.Server.CollectorEvents.FindAll(e => (string)e["Name"] == "sys.ad").ConvertAll(e => e["Parameters"]);
         Assert.Equal(("ad_displayed", true, "0.5", "admob", "interstitial"), Ad(ads[0]));
         // unknown names: a click of no type; any word but "true" is not watched

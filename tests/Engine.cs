@@ -49,6 +49,14 @@ public static class Engine
         for (int i = 0; i < maxFrames && !Brain._fullyLoaded; i++) EngineHost.Frame(1f / 60f);
     }
 
+    /// <summary>Runs frames until done (replies come on other threads; 10 s at most).</summary>
+    public static void Until(Func<bool> done, float seconds = 1f / 60f)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done() && clock.ElapsedMilliseconds < 10000) { Frames(1, seconds); System.Threading.Thread.Sleep(1); }
+        Xunit.Assert.True(done());
+    }
+
     public static void Frames(int count, float seconds = 1f / 60f)
     {
         for (int i = 0; i < count; i++) EngineHost.Frame(seconds);

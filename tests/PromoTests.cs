@@ -8,12 +8,6 @@ using Xunit;
 
 public class PromoTests
 {
-    static void Until(Func<bool> done)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!done() && clock.ElapsedMilliseconds < 10000) { Engine.Frames(1); Thread.Sleep(1); }
-        Assert.True(done());
-    }
 
     // starts the game with the server's promos (data.json's unless given) and waits for them to load
     static PromoManager Start(JArray promos = null, int loaded = 3)
@@ -23,7 +17,7 @@ public class PromoTests
         if (promos != null) Engine.Server.Data["promos"] = promos;
         Engine.StartGame();
         PromoManager manager = PromoManager.instance;
-        Until(() => manager._checkedPromos && manager._promos.Count == loaded && manager._allPromosDownloaded);
+        Engine.Until(() => manager._checkedPromos && manager._promos.Count == loaded && manager._allPromosDownloaded);
         return manager;
     }
 
@@ -43,7 +37,7 @@ public class PromoTests
         UiManager.instance.PlayTheme("Tropical");
         Engine.Frames(1);
         UiManager.instance.GoBack();
-        Until(() => UiManager.instance._currentFullScreenWindow != null);
+        Engine.Until(() => UiManager.instance._currentFullScreenWindow != null);
         Assert.Contains(UILobby.instance._promoTile.GetComponentsInChildren<SpriteRenderer>(), r => r.name == "LobbyWelcomeTile(Clone)");
 
         var closed = new List<Promo>();
@@ -76,13 +70,13 @@ public class PromoTests
         // b1's instance (1 minute) is over and it waits 60 minutes to retrigger: segment b shows nothing
         seen["b1"] = DateTime.UtcNow.AddMinutes(-2);
         manager.StartCoroutine(manager.GotNewPromos(promos));
-        Until(() => manager._promos.Count == 1 && manager._allPromosDownloaded);
+        Engine.Until(() => manager._promos.Count == 1 && manager._allPromosDownloaded);
         Assert.Equal(new[] { "a2_a" }, new List<string>(manager._downloadRequests.Keys).ToArray());
         Assert.Equal("a2", manager._promos[0]._id);
 
         seen["b1"] = DateTime.UtcNow.AddMinutes(-62);
         manager.StartCoroutine(manager.GotNewPromos(promos));
-        Until(() => manager._promos.Count == 2 && manager._allPromosDownloaded);
+        Engine.Until(() => manager._promos.Count == 2 && manager._allPromosDownloaded);
         Assert.Contains(manager._promos, p => p._id == "b1");
         Assert.True(seen["b1"] > DateTime.UtcNow.AddMinutes(-1));
     }
@@ -104,7 +98,7 @@ public class PromoTests
         PersistedDataLog.GetLog().seenPromoLog["unlock_underwater"] = DateTime.UtcNow.AddMinutes(-2);
         UiManager.instance.PlayTheme("Underwater");
         Assert.Equal(UiState.Lobby, UiManager.instance._state);
-        Until(() => !manager._promos.Exists(p => p._id == "unlock_underwater"));
+        Engine.Until(() => !manager._promos.Exists(p => p._id == "unlock_underwater"));
         Assert.True(tile._locked);
     }
 }

@@ -32,20 +32,13 @@ public class ServerTests
         Engine.StartGame(withServer: false);
     }
 
-    // Replies come on other threads: frames run until done (10 s at most).
-    static void Until(Func<bool> done)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!done() && clock.ElapsedMilliseconds < 10000) { Engine.Frames(1); Thread.Sleep(1); }
-        Assert.True(done());
-    }
 
     [Fact]
     public void SaveReplyGivesGuidTimeAndTuningThenSavesEventsErrorsAndDauReachTheServer()
     {
         using GameServer server = new GameServer().Start();
         StartGame(server.Url);
-        Until(() => TuningDataManager.instance._tuningDataDownloaded);
+        Engine.Until(() => TuningDataManager.instance._tuningDataDownloaded);
         string guid = DataPersister.instance._data.guid;
         Assert.Equal(guid, server.DeviceGuids[HelperMethods.DeviceId]);
         Assert.True(ServerTimeManager.instance._hasServerTime);
@@ -54,18 +47,18 @@ public class ServerTests
         DataPersister.instance.SaveData(true);
         RemoteSaves.instance.UploadUserError("disk_error", "kept", false);
         RemoteSaves.instance.UploadUserError("LoadSave", "sent now");
-        Until(() => server.Saves.ContainsKey(guid) && server.Errors.Count == 2);
+        Engine.Until(() => server.Saves.ContainsKey(guid) && server.Errors.Count == 2);
         Assert.Contains(DateTime.UtcNow.ToString("yyyy-MM-dd ") + guid, server.DailyActives);
 
         Engine.Frames(1, 11f);
-        Until(() => server.Events.Count > 0);
+        Engine.Until(() => server.Events.Count > 0);
         Assert.Equal("startup_time", (string)server.Events[0]["sub1"]);
         Assert.Equal(guid, (string)server.Events[0]["user"]["guid"]);
 
         using var log = new LogLines();
         EngineHost.Pause(true);
         EngineHost.Pause(false);
-        Until(() => log.Has("RemoteSaves: server time"));
+        Engine.Until(() => log.Has("RemoteSaves: server time"));
     }
 
     [Fact]
@@ -74,10 +67,10 @@ public class ServerTests
         using GameServer server = new GameServer { BadHash = true }.Start();
         using var log = new LogLines();
         StartGame(server.Url);
-        Until(() => log.Has("RemoteSaves: refused the reply to save"));
+        Engine.Until(() => log.Has("RemoteSaves: refused the reply to save"));
         bool gotTime = false;
         RemoteSaves.instance.GetServerTime(dt => gotTime = true);
-        Until(() => log.Has("RemoteSaves: refused the reply to time"));
+        Engine.Until(() => log.Has("RemoteSaves: refused the reply to time"));
         Assert.False(gotTime);
         Assert.Equal(string.Empty, DataPersister.instance._data.guid);
         Assert.False(TuningDataManager.instance._tuningDataDownloaded);
@@ -92,15 +85,15 @@ public class ServerTests
         {
             StartGame(server.Url);
             firstDir = Application.persistentDataPath;
-            Until(() => DataPersister.instance._data.guid.IsNotEmpty());
+            Engine.Until(() => DataPersister.instance._data.guid.IsNotEmpty());
             DataPersister.instance._data.numCoins = 123456;
             DataPersister.instance.SaveData(true);
             string guid = DataPersister.instance._data.guid;
-            Until(() => server.Saves.ContainsKey(guid));
+            Engine.Until(() => server.Saves.ContainsKey(guid));
 
             // the same device with its save gone: the server sends its save back
             StartGame(server.Url, firstDir);
-            Until(() => DataPersister.instance._data.guid == guid);
+            Engine.Until(() => DataPersister.instance._data.guid == guid);
             Assert.Equal(123456, (double)DataPersister.instance._data.numCoins);
         }
 
@@ -114,7 +107,7 @@ public class ServerTests
         Assert.Equal(123456, (double)DataPersister.instance._data.numCoins);
         var linked = new List<RemoteSaves.RegisterSocialNetworkResponse>();
         RemoteSaves.instance.RegisterSocialNetworkId("77", SocialNetworkType.Facebook, linked.Add);
-        Until(() => log.Has("RemoteSaves: save failed: Cannot connect") && linked.Count == 1);
+        Engine.Until(() => log.Has("RemoteSaves: save failed: Cannot connect") && linked.Count == 1);
         Assert.Equal(RemoteSaves.RegisterSocialNetworkResponse.Error, linked[0]);
         File.Delete(Path.Combine(firstDir, "Save_Log.exe"));
         DataPersister.instance.SaveData();
@@ -126,29 +119,29 @@ public class ServerTests
     {
         using GameServer server = new GameServer().Start();
         StartGame(server.Url);
-        Until(() => FreeGiftManager.instance._freeGifts.ContainsKey("welcome-gift"));
+        Engine.Until(() => FreeGiftManager.instance._freeGifts.ContainsKey("welcome-gift"));
         string guid = DataPersister.instance._data.guid;
 
         using var log = new LogLines();
         DataPersister.instance._FacebookUserId = "555";
-        Until(() => log.Has("OnFbConnected: registered our current guid"));
+        Engine.Until(() => log.Has("OnFbConnected: registered our current guid"));
         Assert.Equal(guid, server.SocialIds["555"]);
         DataPersister.instance._data.guid = "someone-else";
         var linked = new List<RemoteSaves.RegisterSocialNetworkResponse>();
         RemoteSaves.instance.RegisterSocialNetworkId("555", SocialNetworkType.Facebook, linked.Add);
-        Until(() => linked.Count == 1);
+        Engine.Until(() => linked.Count == 1);
         Assert.Equal(RemoteSaves.RegisterSocialNetworkResponse.FoundExistingGuid, linked[0]);
         DataPersister.instance._data.guid = guid;
 
         FreeGiftManager.instance._freeGifts["welcome-gift"].ClaimGiftComplete(true, false);
-        Until(() => log.Has("FreeGiftManager: gifts from the server: 0"));
+        Engine.Until(() => log.Has("FreeGiftManager: gifts from the server: 0"));
         Assert.Contains("welcome-gift", server.ClaimedGifts[guid]);
         Assert.Contains("welcome-gift", DataPersister.instance._data.claimedGifts);
 
         server.Scores["t1"] = new Dictionary<string, JObject> { ["rival"] = new JObject { ["g"] = "rival", ["s"] = 900.0, ["d"] = "" } };
         TournamentDataManager._data = new Tournament { key = "t1" };
         TournamentDataManager.instance.SendScore(1500, 100);
-        Until(() => TournamentDataManager.instance._model._leaderboardRanks != null);
+        Engine.Until(() => TournamentDataManager.instance._model._leaderboardRanks != null);
         LeaderboardRank[] ranks = TournamentDataManager.instance._model._leaderboardRanks;
         Assert.Equal(new[] { guid, "rival" }, Array.ConvertAll(ranks, r => r.g));
         Assert.StartsWith("Guest ", ranks[1].n);

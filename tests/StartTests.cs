@@ -17,13 +17,8 @@ public class StartTests
         return count;
     }
 
-    // Server replies come on other threads: frames run until done (10 s at most).
-    static void Until(Func<bool> done)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!done() && clock.ElapsedMilliseconds < 10000) { Engine.Frames(1, 0.1f); Thread.Sleep(1); }
-        Assert.True(done());
-    }
+
+    static void Until(Func<bool> done) { Engine.Until(done, 0.1f); }
 
     [Fact]
     public void StartReachesFullyLoadedOnceSendsTheStartupEventAndSaves()

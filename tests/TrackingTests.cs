@@ -11,13 +11,6 @@ public class TrackingTests
     // what the game has queued for the game server's event log
     static List<TrackingEvent> Sent { get { return RemoteSaves.instance._pendingEvents; } }
 
-    // Replies come on other threads: frames run until done (10 s at most).
-    static void Until(Func<bool> done)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!done() && clock.ElapsedMilliseconds < 10000) { Engine.Frames(1); Thread.Sleep(1); }
-        Assert.True(done());
-    }
 
     static int Stored { get { return new List<string>(AnalyticsService.Instance.BatchRepository.PersistedBatches).Count; } }
 
@@ -79,7 +72,7 @@ public class TrackingTests
     {
         Engine.Fresh();
         Engine.StartGame();
-        Until(() => AnalyticsService.Instance.DeviceToken != null && ServerTimeManager.instance._hasServerTime);
+        Engine.Until(() => AnalyticsService.Instance.DeviceToken != null && ServerTimeManager.instance._hasServerTime);
 
         // what IapSignatureCheck.Verify does for a verified purchase (the store stand-in makes none)
         IAPManager.instance.AddPurchasedSkuUnverified("coins4_99");
@@ -88,10 +81,10 @@ public class TrackingTests
         Assert.Contains((int)TrackingObjective.BoughtCoins, DataPersister.instance._data.completedObjectives);
 
         AnalyticsService.Instance.Flush();
-        Until(() => Engine.Server.CollectorEvents.Exists(e => (string)e["Name"] == "sys.game_transaction"));
+        Engine.Until(() => Engine.Server.CollectorEvents.Exists(e => (string)e["Name"] == "sys.game_transaction"));
         var payment = Engine.Server.CollectorEvents.Find(e => (string)e["Name"] == "sys.payment")["Parameters"];
         Assert.Equal((499, "coins4_99"), ((int)payment["amount_us"], (string)payment["game_sku"]));
-        Until(() => Stored == 0);
+        Engine.Until(() => Stored == 0);
     }
 
     [Fact]
@@ -99,13 +92,13 @@ public class TrackingTests
     {
         string dir = Engine.Fresh();
         Engine.StartGame();
-        Until(() => AnalyticsService.Instance.DeviceToken != null);
+        Engine.Until(() => AnalyticsService.Instance.DeviceToken != null);
         string token = AnalyticsService.Instance.DeviceToken;
         Assert.Equal(token, PlayerPrefs.GetString("Cymetec.Analytics.DeviceToken"));
 
         Engine.Server.CollectorStopped = true;
         EngineHost.Pause(true);   // to the background: the events are flushed
-        Until(() => Stored == 1 && AnalyticsService.Instance.IsPosting);
+        Engine.Until(() => Stored == 1 && AnalyticsService.Instance.IsPosting);
         Engine.Frames(30);
         Assert.Equal(1, Stored);
         Assert.Empty(Engine.Server.CollectorEvents);
@@ -114,7 +107,7 @@ public class TrackingTests
         Engine.Fresh();
         Application.persistentDataPath = dir;
         Engine.StartGame();
-        Until(() => Stored == 0);
+        Engine.Until(() => Stored == 0);
         Assert.Equal(token, AnalyticsService.Instance.DeviceToken);
         Assert.Empty(Engine.Server.Devices);
         Assert.Contains(Engine.Server.CollectorEvents, e => (string)e["Name"] == "sys.app_open" && (string)e["DeviceToken"] == token);

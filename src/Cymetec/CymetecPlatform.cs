@@ -11,19 +11,11 @@ namespace Cymetec
     public class CymetecPlatform : MonoBehaviour
     {
         private const string levelPrefKey = "Cymetec.PlayerLevel";
-        private static CymetecPlatform instance;
-        private BackgroundWork backgroundWork;
         private float lastFteFlowTime;
 
-        public static CymetecPlatform Instance
-        {
-            get { return instance; }
-        }
+        public static CymetecPlatform Instance { get; private set; }
 
-        public BackgroundWork BackgroundWork
-        {
-            get { return backgroundWork; }
-        }
+        public BackgroundWork BackgroundWork { get; private set; }
 
         /// <summary>
         /// Null until the advertising id is known; "none" or "" when the device has none.
@@ -58,8 +50,8 @@ namespace Cymetec
         /// </summary>
         void Awake()
         {
-            instance = this;
-            backgroundWork = gameObject.AddComponent<BackgroundWork>();
+            Instance = this;
+            BackgroundWork = gameObject.AddComponent<BackgroundWork>();
             lastFteFlowTime = Time.realtimeSinceStartup;
 
             CymetecPlatformConfig config = CymetecPlatformConfig.LoadFromResources();
@@ -73,11 +65,7 @@ namespace Cymetec
 
         public void TrackAppOpen()
         {
-            AnalyticsService analytics = Analytics("TrackAppOpen");
-            if (analytics != null)
-            {
-                analytics.TrackAppOpen(PersistedPlayerLevel);
-            }
+            if (Started("TrackAppOpen")) AnalyticsService.Instance.TrackAppOpen(PersistedPlayerLevel);
         }
 
         public void StartupComplete()
@@ -87,11 +75,7 @@ namespace Cymetec
 
         public void TrackAd(AdEvent adEvent, bool isBackfill, string adFailureReason, string adNetwork, AdType adType)
         {
-            AnalyticsService analytics = Analytics("TrackAd");
-            if (analytics != null)
-            {
-                analytics.TrackAd(adEvent, isBackfill, adFailureReason, adNetwork, adType);
-            }
+            if (Started("TrackAd")) AnalyticsService.Instance.TrackAd(adEvent, isBackfill, adFailureReason, adNetwork, adType);
         }
 
         /// <summary>
@@ -102,11 +86,7 @@ namespace Cymetec
         {
             int duration = Mathf.FloorToInt(Time.realtimeSinceStartup - lastFteFlowTime);
             lastFteFlowTime = Time.realtimeSinceStartup;
-            AnalyticsService analytics = Analytics("TrackFteFlow");
-            if (analytics != null)
-            {
-                analytics.TrackFirstTimeExperienceFlow(step, false, false, duration);
-            }
+            if (Started("TrackFteFlow")) AnalyticsService.Instance.TrackFirstTimeExperienceFlow(step, false, false, duration);
         }
 
         /// <summary>
@@ -114,11 +94,7 @@ namespace Cymetec
         /// </summary>
         public void TrackLevelUp(string previousLevel, string levelType, string level)
         {
-            AnalyticsService analytics = Analytics("TrackLevelUp");
-            if (analytics != null)
-            {
-                analytics.TrackLevelUp(previousLevel, level, "level_type", levelType);
-            }
+            if (Started("TrackLevelUp")) AnalyticsService.Instance.TrackLevelUp(previousLevel, level, "level_type", levelType);
         }
 
         /// <summary>
@@ -126,8 +102,7 @@ namespace Cymetec
         /// </summary>
         public void TrackCustomEvent(string eventName, Dictionary<string, object> data)
         {
-            AnalyticsService analytics = Analytics("TrackCustomEvent");
-            if (analytics == null)
+            if (!Started("TrackCustomEvent"))
             {
                 return;
             }
@@ -138,37 +113,31 @@ namespace Cymetec
                 parameters[i++] = entry.Key;
                 parameters[i++] = entry.Value;
             }
-            analytics.TrackEvent(AnalyticsEventType.Game, eventName, AnalyticsEventPriority.Medium, parameters);
+            AnalyticsService.Instance.TrackEvent(AnalyticsEventType.Game, eventName, AnalyticsEventPriority.Medium, parameters);
         }
 
         public void TrackPayment(bool success, string error, int amountLocal, int amountUs,
             string localCurrencyName, string special, string specialId, string storeSku,
             string gameSku, string paymentId, string context)
         {
-            AnalyticsService analytics = Analytics("TrackPayment");
-            if (analytics != null)
-            {
-                analytics.TrackPayment(success, error, amountLocal, amountUs, localCurrencyName, special, specialId, storeSku, gameSku, paymentId, context);
-            }
+            if (Started("TrackPayment")) AnalyticsService.Instance.TrackPayment(success, error, amountLocal, amountUs,
+                localCurrencyName, special, specialId, storeSku, gameSku, paymentId, context);
         }
 
         public void TrackGameTransaction(string transactionType, string context, string ledgerId, string memo,
             string[] itemIds, string[] itemCategoryIds, int[] itemBalances, int[] itemBalanceChanges)
         {
-            AnalyticsService analytics = Analytics("TrackGameTransaction");
-            if (analytics != null)
-            {
-                analytics.TrackGameTransaction(transactionType, context, ledgerId, memo, itemIds, itemCategoryIds, itemBalances, itemBalanceChanges);
-            }
+            if (Started("TrackGameTransaction")) AnalyticsService.Instance.TrackGameTransaction(transactionType, context,
+                ledgerId, memo, itemIds, itemCategoryIds, itemBalances, itemBalanceChanges);
         }
 
-        private AnalyticsService Analytics(string call)
+        private static bool Started(string call)
         {
             if (AnalyticsService.Instance == null)
             {
                 FC.Debug.LogWarning("CymetecPlatform." + call + ": analytics has not started - dropped");
             }
-            return AnalyticsService.Instance;
+            return AnalyticsService.Instance != null;
         }
     }
 }

@@ -20,12 +20,8 @@ namespace Cymetec
         /// </summary>
         public EventBatch Clone()
         {
-            EventBatch copy = new EventBatch();
+            EventBatch copy = (EventBatch)MemberwiseClone();
             copy.Events = new List<Event>(Events);
-            copy.BuildType = BuildType;
-            copy.Session = Session;
-            copy.DeviceToken = DeviceToken;
-            copy.Sequence = Sequence;
             return copy;
         }
 

@@ -28,7 +28,7 @@ namespace Cymetec
 
         public static string GetAppVersion(bool useCache = false)
         {
-            return Read("app_version", useCache, () => typeof(NativeInfo).Assembly.GetName().Version.ToString(3));
+            return Read("app_version", useCache, () => AppVersion.BaseVersion);
         }
 
         public static string GetAppBuildNumber(bool useCache = false)

@@ -11,21 +11,9 @@ namespace Cymetec
         private static SPBenchmarker instance;
         private float lastMilestoneTime;
 
-        public SPBenchmarker()
-        {
-            instance = this;
-        }
-
         public static SPBenchmarker Instance
         {
-            get
-            {
-                if (instance == null)
-                {
-                    new SPBenchmarker();
-                }
-                return instance;
-            }
+            get { return instance ?? (instance = new SPBenchmarker()); }
         }
 
         public void MarkMilestone(string milestone)

@@ -5,8 +5,5 @@ namespace Cymetec
     /// </summary>
     public class iOSEventBatchRepository : FileBasedEventBatchRepository
     {
-        public iOSEventBatchRepository() : base()
-        {
-        }
     }
 }

@@ -1,10 +1,4 @@
+// The namespace Migrations imports (using FC.SimpleJSON); nothing in it is called.
 namespace FC.SimpleJSON
 {
-    /// <summary>
-    /// A JSON value as text. Migrations imports this namespace; nothing in it is called yet.
-    /// </summary>
-    public class JSONNode
-    {
-        public string Value;
-    }
 }

@@ -1,8 +1,7 @@
 // Stand-in for CUDLR's server component (CUDLR.Server): when the component starts it serves a small
 // console over HTTP on 127.0.0.1:Port (System.Net.HttpListener). GET / lists the console's lines
 // (CUDLR.Console.Log, and every line the engine logs while it listens). Enabled turns true once it
-// listens, and false when it cannot bind or is destroyed (unless another
-// Server is still listening).
+// listens, and false when it cannot bind or is destroyed (unless another Server still listens).
 using System;
 using System.Net;
 using System.Text;

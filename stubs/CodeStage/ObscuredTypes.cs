@@ -6,7 +6,7 @@ using System;
 
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
-	public struct ObscuredInt : IEquatable<ObscuredInt>
+	public struct ObscuredInt
 	{
 		static int _cryptoKey = 0x2F3C1D;
 		readonly int _key, _hidden;
@@ -17,14 +17,12 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredInt(int value) { return new ObscuredInt(value); }
 		public static implicit operator int(ObscuredInt value) { return value.Value; }
-		public bool Equals(ObscuredInt other) { return Value == other.Value; }
-		public override bool Equals(object obj) { return obj is ObscuredInt o && Equals(o); }
+		public override bool Equals(object obj) { return obj is ObscuredInt o && Value == o.Value; }
 		public override int GetHashCode() { return Value.GetHashCode(); }
 		public override string ToString() { return Value.ToString(); }
-		public string ToString(string format) { return Value.ToString(format); }
 	}
 
-	public struct ObscuredLong : IEquatable<ObscuredLong>
+	public struct ObscuredLong
 	{
 		static long _cryptoKey = 0x5A17C3E2L;
 		readonly long _key, _hidden;
@@ -35,14 +33,12 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredLong(long value) { return new ObscuredLong(value); }
 		public static implicit operator long(ObscuredLong value) { return value.Value; }
-		public bool Equals(ObscuredLong other) { return Value == other.Value; }
-		public override bool Equals(object obj) { return obj is ObscuredLong o && Equals(o); }
+		public override bool Equals(object obj) { return obj is ObscuredLong o && Value == o.Value; }
 		public override int GetHashCode() { return Value.GetHashCode(); }
 		public override string ToString() { return Value.ToString(); }
-		public string ToString(string format) { return Value.ToString(format); }
 	}
 
-	public struct ObscuredULong : IEquatable<ObscuredULong>
+	public struct ObscuredULong
 	{
 		static ulong _cryptoKey = 0x3E91A7B5UL;
 		readonly ulong _key, _hidden;
@@ -53,15 +49,14 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredULong(ulong value) { return new ObscuredULong(value); }
 		public static implicit operator ulong(ObscuredULong value) { return value.Value; }
-		public bool Equals(ObscuredULong other) { return Value == other.Value; }
-		public override bool Equals(object obj) { return obj is ObscuredULong o && Equals(o); }
+		public override bool Equals(object obj) { return obj is ObscuredULong o && Value == o.Value; }
 		public override int GetHashCode() { return Value.GetHashCode(); }
 		public override string ToString() { return Value.ToString(); }
 		public string ToString(string format) { return Value.ToString(format); }
 	}
 
 	/// <summary>The float's bit pattern is what gets XOR'd.</summary>
-	public struct ObscuredFloat : IEquatable<ObscuredFloat>
+	public struct ObscuredFloat
 	{
 		static int _cryptoKey = 0x1B7D42;
 		readonly int _key, _hidden;
@@ -72,15 +67,13 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredFloat(float value) { return new ObscuredFloat(value); }
 		public static implicit operator float(ObscuredFloat value) { return value.Value; }
-		public bool Equals(ObscuredFloat other) { return Value.Equals(other.Value); }
-		public override bool Equals(object obj) { return obj is ObscuredFloat o && Equals(o); }
+		public override bool Equals(object obj) { return obj is ObscuredFloat o && Value.Equals(o.Value); }
 		public override int GetHashCode() { return Value.GetHashCode(); }
 		public override string ToString() { return Value.ToString(); }
-		public string ToString(string format) { return Value.ToString(format); }
 	}
 
 	/// <summary>The double's bit pattern is what gets XOR'd.</summary>
-	public struct ObscuredDouble : IEquatable<ObscuredDouble>
+	public struct ObscuredDouble
 	{
 		static long _cryptoKey = 0x6C0F93D4L;
 		readonly long _key, _hidden;
@@ -91,15 +84,14 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredDouble(double value) { return new ObscuredDouble(value); }
 		public static implicit operator double(ObscuredDouble value) { return value.Value; }
-		public bool Equals(ObscuredDouble other) { return Value.Equals(other.Value); }
-		public override bool Equals(object obj) { return obj is ObscuredDouble o && Equals(o); }
+		public override bool Equals(object obj) { return obj is ObscuredDouble o && Value.Equals(o.Value); }
 		public override int GetHashCode() { return Value.GetHashCode(); }
 		public override string ToString() { return Value.ToString(); }
 		public string ToString(string format) { return Value.ToString(format); }
 	}
 
 	/// <summary>A string kept as its characters XOR'd with the key's characters; null stays null.</summary>
-	public sealed class ObscuredString : IEquatable<ObscuredString>
+	public sealed class ObscuredString
 	{
 		static string _cryptoKey = "4441";
 		readonly string _key;
@@ -116,8 +108,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredString(string value) { return value == null ? null : new ObscuredString(value); }
 		public static implicit operator string(ObscuredString value) { return value == null ? null : value.ToString(); }
-		public bool Equals(ObscuredString other) { return !ReferenceEquals(other, null) && ToString() == other.ToString(); }
-		public override bool Equals(object obj) { return Equals(obj as ObscuredString); }
+		public override bool Equals(object obj) { return obj is ObscuredString o && ToString() == o.ToString(); }
 		public override int GetHashCode() { return ToString().GetHashCode(); }
 		public override string ToString() { return new string(Xor((char[])_hidden.Clone(), _key)); }
 	}

@@ -9,14 +9,13 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum Ease { Linear, OutQuad, InCubic, OutCubic, InQuint }
+    public enum Ease { OutQuad, InCubic, OutCubic, InQuint }
 
     public delegate void TweenCallback();
 
     public static class DOTween
     {
         static readonly List<Tweener> _tweens = new List<Tweener>();
-        static int _lastFrame;
 
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
         {
@@ -41,10 +40,7 @@ namespace DG.Tweening
 
         internal static void Add(Tweener tween)
         {
-            // After EngineHost.Reset (a test's fresh start) the frame count has gone back and the
-            // engine has dropped its OnFrame handlers: forget the old tweens and hook in again.
-            if (Time.frameCount < _lastFrame) _tweens.Clear();
-            _lastFrame = Time.frameCount;
+            // EngineHost.Reset drops the OnFrame handlers: hook in again.
             EngineHost.OnFrame -= Update;
             EngineHost.OnFrame += Update;
             _tweens.Add(tween);
@@ -54,7 +50,6 @@ namespace DG.Tweening
 
         static void Update()
         {
-            _lastFrame = Time.frameCount;
             foreach (Tweener tween in _tweens.ToArray())
                 if (_tweens.Contains(tween)) tween.Advance(Time.deltaTime);
         }
@@ -63,11 +58,10 @@ namespace DG.Tweening
         {
             switch (ease)
             {
-                case Ease.OutQuad: return 1f - (1f - t) * (1f - t);
                 case Ease.InCubic: return t * t * t;
                 case Ease.OutCubic: { float u = 1f - t; return 1f - u * u * u; }
                 case Ease.InQuint: return t * t * t * t * t;
-                default: return t;
+                default: return 1f - (1f - t) * (1f - t);   // OutQuad
             }
         }
     }

@@ -33,7 +33,7 @@ public sealed partial class GameServer : IDisposable
 	/// <summary>Signs every reply wrongly (the host's --server-bad-hash, or a test): the game must refuse them.</summary>
 	public bool BadHash;
 	public readonly JObject Data;
-	public string ContentFolder = Path.Combine(AppContext.BaseDirectory, "GameServer", "content");
+	static readonly string _contentFolder = Path.Combine(AppContext.BaseDirectory, "GameServer", "content");
 	/// <summary>Content files whose path holds this text are missing (the host's --server-missing, e.g. "tropical").</summary>
 	public string MissingContent;
 	public readonly string Url;
@@ -116,7 +116,7 @@ public sealed partial class GameServer : IDisposable
 
 	void ServeFile(HttpListenerContext ctx, string name)
 	{
-		string root = Path.GetFullPath(ContentFolder) + Path.DirectorySeparatorChar;
+		string root = Path.GetFullPath(_contentFolder) + Path.DirectorySeparatorChar;
 		string file = Path.GetFullPath(Path.Combine(root, Uri.UnescapeDataString(name)));
 		bool found = file.StartsWith(root) && File.Exists(file) && (string.IsNullOrEmpty(MissingContent) || !name.Contains(MissingContent));
 		Log("content " + name + (found ? "" : " (not found)"));
@@ -294,7 +294,7 @@ public sealed partial class GameServer : IDisposable
 
 	static string Date(DateTime dt) { return dt.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture); }
 
-	public static string Hash(string text)
+	static string Hash(string text)
 	{
 		return Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text))).Substring(0, 12).ToLowerInvariant();
 	}

@@ -18,7 +18,6 @@ namespace Holoville.HOTween
 
         static readonly List<ABSTweenComponent> _tweens = new List<ABSTweenComponent>();
         static bool _overwriteAllowed, _overwriteEnabled;
-        static int _lastFrame;
 
         public static void Init(bool permanentInstance, bool renameInstanceToCountTweens, bool allowOverwriteManager)
         {
@@ -37,10 +36,7 @@ namespace Holoville.HOTween
 
         internal static void Add(ABSTweenComponent tween)
         {
-            // After EngineHost.Reset (a test's fresh start) the frame count has gone back and the
-            // engine has dropped its OnFrame handlers: forget the old tweens and hook in again.
-            if (Time.frameCount < _lastFrame) _tweens.Clear();
-            _lastFrame = Time.frameCount;
+            // EngineHost.Reset drops the OnFrame handlers: hook in again.
             EngineHost.OnFrame -= Update;
             EngineHost.OnFrame += Update;
             _tweens.Add(tween);
@@ -52,7 +48,6 @@ namespace Holoville.HOTween
 
         static void Update()
         {
-            _lastFrame = Time.frameCount;
             foreach (ABSTweenComponent tween in _tweens.ToArray())
                 if (_tweens.Contains(tween)) tween.Advance(Time.deltaTime);
         }

@@ -11,8 +11,8 @@ namespace Helpshift
 
 		/// <summary>Every call made, in order, as "name arg, arg".</summary>
 		public readonly List<string> Calls = new List<string>();
-		/// <summary>The install configuration and the last metadata handed to updateMetaData.</summary>
-		public Dictionary<string, object> InstallConfig, MetaData;
+		/// <summary>The last metadata handed to updateMetaData.</summary>
+		public Dictionary<string, object> MetaData;
 
 		HelpshiftSdk() { }
 
@@ -33,12 +33,7 @@ namespace Helpshift
 			return config == null ? "" : string.Join(",", config.Keys);
 		}
 
-		public void install(string apiKey, string domainName, string appId, Dictionary<string, object> config)
-		{
-			InstallConfig = config;
-			Record("install " + domainName + ", " + appId);
-		}
-
+		public void install(string apiKey, string domainName, string appId, Dictionary<string, object> config) { Record("install " + domainName + ", " + appId); }
 		public void setUserIdentifier(string userIdentifier) { Record("setUserIdentifier " + userIdentifier); }
 		public void registerSessionDelegates() { Record("registerSessionDelegates"); }
 		public void registerForPush(string senderId) { Record("registerForPush " + senderId); }

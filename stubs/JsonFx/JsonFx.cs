@@ -20,7 +20,7 @@ using NJS = Newtonsoft.Json.Serialization;
 
 namespace JsonFx.Json
 {
-	public enum JsonSerializationModes { OptOut, OptIn }
+	public enum JsonSerializationModes { OptIn = 1 }
 
 	/// <summary>Leaves a field or property out of the JSON form.</summary>
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
@@ -30,12 +30,11 @@ namespace JsonFx.Json
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
 	public sealed class JsonSerializeAttribute : Attribute { }
 
-	/// <summary>OptIn: only [JsonSerialize] members are written and read. OptOut (the default): all public ones.</summary>
+	/// <summary>OptIn (the only mode the game uses): only [JsonSerialize] members are written and read.</summary>
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct, Inherited = true)]
 	public sealed class JsonSerializationModeAttribute : Attribute
 	{
-		public JsonSerializationModes Mode { get; private set; }
-		public JsonSerializationModeAttribute(JsonSerializationModes mode) { Mode = mode; }
+		public JsonSerializationModeAttribute(JsonSerializationModes mode) { }
 	}
 
 	public static class JsonReader
@@ -77,8 +76,7 @@ namespace JsonFx.Json
 		{
 			var chain = new List<Type>();
 			for (Type t = objectType; t != null && t != typeof(object); t = t.BaseType) chain.Insert(0, t);
-			var optIn = objectType.GetCustomAttribute<JsonSerializationModeAttribute>(true);
-			bool onlyMarked = optIn != null && optIn.Mode == JsonSerializationModes.OptIn;
+			bool onlyMarked = objectType.IsDefined(typeof(JsonSerializationModeAttribute), true);
 
 			var members = new List<MemberInfo>();
 			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly;

@@ -1,7 +1,5 @@
-// Stand-in for MiniJSON (namespace MiniJSON). The game only imports the namespace (Brain.cs) and
-// calls nothing in it, so this holds one empty placeholder type that makes the namespace exist.
+// Stand-in for MiniJSON: the game imports namespace MiniJSON (Brain.cs) and calls nothing in it.
 namespace MiniJSON
 {
-	/// <summary>Placeholder: src/ calls no MiniJSON member.</summary>
 	public static class Json { }
 }

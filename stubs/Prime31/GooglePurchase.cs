@@ -2,7 +2,7 @@
 // (GoogleIAB) reports for an owned or just-bought product.
 public class GooglePurchase
 {
-	public enum GooglePurchaseState { Purchased, Canceled, Refunded }
+	public enum GooglePurchaseState { Purchased }
 
 	public string productId;
 	public string orderId;

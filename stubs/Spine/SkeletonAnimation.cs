@@ -2,8 +2,8 @@
 // additions: rendered, OnRendered, overrideVertexColor, vertexColor, useMaskMaterial,
 // runOnRenderMaskedObjectCallback). SkeletonRenderer and SkeletonAnimation are components in the
 // global namespace; AnimationState and TrackEntry are in namespace Spine. State only: no skeleton
-// data is loaded and nothing is drawn; a render is the LateUpdate of an enabled renderer.
-using System.Collections.Generic;
+// data is loaded (so no track plays) and nothing is drawn; a render is the LateUpdate of an
+// enabled renderer.
 using UnityEngine;
 
 public delegate void SkeletonRendererDelegate(SkeletonRenderer skeletonRenderer);
@@ -31,27 +31,14 @@ public class SkeletonAnimation : SkeletonRenderer
 {
     public float timeScale = 1f;
     public Spine.AnimationState state = new Spine.AnimationState();
-
-    protected virtual void Update()
-    {
-        state.Update(Time.deltaTime * timeScale);
-    }
 }
 
 namespace Spine
 {
-    /// <summary>The animations playing on each track.</summary>
     public class AnimationState
     {
-        readonly List<TrackEntry> _tracks = new List<TrackEntry>();
-
-        /// <summary>The entry playing on that track, or null.</summary>
-        public TrackEntry GetCurrent(int trackIndex) { return trackIndex < _tracks.Count ? _tracks[trackIndex] : null; }
-
-        internal void Update(float delta)
-        {
-            foreach (TrackEntry entry in _tracks) if (entry != null) entry.Time += delta;
-        }
+        /// <summary>The entry playing on that track: none, as no skeleton data is loaded.</summary>
+        public TrackEntry GetCurrent(int trackIndex) { return null; }
     }
 
     public class TrackEntry

@@ -86,7 +86,7 @@ namespace UnityEngine
         }
 
         /// <summary>Memory is the garbage collector's here: the operation is done at once.</summary>
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
     }
 
     public class AssetBundle : Object

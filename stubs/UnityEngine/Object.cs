@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { DontSave = 52 }
 
     public class Object
     {
@@ -40,9 +40,6 @@ namespace UnityEngine
             EngineHost.ScheduleDestroy(obj, Time.time + t);
         }
         public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) EngineHost.DestroyNow(obj); }
-        public static void DontDestroyOnLoad(Object target) { }
-
-        internal virtual void OnDestroyedByEngine() { _destroyed = true; }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent); }
@@ -53,8 +50,6 @@ namespace UnityEngine
             if (go != null) { go.transform.position = position; go.transform.rotation = rotation; }
             return copy;
         }
-        public static Object Instantiate(Object original) { return Clone(original, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate<Object>(original, position, rotation); }
 
         static Object Clone(Object original, Transform parent)
         {
@@ -85,7 +80,6 @@ namespace UnityEngine
             GameObject dst = new GameObject(src.name, true);
             dst._activeSelf = src._activeSelf;
             dst.layer = src.layer;
-            dst.tag = src.tag;
             map[src] = dst;
             if (src.transform is RectTransform rect) dst.AddComponent<RectTransform>().sizeDelta = rect.sizeDelta;
             map[src.transform] = dst.transform;

@@ -8,20 +8,18 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
+        public static float realtimeSinceStartup { get { return time; } }
         public static float timeSinceLevelLoad { get { return time; } }
         public static int frameCount { get; private set; }
-        public static float timeScale { get; set; } = 1f;
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            deltaTime = dt * timeScale;
-            time += deltaTime;
-            realtimeSinceStartup += dt;
+            deltaTime = dt;
+            time += dt;
         }
 
-        internal static void Reset() { time = 0; deltaTime = 0; realtimeSinceStartup = 0; frameCount = 0; timeScale = 1f; }
+        internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; }
     }
 
     public static class Screen
@@ -50,10 +48,10 @@ namespace UnityEngine
             }
             set { _persistentDataPath = value; PlayerPrefs.Reload(); }
         }
-        public static bool isPlaying { get; set; } = true;
+        public static bool isPlaying { get; } = true;
         public static int targetFrameRate { get; set; } = -1;
         public static string loadedLevelName { get { return "Main"; } }
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static NetworkReachability internetReachability { get; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         /// <summary>Raised for every line logged (Debug raises it).</summary>
         public static event LogCallback logMessageReceived;
@@ -65,5 +63,5 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) { return EngineHost._keysUp.Contains(key); }
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32 }
+    public enum KeyCode { Escape = 27, Space = 32 }
 }

@@ -30,7 +30,6 @@ namespace UnityEngine
         bool _assetBundleRead;
 
         public WWW(string url) : this(url, null, null) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, null) { }
 
         WWW(string url, byte[] postData, Dictionary<string, string> headers, string cacheFile)

@@ -6,8 +6,8 @@ using UnityEngine;
 
 namespace Vectrosity
 {
-    public enum LineType { Continuous, Discrete }
-    public enum Joins { Fill, Weld, None }
+    public enum LineType { Continuous }
+    public enum Joins { Weld }
 
     public class VectorLine
     {

@@ -1,20 +1,5 @@
-// Stand-in for the ZENLANIX framework's namespaces ZENLANIX.Math, ZENLANIX.Framework and
-// ZENLANIX.EditorAttributes: the game imports them (PaylineVectrosity.cs, ReelSpinConditionBlock.cs)
-// but uses nothing in them, so each holds one empty placeholder type that makes it exist.
-namespace ZENLANIX.Math
-{
-	/// <summary>Placeholder: src/ uses nothing from ZENLANIX.Math.</summary>
-	public static class MathPlaceholder { }
-}
-
-namespace ZENLANIX.Framework
-{
-	/// <summary>Placeholder: src/ uses nothing from ZENLANIX.Framework.</summary>
-	public static class FrameworkPlaceholder { }
-}
-
-namespace ZENLANIX.EditorAttributes
-{
-	/// <summary>Placeholder: src/ uses nothing from ZENLANIX.EditorAttributes.</summary>
-	public static class EditorAttributesPlaceholder { }
-}
+// Stand-in for the ZENLANIX framework's namespaces ZENLANIX.Math, .Framework and .EditorAttributes: the
+// game imports them (PaylineVectrosity.cs, ReelSpinConditionBlock.cs) and uses nothing in them.
+namespace ZENLANIX.Math { public static class MathPlaceholder { } }
+namespace ZENLANIX.Framework { public static class FrameworkPlaceholder { } }
+namespace ZENLANIX.EditorAttributes { public static class EditorAttributesPlaceholder { } }

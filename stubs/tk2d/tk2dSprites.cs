@@ -59,10 +59,7 @@ public class tk2dSlicedSprite : tk2dBaseSprite
     [SerializeField] Vector2 _dimensions = new Vector2(50f, 50f);
     public Vector2 dimensions { get { return _dimensions; } set { _dimensions = value; } }
 
-    public override Bounds GetBounds()
-    {
-        return Scaled(new Bounds(new Vector3(dimensions.x, dimensions.y, 0f) * 0.5f, new Vector3(dimensions.x, dimensions.y, 0f)));
-    }
+    public override Bounds GetBounds() { Vector3 size = dimensions; return Scaled(new Bounds(size * 0.5f, size)); }
 }
 
 /// <summary>A sprite repeated over a size in pixels (one unit a pixel), anchored at its lower left.</summary>
@@ -71,8 +68,5 @@ public class tk2dTiledSprite : tk2dBaseSprite
     [SerializeField] Vector2 _dimensions = new Vector2(50f, 50f);
     public Vector2 dimensions { get { return _dimensions; } set { _dimensions = value; } }
 
-    public override Bounds GetBounds()
-    {
-        return Scaled(new Bounds(new Vector3(dimensions.x, dimensions.y, 0f) * 0.5f, new Vector3(dimensions.x, dimensions.y, 0f)));
-    }
+    public override Bounds GetBounds() { Vector3 size = dimensions; return Scaled(new Bounds(size * 0.5f, size)); }
 }

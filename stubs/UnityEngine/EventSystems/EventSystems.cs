@@ -2,13 +2,9 @@
 // that the host's "click <object>" delivers through EngineHost.Click.
 namespace UnityEngine.EventSystems
 {
-    public class BaseEventData { }
+    public class PointerEventData { }
 
-    public class PointerEventData : BaseEventData { }
-
-    public interface IEventSystemHandler { }
-
-    public interface IPointerClickHandler : IEventSystemHandler
+    public interface IPointerClickHandler
     {
         void OnPointerClick(PointerEventData eventData);
     }

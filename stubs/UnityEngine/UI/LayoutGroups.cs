@@ -11,7 +11,7 @@ namespace UnityEngine.UI
     public class GridLayoutGroup : MonoBehaviour
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
+        public enum Constraint { Flexible = 0, FixedRowCount = 2 }
 
         string _laidOut;
 
@@ -48,12 +48,7 @@ namespace UnityEngine.UI
         {
             int n = children.Count;
             int columns, rows;
-            if (constraint == Constraint.FixedColumnCount)
-            {
-                columns = Mathf.Max(1, constraintCount);
-                rows = (n + columns - 1) / columns;
-            }
-            else if (constraint == Constraint.FixedRowCount)
+            if (constraint == Constraint.FixedRowCount)
             {
                 rows = Mathf.Max(1, constraintCount);
                 columns = (n + rows - 1) / rows;

@@ -1,13 +1,12 @@
 // Stand-in for Unity's UI ScrollRect (UnityEngine.UI): no dragging here, but a velocity that is
-// set keeps moving the content and dies away as in Unity: each LateUpdate, with inertia on, the
-// content moves by velocity * deltaTime and the velocity is multiplied by decelerationRate^deltaTime
-// (and stops below 1 unit a second).
+// set keeps moving the content and dies away as in Unity: each LateUpdate the content moves by
+// velocity * deltaTime and the velocity is multiplied by decelerationRate^deltaTime (and stops
+// below 1 unit a second).
 namespace UnityEngine.UI
 {
     public class ScrollRect : MonoBehaviour
     {
         public RectTransform content { get; set; }
-        public bool inertia { get; set; } = true;
         public float decelerationRate { get; set; } = 0.135f;
         public Vector2 velocity { get; set; }
 
@@ -15,7 +14,6 @@ namespace UnityEngine.UI
         {
             float dt = Time.deltaTime;
             if (velocity == Vector2.zero || dt <= 0f) return;
-            if (!inertia) { velocity = Vector2.zero; return; }
             if (content != null) content.anchoredPosition = content.anchoredPosition + velocity * dt;
             Vector2 v = velocity * (float)System.Math.Pow(decelerationRate, dt);
             velocity = v.magnitude < 1f ? Vector2.zero : v;
