@@ -9,8 +9,8 @@ public class IncentivizedPush
     }
 
     /// <summary>
-    /// Shows the offer when it is due; returns whether it was shown. The offer's window belongs to
-    /// the ads and help job; until then it is never due.
+    /// Shows the offer when it is due; returns whether it was shown. The game's files define no
+    /// such offer (no window, no reward), so it is never due.
     /// </summary>
     public static bool TryShow(bool force, bool fromLobby)
     {

@@ -9,7 +9,7 @@ public class VipManagerModel
     }
 
     /// <summary>
-    /// Shows the VIP sync pop-up when it is due; the pop-up belongs to the store job.
+    /// Shows the VIP sync pop-up when it is due; the game's files define no VIP levels, so it never is.
     /// </summary>
     public void TryShowVipSyncPopUp()
     {
