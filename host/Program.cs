@@ -72,6 +72,7 @@ public static class Program
             if (wait > 0) Thread.Sleep((int)wait);
         }
         EngineHost.Quit();
+        WWW.WaitForRunning(3000);
         standIn?.Dispose();
         return 0;
     }

@@ -256,6 +256,7 @@ public class GameLoadingManager : MonoBehaviour
             UpdatePlatformProfile();
             attribution.UserId = data.guid;
         });
+        RemoteSaves.instance._onPlayerNamed += guid => attribution.UserId = guid;
         Brain.instance._xp._onLevelIncreased += level => UpdatePlatformProfile();
         IAPManager.instance._afterSuccessCbVerified += UpdatePlatformProfile;
     }

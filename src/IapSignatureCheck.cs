@@ -104,7 +104,7 @@ public class IapSignatureCheck
 			onVerified(purchase);
 		}
 		iap.AddPurchasedSkuUnverified(sku);
-		PersistedDataChangeInfoPurchase.GiveGoodsForSku(sku, json, Brain.instance, ServerTimeManager.instance.GetServerTimeUtcNow(true), iap._packageData);
+		PersistedDataChangeInfoPurchase.GiveGoodsForSku(sku, json, Brain.instance, ServerTimeManager.instance.GetServerTimeUtcNow(true), iap.GetPackageData());
 		iap.SendEvents(true, events);
 		DataPersister.instance.SaveData(true, false);
 		return true;

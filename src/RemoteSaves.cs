@@ -52,6 +52,11 @@ public class RemoteSaves : MonoBehaviour
     private float _nextUploadTime;
     private DateTime _dauReportedDay;
 
+    /// <summary>
+    /// The server has named a new player (its guid).
+    /// </summary>
+    public event Action<string> _onPlayerNamed;
+
     private void Awake()
     {
         instance = this;
@@ -73,6 +78,20 @@ public class RemoteSaves : MonoBehaviour
             UploadEvents();
             UploadErrors();
         }
+    }
+
+    // Events waiting for their upload go up when the app goes to the background or quits.
+    private void OnApplicationPause(bool paused)
+    {
+        if (paused && DataPersister.instance != null && DataPersister.instance._loadedData)
+        {
+            UploadEvents();
+        }
+    }
+
+    private void OnApplicationQuit()
+    {
+        OnApplicationPause(true);
     }
 
     public void SetServerType(ServerType serverType)
@@ -106,6 +125,10 @@ public class RemoteSaves : MonoBehaviour
             // a new player's save can be written once it has its guid
             DataPersister.instance._data.guid = gr.guid;
             Brain.instance.SaveSoon();
+            if (_onPlayerNamed != null)
+            {
+                _onPlayerNamed(gr.guid);
+            }
         }
         if (reply.t == null)
         {

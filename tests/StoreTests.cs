@@ -118,6 +118,22 @@ public class StoreTests
     }
 
     [Fact]
+    public void PaidPurchaseOfTheSalePackageWhileTheSaleIsActiveGivesTheSaleCoins()
+    {
+        IAPManager iap = Started();
+        Engine.Until(() => PromoManager.instance.GetCoinStorePromo() != null);
+        using RSA key = RSA.Create(2048);
+        IapSignatureCheck._publicKey = Convert.ToBase64String(key.ExportSubjectPublicKeyInfo());
+        IAPPackageData sale = iap.GetPackageDataBySku("coinsale4_99");
+        double coins = Save.numCoins;
+        GoogleIAB.SucceedNextPurchaseForTest(SignedOrder(key, 1, sale.sku, out _));
+
+        iap.Purchase(sale, IapEvents(sale));
+        Engine.Frames(5);
+        Assert.Equal(coins + Coins(sale), (double)Save.numCoins);
+    }
+
+    [Fact]
     public void BadSignatureGivesNothingAndThenPurchasesAreVerifiedFirst()
     {
         IAPManager iap = Started();

@@ -34,6 +34,11 @@ public class TrackingTests
         for (int i = 0; i < 8; i++) model.Spin();
         Assert.Single(Sent, e => e.sub6 == "Spin1");
         Assert.Single(Sent, e => e.sub6 == "Spin10");
+
+        // quitting sends the events that wait for their upload
+        EngineHost.Quit();
+        WWW.WaitForRunning(3000);
+        Assert.Contains(Engine.Server.Events, e => (string)e["sub6"] == "Spin10");
     }
 
     [Fact]

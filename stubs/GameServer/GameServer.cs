@@ -144,7 +144,10 @@ public sealed partial class GameServer : IDisposable
 				{
 					e["user"] = q["user"];
 					Events.Add(e);
-					names.Add(e["cat"] + "/" + ((string)e["evt"] != "none" ? e["evt"] : (string)e["sub2"] != "none" ? e["sub2"] : e["sub1"]));
+					string name = "none";
+					foreach (string field in new[] { "evt", "sub2", "sub1", "sub6" })
+						if (name == "none") name = (string)e[field] ?? "none";
+					names.Add(e["cat"] + "/" + name);
 				}
 				Log(string.Format("events guid={0} n={1}: {2}", q["user"]?["guid"], names.Count, string.Join(" ", names)));
 				return new JObject();

@@ -19,6 +19,7 @@ namespace UnityEngine
         public static string RedirectBase;
 
         static readonly HttpClient _client = new HttpClient();
+        static int _running;
         readonly CancellationTokenSource _cancel = new CancellationTokenSource();
         readonly string _url, _cacheFile;
         volatile bool _isDone;
@@ -36,6 +37,7 @@ namespace UnityEngine
         {
             _url = url;
             _cacheFile = cacheFile;
+            Interlocked.Increment(ref _running);
             Task.Run(() => Run(postData, headers));
         }
 
@@ -82,6 +84,12 @@ namespace UnityEngine
         }
 
         public void Dispose() { _cancel.Cancel(); }
+
+        /// <summary>The player's part at quit: requests already sent get up to this long to finish.</summary>
+        public static void WaitForRunning(int milliseconds)
+        {
+            SpinWait.SpinUntil(() => Volatile.Read(ref _running) == 0, milliseconds);
+        }
 
         static string Redirect(string url)
         {
@@ -160,6 +168,7 @@ namespace UnityEngine
         {
             _progress = 1f;
             _isDone = true;
+            Interlocked.Decrement(ref _running);
         }
     }
 }
