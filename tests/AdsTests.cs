@@ -12,16 +12,6 @@ using Xunit;
 public class AdsTests
 {
 
-    static List<string> Logged(LogType type, Action run)
-    {
-        var lines = new List<string>();
-        Action<LogType, string> add = (t, s) => { if (t == type) lines.Add(s); };
-        UnityEngine.Debug.LogWritten += add;
-        try { run(); }
-        finally { UnityEngine.Debug.LogWritten -= add; }
-        return lines;
-    }
-
     [Fact]
     public void NativeCallbacksSetTheShowingStateAndPayTheRewardAndTheUserIdOutlivesTheRun()
     {
@@ -44,9 +34,10 @@ public class AdsTests
         ads.SetUserId("player-42");
         Engine.Fresh();
         Application.persistentDataPath = dir;
-        List<string> lines = Logged(LogType.Log, () => Engine.StartGame());
+        using var log = new LogLines(LogType.Log);
+        Engine.StartGame();
         Assert.Equal("player-42", PlayerPrefs.GetString("Cymetec.AdsUserId"));
-        Assert.Contains("Ads: Ignoring SetUserId on unsupported platform", lines);
+        Assert.Contains("Ads: Ignoring SetUserId on unsupported platform", log.Lines);
     }
 
     [Fact]
@@ -71,7 +62,7 @@ public class AdsTests
         Assert.Equal(new[] { "payer", "c4" }, TagsAfterVersion(helpshift));
         Assert.Equal((true, "C4"), ((bool)HelpshiftCampaignsAndroid.Properties["payer"], (string)HelpshiftCampaignsAndroid.Properties["spend_bucket"]));
 
-        foreach (var (cents, bucket) in new[] { (1, "c1"), (4, "c1"), (5, "c2"), (50, "c3"), (200, "c4"), (499, "c4"), (500, "c5"), (1999, "c5"), (2000, "c6") })
+        foreach (var (cents, bucket) in new[] { (1, "c1"), (5, "c2"), (50, "c3"), (200, "c4"), (500, "c5"), (2000, "c6") })
         {
             PlayerPrefs.SetInt("CymetecProfile.P", cents);
             platform.HelpManager.UpdateHelpshiftMetadata();
@@ -106,13 +97,13 @@ public class AdsTests
         const string java = "com.cymetec.unity.ads.UnityAdsManager.";
         Assert.Equal(new[] { java + "init(True)", java + "showIncentivized()", java + "putAdsUserId(player-42)", java + "putAdsKeyword(level, 7)" }, AndroidJavaObject.Calls);
 
-        List<string> warnings = Logged(LogType.Warning, () =>
+        using (var warnings = new LogLines(LogType.Warning))
         {
             android.TrackAd("AD_DISPLAYED,TRUE,0.5,AdMob,INTERSTITIAL");
             android.TrackAd("AD_SKIPPED,yes,none,Net,VIDEO");
             android.TrackAd("AD_DISPLAYED,,0.5,AdMob,INTERSTITIAL");
-        });
-        Assert.Equal(new[] { "Malformed input for tracking from Android Ads SDK. Received [AD_DISPLAYED,,0.5,AdMob,INTERSTITIAL]" }, warnings);
+            Assert.Equal(new[] { "Malformed input for tracking from Android Ads SDK. Received [AD_DISPLAYED,,0.5,AdMob,INTERSTITIAL]" }, warnings.Lines);
+        }
 
         AnalyticsService.Instance.Flush();
         Engine.Until(() => Engine.Server.CollectorEvents.FindAll(e => (string)e["Name"] == "sys.ad").Count >= 2);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
@@ -81,4 +82,20 @@ public static class Engine
         il.Emit(OpCodes.Ret);
         rerun.Invoke(null, null);
     }
+}
+
+/// <summary>Keeps the log lines written while it lives (of one type, if given), from any thread.</summary>
+public sealed class LogLines : IDisposable
+{
+    readonly List<string> _lines = new List<string>();
+    readonly LogType? _type;
+
+    public LogLines(LogType? type = null) { _type = type; UnityEngine.Debug.LogWritten += Add; }
+    void Add(LogType type, string text) { if (_type == null || type == _type) lock (_lines) _lines.Add(text); }
+    /// <summary>A copy of the lines so far.</summary>
+    public List<string> Lines { get { lock (_lines) return new List<string>(_lines); } }
+    public bool Has(string start) { return Lines.Exists(l => l.StartsWith(start)); }
+    public int Count(string start) { return Lines.FindAll(l => l.StartsWith(start)).Count; }
+    public void Clear() { lock (_lines) _lines.Clear(); }
+    public void Dispose() { UnityEngine.Debug.LogWritten -= Add; }
 }

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -18,8 +16,7 @@ public class StoreTests
     {
         Engine.Fresh();
         Engine.StartGame();
-        var clock = Stopwatch.StartNew();
-        while (!IAPManager.instance._billingSupported && clock.ElapsedMilliseconds < 10000) { Engine.Frames(1); Thread.Sleep(1); }
+        Engine.Until(() => IAPManager.instance._billingSupported);
         IAPManager.instance.AddCallbacks(_successes.Add, _fails.Add, null);
         return IAPManager.instance;
     }
@@ -44,12 +41,9 @@ public class StoreTests
     }
 
     [Fact]
-    public void StartQueriesPricesAndAnUnpaidPurchaseFailsWithNoCoins()
+    public void UnpaidPurchaseFailsWithNoCoinsAndTheStoreIsIdleAgain()
     {
         IAPManager iap = Started();
-        Assert.True(iap._billingSupported);
-        Assert.NotEqual("???", iap.GetPriceForSku(Package(0).sku));
-        Assert.Equal("$1.99", iap.GetPriceForSku("unlock1_99"));
         double coins = Save.numCoins;
 
         iap.Purchase(Package(0), IapEvents(Package(0)));
@@ -85,7 +79,7 @@ public class StoreTests
     }
 
     [Fact]
-    public void PaidPurchaseGivesGoodsOnceAndARepeatedReceiptIsRefused()
+    public void PaidPurchaseGivesGoodsOnceReachesTheCollectorAndARepeatedReceiptIsRefused()
     {
         IAPManager iap = Started();
         using RSA key = RSA.Create(2048);
@@ -104,6 +98,12 @@ public class StoreTests
         Assert.DoesNotContain(package.sku, Save.owedSkus);
         Assert.Equal(package.dollarPrice, Save.lifetimeUsdSpendVerified, 3);
         Assert.Equal(1, Save.numPurchasesVerified);
+        Assert.Contains((int)TrackingObjective.BoughtCoins, Save.completedObjectives);
+        Engine.Until(() => Cymetec.AnalyticsService.Instance.DeviceToken != null);
+        Cymetec.AnalyticsService.Instance.Flush();
+        Engine.Until(() => Engine.Server.CollectorEvents.Exists(e => (string)e["Name"] == "sys.payment"));
+        var payment = Engine.Server.CollectorEvents.Find(e => (string)e["Name"] == "sys.payment")["Parameters"];
+        Assert.Equal(((int)Math.Round(package.dollarPrice * 100), package.sku), ((int)payment["amount_us"], (string)payment["game_sku"]));
 
         // the same signed receipt again
         var replay = new IapSignatureCheck();

@@ -73,26 +73,6 @@ public class TrackingTests
     }
 
     [Fact]
-    public void PurchaseEventRecordsTheSpendCompletesBoughtCoinsAndItsPaymentReachesTheCollector()
-    {
-        Engine.Fresh();
-        Engine.StartGame();
-        Engine.Until(() => AnalyticsService.Instance.DeviceToken != null && ServerTimeManager.instance._hasServerTime);
-
-        // what IapSignatureCheck.Verify does for a verified purchase (the store stand-in makes none)
-        IAPManager.instance.AddPurchasedSkuUnverified("coins4_99");
-        IAPManager.instance.SendEvents(true, new List<TrackingEvent> { new TrackingEvent { mmpName = "IAP", sku = "coins4_99", usd = 4.99, txt_val = "order.1" } });
-        Assert.Equal(4.99, DataPersister.instance._data.lifetimeUsdSpendVerified, 3);
-        Assert.Contains((int)TrackingObjective.BoughtCoins, DataPersister.instance._data.completedObjectives);
-
-        AnalyticsService.Instance.Flush();
-        Engine.Until(() => Engine.Server.CollectorEvents.Exists(e => (string)e["Name"] == "sys.game_transaction"));
-        var payment = Engine.Server.CollectorEvents.Find(e => (string)e["Name"] == "sys.payment")["Parameters"];
-        Assert.Equal((499, "coins4_99"), ((int)payment["amount_us"], (string)payment["game_sku"]));
-        Engine.Until(() => Stored == 0);
-    }
-
-    [Fact]
     public void BatchKeptOnDiskWhileTheCollectorIsStoppedIsPostedAtTheNextStartWithTheSameToken()
     {
         string dir = Engine.Fresh();
