@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the game's music and sound effects. The music plays on an AudioSource whose volume is the
-/// clip's volume times the music group's mixer level. A group is on
+/// clip's volume times the music group's mixer level; sound effects play on another at the sound
+/// effects group's level. A group is on
 /// when the player's options (PersistedData.music, .sounds) say so.
 /// </summary>
 public class AudioPlayer : MonoBehaviour
@@ -31,6 +32,7 @@ public class AudioPlayer : MonoBehaviour
 	public GlobalAudio _globalAudio = new GlobalAudio();
 
 	private AudioSource _musicSource;
+	private AudioSource _soundSource;
 	private float _musicVolume = 1f;
 	private Dictionary<SoundGroup, float> _mixerLevels = new Dictionary<SoundGroup, float>();
 	private Dictionary<SoundGroup, IEnumerator> _fades = new Dictionary<SoundGroup, IEnumerator>();
@@ -40,6 +42,7 @@ public class AudioPlayer : MonoBehaviour
 		instance = this;
 		_musicSource = gameObject.AddComponent<AudioSource>();
 		_musicSource.loop = true;
+		_soundSource = gameObject.AddComponent<AudioSource>();
 	}
 
 	public bool GetGroupEnabled(SoundGroup group)
@@ -128,9 +131,16 @@ public class AudioPlayer : MonoBehaviour
 		return _mixerLevels.TryGetValue(group, out level) ? level : 1f;
 	}
 
-	// Sound effects have no clip or output here.
 	public void PlaySoundEffect(FCSoundClip clip)
 	{
+		if (clip == null || !GetGroupEnabled(SoundGroup.SoundEffects))
+		{
+			return;
+		}
+		_soundSource.clip = clip._audioClip;
+		_soundSource.volume = GetMixerLevel(SoundGroup.SoundEffects);
+		_soundSource.Play();
+		FC.Debug.Log("AudioPlayer: playing sound " + (clip._audioClip != null ? clip._audioClip.name : "none") + " at volume " + _soundSource.volume);
 	}
 
 	public void PlayRandomSoundEffect(FCSoundClip[] clips)

@@ -129,5 +129,10 @@ public  class FreeSpinsWithMultipliers : CustomMechanics
             if (!_model.SimulatorRunning())
                 FC.Debug.LogFormat("FreeSpnsWithMultipliers: retrigger : {0:N0} with {1}", summary._freeSpins, _startingOption);
         }
+        else
+        {
+            // A new round: its tier is still to be chosen, so the last round's is not read back.
+            _brain.GetGenericKeyValueCollection().Remove(PersistedDataChangeInfoCustomFreeSpinsMultiplier.BETWEEN_SPINS_OPTION_KEY);
+        }
     }
 }

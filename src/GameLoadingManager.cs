@@ -130,7 +130,7 @@ public class GameLoadingManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The XP bar's parts, the music (the lobby's to start with) beside the audio player, and
+    /// The XP bar's parts, the music (the lobby's to start with) and sounds beside the audio player, and
     /// dynamic tuning, which listens to the slot machine model's spins.
     /// </summary>
     private void BuildXpMusicAndTuning()
@@ -144,6 +144,8 @@ public class GameLoadingManager : MonoBehaviour
 
         AudioPlayer audio = AudioPlayer.instance;
         audio._globalAudio._lobbyMusic = FCMusicClip.Load("Lobby");
+        audio._globalAudio._winLineWoosh = new[] { FCSoundClip.Load("WinLineWoosh") };
+        audio._globalAudio._unlockLockSpin = FCSoundClip.Load("UnlockLockSpin");
         audio.gameObject.AddComponent<MusicController>().Play(audio._globalAudio._lobbyMusic);
 
         Brain.instance._dtm = new DynamicTuningManager(Brain.instance);

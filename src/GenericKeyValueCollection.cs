@@ -22,6 +22,17 @@ public class GenericKeyValueCollection
         _values[key] = JsonWriter.Serialize(value);
     }
 
+    /// <summary>
+    /// The value set under key; false (and the default value) when there is none.
+    /// </summary>
+    public bool TryGet<T>(string key, out T value)
+    {
+        string json;
+        bool found = _values.TryGetValue(key, out json);
+        value = found ? JsonReader.Deserialize<T>(json) : default(T);
+        return found;
+    }
+
     public void Remove(string key)
     {
         _values.Remove(key);

@@ -208,11 +208,11 @@ public class PaylineController : MonoBehaviour
         }
 
         // play the whoosh effect once on the first loop
-        if ( needToPlayStartEffect && playFirstSound && _firstAnimLoop && !firstAnim )
+        if ( needToPlayStartEffect && playFirstSound && _firstAnimLoop && firstAnim )
         {
-            bool playStartEffect = false;
+            bool playStartEffect = true;
 
-            // Without a handler the sound stays off.
+            // Without a handler the sound plays.
             bool playWinEffect = SlotMachine.instance.ShouldPlayWinLineWhooshSound != null ?  SlotMachine.instance.ShouldPlayWinLineWhooshSound() : playStartEffect;
 
             if ( playWinEffect )

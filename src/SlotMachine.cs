@@ -49,6 +49,8 @@ public class SlotMachine : MonoBehaviour
 	public GameObject _freeSpinsMultipliersChoice;
 	// The displays of the theme's mechanics (_themeConfig._customMechanicsContainer) while it is played.
 	GameObject _customMechanicsDisplays;
+	// A free-spins round the player left, by theme: its spins left and their win so far (played on coming back).
+	Dictionary<string, KeyValuePair<int, double>> _freeSpinsLeft = new Dictionary<string, KeyValuePair<int, double>>();
 
 	public Func<bool> ShouldPlayWinLineWhooshSound;
 
@@ -115,6 +117,10 @@ public class SlotMachine : MonoBehaviour
 			OnBeforeDisable();
 		}
 		_isSpinning = false;
+		if (_model._isFreeSpinning)
+		{
+			_freeSpinsLeft[_id] = new KeyValuePair<int, double>(_model._freeSpins, _model._freeSpinsWin);
+		}
 		_model.UnloadCustomMechanics();
 		Destroy(_customMechanicsDisplays);
 		_freeSpinsMultipliersChoice.SetActive(false);
@@ -151,6 +157,14 @@ public class SlotMachine : MonoBehaviour
 		_themeConfig._spinConfig = Resources.Load<SlotMachineSpinConfigAsset>("machines/" + themeId + "_spin");
 		SlotMachineModel.MachineData data = JsonReader.Deserialize<SlotMachineModel.MachineData>(file.text);
 		_model.Load(data, _themeConfig);
+		KeyValuePair<int, double> left;
+		bool freeSpinsLeft = _freeSpinsLeft.TryGetValue(themeId, out left) && _freeSpinsLeft.Remove(themeId);
+		if (freeSpinsLeft)
+		{
+			_model._isFreeSpinning = true;
+			_model._freeSpins = left.Key;
+			_model._freeSpinsWin = left.Value;
+		}
 		if (data._customMechanicsTypes.Length > 0)
 		{
 			_customMechanicsDisplays = Instantiate(_themeConfig._customMechanicsContainer, _t);
@@ -163,6 +177,7 @@ public class SlotMachine : MonoBehaviour
 			if (paylines.gameObject.activeSelf)
 			{
 				PaylineController.instance = paylines;
+				paylines._NUM_PULSES = _themeConfig._paylineNumPulses;
 			}
 		}
 		_paylineAnimTime = _themeConfig._paylineAnimationTime;
@@ -191,12 +206,48 @@ public class SlotMachine : MonoBehaviour
 			_model._spinResolver._numPayLines, _themeConfig._use1024Paylines ? "ways" : "lines", _model._betAmount));
 		MusicController.instance.SetSlotMachineRef(this);
 		MusicController.instance.SetFreeSpinsMusic(FCMusicClip.Load(data._freeSpinsMusic));
-		MusicController.instance.PlayMusic();
+		if (freeSpinsLeft)
+		{
+			ResumeFreeSpins();
+		}
+		else
+		{
+			MusicController.instance.PlayMusic();
+		}
 		if (OnLoad != null)
 		{
 			OnLoad();
 		}
 		return true;
+	}
+
+	/// <summary>
+	/// Back on a machine left in its free spins: the round goes on with its music, label and banner;
+	/// with free spins with multipliers, at the tier saved between spins, or the tier choice again
+	/// when none was chosen in this round.
+	/// </summary>
+	void ResumeFreeSpins()
+	{
+		FC.Debug.Log("SlotMachine: free spins resume: " + _model._freeSpins);
+		MusicController.instance.PlayFreeSpinsMusic();
+		SliderFreeSpins.instance.ShowLabel();
+		_uiManagerSlotMachine.SetSpinButtonText(_model._freeSpins);
+		FreeSpinsWithMultipliers multipliers = _model.GetCustomMechanics<FreeSpinsWithMultipliers>();
+		FreeSpinsWithMultipliers.Multipliers tier;
+		if (multipliers == null)
+		{
+			ShowFreeSpinsBanner(SliderFreeSpins.Mode.FreeSpinsRemaining);
+		}
+		else if (Brain.instance.GetGenericKeyValueCollection().TryGet(PersistedDataChangeInfoCustomFreeSpinsMultiplier.BETWEEN_SPINS_OPTION_KEY, out tier))
+		{
+			multipliers.SetContinuousOption(tier);
+			ShowFreeSpinsBanner(SliderFreeSpins.Mode.FreeSpinsRemaining);
+		}
+		else
+		{
+			_freeSpinsMultipliersChoice.SetActive(true);
+			FC.Debug.Log("SlotMachine: choose the free spins' tier (click x2x3x5, x3x5x8, x5x8x10, x8x10x15 or x10x15x30)");
+		}
 	}
 
 	/// <summary>

@@ -57,6 +57,28 @@ public class FreeSpinsTests
     }
 
     [Fact]
+    public void EscapeInTheRoundKeepsItAndItsTierForTheReturn()
+    {
+        SlotMachine machine = PlayTropical();
+        SlotMachineModel model = machine._model;
+        Brain.instance._secureRnd = new UnityRandom(7);   // its first stops land three scatters
+        machine.Spin();
+        Engine.Frames(100, 0.1f);
+        EngineHost.PressKey(KeyCode.Escape);   // while the tier choice is shown
+        Engine.Frames(2);
+        UiManager.instance.PlayTheme("Tropical");
+        Assert.True(EngineHost.Click("x5x8x10"));
+
+        EngineHost.PressKey(KeyCode.Escape);
+        Engine.Frames(2);
+        UiManager.instance.PlayTheme("Tropical");
+        EngineHost.PressKey(KeyCode.Space);
+        Engine.Frames(2);
+        Assert.Equal(14, model._freeSpins);   // a free spin of the tier's 15
+        Assert.Equal(FreeSpinsWithMultipliers.Multipliers.x5x8x10, model.GetCustomMechanics<FreeSpinsWithMultipliers>()._startingOption);
+    }
+
+    [Fact]
     public void ARetriggerGivesTheTiersSpinsAndLeavingUnloadsTheMechanics()
     {
         SlotMachine machine = PlayTropical();

@@ -153,6 +153,23 @@ public class SpinTests
     }
 
     [Fact]
+    public void ThreeScattersOnUnderwaterStartItsFreeSpinsAndTheirMusic()
+    {
+        Engine.Fresh();
+        Engine.StartGame();
+        Engine.Until(() => TuningDataManager.instance._tuningDataDownloaded);
+        DataPersister.instance._data.unlockedMachines.Add("Underwater");
+        UiManager.instance.PlayTheme("Underwater");
+        SlotMachine machine = SlotMachine.instance;
+        Brain.instance._secureRnd = new UnityRandom(15);   // its first stops land three scatters
+        machine.Spin();
+        Engine.Frames(120, 0.1f);   // 11 s: the reels after a scatter spin on in suspense
+        Assert.Equal(10, machine._model._freeSpins);
+        Assert.Equal("You won 10 free spins!", SliderFreeSpins.instance._text.text);
+        Assert.Equal("UnderwaterFreeSpins", AudioPlayer.instance.GetComponent<AudioSource>().clip.name);
+    }
+
+    [Fact]
     public void SpinStatisticsAreWrittenEveryThousandSpins()
     {
         string dir = Engine.Fresh();

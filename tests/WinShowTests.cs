@@ -51,16 +51,16 @@ public class WinShowTests
         Vector3 topLeftAt = topLeft._t.position;
 
         lines.ShowPaylineResults(results);
-        Engine.Frames(50);
+        Engine.Frames(95);
         Assert.NotEqual(0f, topLeft._sprite.transform.localPosition.y);   // the first line's symbols hop
         Engine.Frames(60 * 8);
         UnityEngine.Debug.LogWritten -= messages;
 
-        // all wins, each line alone (the first without its message), the first again, then the
-        // loop from the second line (the first was just shown) and again from the first
-        Assert.Equal(new[] { "Line 2: 3 x Hi_1", "Line 3: 3 x Hi_2", "Scatter: 3 x Hi_Scatter",
-            "Line 3: 3 x Hi_2", "Scatter: 3 x Hi_Scatter", "Line 2: 3 x Hi_1", "done once",
-            "Line 3: 3 x Hi_2", "Scatter: 3 x Hi_Scatter", "Line 2: 3 x Hi_1", "Line 3: 3 x Hi_2" }, shown.GetRange(0, 11));
+        // the theme's 2 pulses each: all wins, each line alone (the first's first pulse without its
+        // message), the first again, then the loop (its first pulse dropped: the first was just shown)
+        Assert.Equal(new[] { "Line 2: 3 x Hi_1", "Line 3: 3 x Hi_2", "Scatter: 3 x Hi_Scatter", "Line 2: 3 x Hi_1", "Line 3: 3 x Hi_2",
+            "Scatter: 3 x Hi_Scatter", "Line 2: 3 x Hi_1", "Line 3: 3 x Hi_2", "Line 3: 3 x Hi_2", "Scatter: 3 x Hi_Scatter",
+            "Scatter: 3 x Hi_Scatter", "Line 2: 3 x Hi_1", "Line 2: 3 x Hi_1", "done once", "Line 2: 3 x Hi_1", "Line 3: 3 x Hi_2" }, shown.GetRange(0, 16));
         Assert.DoesNotContain("done", shown);
 
         lines.Hide();   // the sprites go back to their symbols' places; the symbols stay
