@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -15,8 +13,7 @@ public class FreeSpinsTests
     {
         Engine.Fresh();
         Engine.StartGame();
-        var clock = Stopwatch.StartNew();
-        while (!TuningDataManager.instance._tuningDataDownloaded && clock.ElapsedMilliseconds < 10000) { Engine.Frames(1); Thread.Sleep(1); }
+        Engine.Until(() => TuningDataManager.instance._tuningDataDownloaded);
         UiManager.instance.PlayTheme("Tropical");
         return SlotMachine.instance;
     }
@@ -83,16 +80,13 @@ public class FreeSpinsTests
     {
         SlotMachine machine = PlayTropical();
         SlotMachineModel model = machine._model;
-        var lines = new List<string>();
-        System.Action<LogType, string> add = (type, text) => lines.Add(text);
-        UnityEngine.Debug.LogWritten += add;
+        using var log = new LogLines();
         model.Spin(Scatters);
         model.GetCustomMechanics<FreeSpinsWithMultipliers>().SetStartingOption(FreeSpinsWithMultipliers.Multipliers.x8x10x15);
         Assert.Equal(13, model._freeSpins);
         model.Spin(Scatters);
-        UnityEngine.Debug.LogWritten -= add;
         Assert.Equal(12 + 13, model._freeSpins);
-        Assert.Contains("FreeSpnsWithMultipliers: retrigger : 13 with x8x10x15", lines);
+        Assert.Contains("FreeSpnsWithMultipliers: retrigger : 13 with x8x10x15", log.Lines);
 
         UiManager.instance.GoBack();
         Assert.Empty(model._customMechanics);

@@ -50,12 +50,13 @@ public class SpinTests
         machine.OnReelStop += reel => events.Add("reel" + reel);
         machine.OnReelsStopped += () => events.Add("stopped");
 
+        // its first stops: line 18 (rows 2 2 0 2 2) Lo_3 Lo_3 Lo_3 Hi_1 Hi_Scatter, the only win:
+        // Tropical's table pays 3 Lo_3 10 a line, 10 / 20 lines of the bet 100 = 50
+        Brain.instance._secureRnd = new UnityRandom(9);
         EngineHost.PressKey(KeyCode.Space);
         Engine.Frames(2);
         Assert.True(machine.IsSpinningOrEndOfSpin);
-        double win = 0;
-        foreach (PaylineResult result in machine._model._lastResults) win += result._payOut * 100;
-        Assert.Equal(start - 100 + win, (double)pd.numCoins);
+        Assert.Equal(start - 100 + 50, (double)pd.numCoins);
         Engine.Frames(300);
         Assert.False(machine.IsSpinningOrEndOfSpin);
         Assert.Equal(new[] { "start", "reel0", "reel1", "reel2", "reel3", "reel4", "stopped" }, events);

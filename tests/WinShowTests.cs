@@ -37,16 +37,11 @@ public class WinShowTests
     {
         List<PaylineResult> results = PlayBoard();
         Assert.Equal(new[] { 1, 2, -1 }, results.ConvertAll(r => r._paylineId));   // lines 2 and 3, the scatter
-        var shown = new List<string>();
-        System.Action<LogType, string> messages = (type, line) =>
-        {
-            if (line.StartsWith("InformationMessages: ")) shown.Add(line.Substring(21, line.IndexOf(" pays") - 21));
-        };
-        UnityEngine.Debug.LogWritten += messages;
+        using var log = new LogLines();
         PaylineController lines = PaylineController.instance;
         Assert.IsType<PaylineRageSpline>(lines);
-        lines.AddDoneShowingResultsCallback(() => shown.Add("done"));
-        lines.AddDoneShowingResultsCallback(() => shown.Add("done once"), true);
+        lines.AddDoneShowingResultsCallback(() => UnityEngine.Debug.Log("done"));
+        lines.AddDoneShowingResultsCallback(() => UnityEngine.Debug.Log("done once"), true);
         SlotReelSymbol topLeft = SlotMachine.instance.GetSymbolForPosition(0, SlotReelModel.EXTRA_SYMBOLS_TOP);
         Vector3 topLeftAt = topLeft._t.position;
 
@@ -54,7 +49,8 @@ public class WinShowTests
         Engine.Frames(95);
         Assert.NotEqual(0f, topLeft._sprite.transform.localPosition.y);   // the first line's symbols hop
         Engine.Frames(60 * 8);
-        UnityEngine.Debug.LogWritten -= messages;
+        List<string> shown = log.Lines.FindAll(l => l.StartsWith("InformationMessages: ") || l.StartsWith("done"))
+            .ConvertAll(l => l.StartsWith("done") ? l : l.Substring(21, l.IndexOf(" pays") - 21));
 
         // the theme's 2 pulses each: all wins, each line alone (the first's first pulse without its
         // message), the first again, then the loop (its first pulse dropped: the first was just shown)
