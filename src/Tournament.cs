@@ -8,6 +8,7 @@ public class Tournament
 {
     public string key;
     public int durationMinutes;
+    public string type;
     public bool progressive;
 
     public bool IsProgressiveTournament()

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The running tournament (_data; none until the server names one): the player's scores go to the
-/// server and its ranks come back into the model.
+/// The running tournament (_data: the one the server's tuning names, taken once tournaments unlock):
+/// the player's scores go to the server and its ranks come back into the model.
 /// </summary>
 public class TournamentDataManager : MonoBehaviour
 {
@@ -22,6 +22,11 @@ public class TournamentDataManager : MonoBehaviour
 
     private void Update()
     {
+        if (TournamentDataManagerModel.TournamentsUnlocked() && _data != TuningDataManager._data.tournament)
+        {
+            _data = TuningDataManager._data.tournament;
+            FC.Debug.Log(_data == null ? "TournamentDataManager: no tournament running" : string.Format("TournamentDataManager: tournament {0} ({1}, {2} minutes) running", _data.key, _data.type, _data.durationMinutes));
+        }
         if (_data != null && Time.time >= _nextRanksTime)
         {
             _nextRanksTime = Time.time + TournamentDataManagerModel.TOURNAMENT_REFRESH_TIME_SECONDS;
@@ -59,6 +64,7 @@ public class TournamentDataManager : MonoBehaviour
             if (response.r != null)
             {
                 _model.GotTournamentRanks(response.r.ToArray());
+                FC.Debug.Log("TournamentDataManager: ranks: " + string.Join(", ", System.Array.ConvertAll(_model._leaderboardRanks, r => string.Format("{0} {1} ({2:N0}){3}", r.r, r.n, r.s, r.IsCurrentPlayer() ? " player" : ""))));
             }
         });
     }
@@ -80,11 +86,11 @@ public class TournamentDataManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The type of the tournament with this key, or null when it is not known.
+    /// The type of the tournament with this key, or null when it is not the running one.
     /// </summary>
     public static string GetTournamentTypeForKey(string key)
     {
-        return null;
+        return _data != null && _data.key == key ? _data.type : null;
     }
 
     /// <summary>

@@ -16,6 +16,10 @@ public class TuningData
     /// </summary>
     public int tournaments;
     /// <summary>
+    /// The running tournament (null: none).
+    /// </summary>
+    public Tournament tournament;
+    /// <summary>
     /// The level table: expLevels[n] is the experience needed to go from level n-1 to level n, so
     /// the highest level is expLevels.Count - 1.
     /// </summary>

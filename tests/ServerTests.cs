@@ -43,6 +43,8 @@ public class ServerTests
         Assert.Equal(guid, server.DeviceGuids[HelperMethods.DeviceId]);
         Assert.True(ServerTimeManager.instance._hasServerTime);
         Assert.Equal(new UnityRandom(424242)._rand.Next(), Brain.instance._secureRnd._rand.Next());
+        Engine.Frames(1);
+        Assert.Null(TournamentDataManager._data); // a new player is below the tuning's tournaments level
 
         DataPersister.instance.SaveData(true);
         RemoteSaves.instance.UploadUserError("disk_error", "kept", false);
@@ -117,7 +119,7 @@ public class ServerTests
     [Fact]
     public void FacebookLinkGiftClaimAndTournamentRanksGoThroughTheServer()
     {
-        using GameServer server = new GameServer().Start();
+        using GameServer server = new GameServer(0, Path.Combine(AppContext.BaseDirectory, "GameServer", "tournaments-open.json")).Start();
         StartGame(server.Url);
         Engine.Until(() => FreeGiftManager.instance._freeGifts.ContainsKey("welcome-gift"));
         string guid = DataPersister.instance._data.guid;
@@ -139,13 +141,14 @@ public class ServerTests
         Assert.Contains("welcome-gift", DataPersister.instance._data.claimedGifts);
 
         server.Scores["t1"] = new Dictionary<string, JObject> { ["rival"] = new JObject { ["g"] = "rival", ["s"] = 900.0, ["d"] = "" } };
-        TournamentDataManager._data = new Tournament { key = "t1" };
-        TournamentDataManager.instance.SendScore(1500, 100);
-        Engine.Until(() => TournamentDataManager.instance._model._leaderboardRanks != null);
+        UiManager.instance.PlayTheme("Tropical");
+        EngineHost.PressKey(KeyCode.Space); // a paid spin's points in the tuning's tournament
+        Engine.Until(() => TournamentDataManager.instance._model._leaderboardRanks?.Length == 2);
         LeaderboardRank[] ranks = TournamentDataManager.instance._model._leaderboardRanks;
-        Assert.Equal(new[] { guid, "rival" }, Array.ConvertAll(ranks, r => r.g));
-        Assert.StartsWith("Guest ", ranks[1].n);
-        Assert.StartsWith("guest-", ranks[1].guestPicture);
+        Assert.Equal(new[] { "rival", guid }, Array.ConvertAll(ranks, r => r.g));
+        Assert.Equal(TournamentDataManagerModel.GetNormalPointsForBet(100), ranks[1].s);
+        Assert.StartsWith("Guest ", ranks[0].n);
+        Assert.StartsWith("guest-", ranks[0].guestPicture);
     }
 
     [Fact]

@@ -145,6 +145,8 @@ public sealed partial class GameServer : IDisposable
 					e["user"] = q["user"];
 					Events.Add(e);
 					names.Add(e["cat"] + "/" + ((string)e["evt"] != "none" ? e["evt"] : (string)e["sub2"] != "none" ? e["sub2"] : e["sub1"]));
+					if (!string.IsNullOrEmpty((string)e["tournament_key"]))
+						names[names.Count - 1] += string.Format("(tournament {0} {1} {2} min)", e["tournament_key"], e["tournament"], e["tournament_length"]);
 				}
 				Log(string.Format("events guid={0} n={1}: {2}", q["user"]?["guid"], names.Count, string.Join(" ", names)));
 				return new JObject();
