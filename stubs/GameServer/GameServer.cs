@@ -147,6 +147,8 @@ public sealed partial class GameServer : IDisposable
 					string name = "none";
 					foreach (string field in new[] { "evt", "sub2", "sub1", "sub6" })
 						if (name == "none") name = (string)e[field] ?? "none";
+					if (!string.IsNullOrEmpty((string)e["tournament_key"]))
+						name += string.Format("(tournament {0} {1} {2} min)", e["tournament_key"], e["tournament"], e["tournament_length"]);
 					names.Add(e["cat"] + "/" + name);
 				}
 				Log(string.Format("events guid={0} n={1}: {2}", q["user"]?["guid"], names.Count, string.Join(" ", names)));
