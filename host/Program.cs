@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Globalization;
 using System.Threading;
 using UnityEngine;
 
@@ -90,6 +91,11 @@ public static class Program
             case "frames": framesToRun = int.Parse(parts[1]); break;
             case "click":
                 if (parts.Length < 2 || !EngineHost.Click(line.Substring(6).Trim())) Console.WriteLine("host: nothing to click named '" + (parts.Length < 2 ? "" : line.Substring(6).Trim()) + "'");
+                break;
+            case "drag":
+                if (parts.Length < 4 || !float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float dx) || !float.TryParse(parts[3], NumberStyles.Float, CultureInfo.InvariantCulture, out float dy))
+                    Console.WriteLine("host: drag takes <object> <dx> <dy>");
+                else if (!EngineHost.Drag(parts[1], new Vector2(dx, dy))) Console.WriteLine("host: nothing to drag named '" + parts[1] + "'");
                 break;
             case "send":
                 if (parts.Length < 3 || !EngineHost.SendMessage(parts[1], parts[2], parts.Length > 3 ? parts[3] : null))

@@ -282,9 +282,10 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler
     }
 
     /// <summary>
-    /// The theme's bundle: on disk, the machine starts at once; otherwise it is downloaded first,
-    /// the lock showing its progress, and a failed download shows an error. The bundle is loaded
-    /// for the machine (UiManager.GoBack lets it go).
+    /// The theme's bundle: on disk, it is loaded; otherwise it is downloaded first, the lock
+    /// showing its progress, and a failed download shows an error. The machine starts once the
+    /// bundle has loaded (UiManager.GoBack lets it go). A request the download queue refuses
+    /// leaves the tile and the lobby as they were.
     /// </summary>
     private void LoadThemeBundle()
     {
@@ -303,9 +304,19 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler
             };
         }
         callbacks._successCb = OnThemeOnDisk;
-        callbacks._assetBundleLoadedCb = req => FC.Debug.Log("UITileNew: " + _theme._id + " bundle loaded (" + req._assetBundle.LoadAllAssets().Length + " assets)");
+        callbacks._assetBundleLoadedCb = req =>
+        {
+            FC.Debug.Log("UITileNew: " + _theme._id + " bundle loaded (" + req._assetBundle.LoadAllAssets().Length + " assets)");
+            UiManager.instance.StartCoroutine(StartMachine());
+        };
         callbacks._errorCb = OnThemeDownloadError;
-        DownloadManager.instance.DownloadTheme(_theme._id, DownloadRequestSource.Lobby, callbacks);
+        DownloadRequest request = DownloadManager.instance.DownloadTheme(_theme._id, DownloadRequestSource.Lobby, callbacks);
+        if (!request._complete && DownloadManager.instance.IsThemeDownloading(_theme._id) == null)
+        {
+            UILobby.instance._themeIsDownloading = false;
+            _downloadLock.gameObject.SetActive(false);
+            UILobby.instance.SetLockStatus(false);
+        }
     }
 
     private bool OnThemeOnDisk(DownloadRequest req)
@@ -316,7 +327,6 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler
             _downloadLock.AnimateOnUnlock();
         }
         req.LoadAssetBundle(DownloadRequestSource.Lobby);
-        UiManager.instance.StartCoroutine(StartMachine());
         return true;
     }
 

@@ -104,4 +104,39 @@ public class DownloadTests : IDisposable
         Assert.False(tile._downloadLock.gameObject.activeSelf);
         Assert.Equal(UiState.Lobby, UiManager.instance._state);
     }
+
+    [Fact]
+    public void ARequestTheQueueRefusesLeavesTheLobbyAsItWasSoTheNextClickPlays()
+    {
+        Engine.Fresh();
+        Engine.StartServer().MissingContent = "underwater";
+        Engine.StartGame();
+        // the failing background download's retry runs as a theme download: no other theme is queued
+        FramesUntil(() => _log.Contains("DownloadFile: got next item off queue. file(" + UnderwaterFile + ") retries(1)"), 1f);
+        Assert.True(EngineHost.Click("Tropical"));
+        FramesUntil(() => _log.Contains("DownloadFile: NOT QUEING! source(Lobby) file(" + TropicalFile + ") retries(0)"));
+        Assert.False(UILobby.instance._locked || GameObject.Find("Tropical").GetComponent<UITileNew>()._downloadLock.gameObject.activeSelf);
+
+        Engine.Server.MissingContent = null;
+        FramesUntil(() => !DownloadManager.instance.IsAnythingDownloading(), 1f);
+        ClickTropical();
+        FramesUntil(() => UiManager.instance._state == UiState.SlotMachine);
+        Assert.Contains("UiManager.PlayTheme: Lobby -> SlotMachine (Tropical)", _log);
+    }
+
+    [Fact]
+    public void ACachedBundleThatDoesNotLoadIsDownloadedAgainAndTheMachineStartsOnceItHasLoaded()
+    {
+        string file = Path.Combine(Engine.Fresh(), "cache", TropicalFile);
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.WriteAllText(file, "junk");
+        Engine.StartGame();
+        ClickTropical();
+        FramesUntil(() => _log.Contains("UITileNew: Tropical bundle loaded (3 assets)"));
+        Engine.Frames(120);
+        Assert.True(_log.IndexOf("could not load asset bundle. we should delete it and redownload.") < _log.IndexOf("UITileNew: Tropical bundle loaded (3 assets)"));
+        string played = Assert.Single(_log, l => l.StartsWith("UiManager.PlayTheme"));
+        Assert.Equal("UiManager.PlayTheme: Lobby -> SlotMachine (Tropical)", played);
+        Assert.True(_log.IndexOf("UITileNew: Tropical bundle loaded (3 assets)") < _log.IndexOf(played));
+    }
 }
