@@ -36,9 +36,7 @@ public class CacheAndWorkTests
         var done = new ManualResetEventSlim();
         work.ScheduleBackgroundWork(() => { workThread = Thread.CurrentThread.ManagedThreadId; }, () => { completionThread = Thread.CurrentThread.ManagedThreadId; done.Set(); });
 
-        for (int i = 0; i < 200 && !done.IsSet; i++) { Thread.Sleep(5); Engine.Frames(1); }
-
-        Assert.True(done.IsSet);
+        Engine.Until(() => done.IsSet);
         Assert.NotEqual(mainThread, workThread);
         Assert.Equal(mainThread, completionThread);
     }

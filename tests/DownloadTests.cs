@@ -9,22 +9,14 @@ public class DownloadTests : IDisposable
 {
     const string TropicalFile = "packages/6/tropical/tropical_standalone.unity3d";
     const string UnderwaterFile = "packages/6/underwater/underwater_standalone.unity3d";
-    readonly List<string> _log = new List<string>();
+    readonly LogLines _log = new LogLines();
 
-    public DownloadTests() { UnityEngine.Debug.LogWritten += Keep; }
-    public void Dispose() { UnityEngine.Debug.LogWritten -= Keep; }
-    void Keep(LogType type, string text) { _log.Add(text); }
-
-    // frames of `seconds` each, with a short real pause for the HTTP replies, until done
-    static void FramesUntil(Func<bool> done, float seconds = 1f / 60f)
-    {
-        for (int i = 0; i < 1000 && !done(); i++) { Thread.Sleep(3); Engine.Frames(1, seconds); }
-    }
+    public void Dispose() { _log.Dispose(); }
 
     static UITileNew ClickTropical()
     {
         Assert.True(EngineHost.Click("Tropical"));
-        FramesUntil(() => UILobby.instance._locked);
+        Engine.Until(() => UILobby.instance._locked);
         return GameObject.Find("Tropical").GetComponent<UITileNew>();
     }
 
@@ -35,10 +27,10 @@ public class DownloadTests : IDisposable
         Engine.StartGame();
         UITileNew tile = ClickTropical();
         Assert.True(tile._downloadLock.gameObject.activeSelf);
-        FramesUntil(() => UiManager.instance._state == UiState.SlotMachine);
+        Engine.Until(() => UiManager.instance._state == UiState.SlotMachine);
         Assert.Equal(100f, tile._downloadLock.progress);
-        Assert.Contains("DownloadFile: started download. " + RemoteSaves.VERSION_HOST + "/" + TropicalFile, _log);
-        Assert.Contains("UITileNew: Tropical bundle loaded (3 assets)", _log);
+        Assert.Contains("DownloadFile: started download. " + RemoteSaves.VERSION_HOST + "/" + TropicalFile, _log.Lines);
+        Assert.Contains("UITileNew: Tropical bundle loaded (3 assets)", _log.Lines);
         Assert.True(File.Exists(Path.Combine(data, "cache", TropicalFile)));
 
         _log.Clear();
@@ -46,10 +38,10 @@ public class DownloadTests : IDisposable
         Application.persistentDataPath = data;
         Engine.StartGame();
         tile = ClickTropical();
-        Assert.Contains("DownloadFile: already downloaded. source(Lobby) file(" + TropicalFile + ")", _log);
+        Assert.Contains("DownloadFile: already downloaded. source(Lobby) file(" + TropicalFile + ")", _log.Lines);
         Assert.False(tile._downloadLock.gameObject.activeSelf);
-        FramesUntil(() => UiManager.instance._state == UiState.SlotMachine);
-        Assert.DoesNotContain(_log, l => l.StartsWith("DownloadFile: started download") && l.EndsWith(TropicalFile));
+        Engine.Until(() => UiManager.instance._state == UiState.SlotMachine);
+        Assert.DoesNotContain(_log.Lines, l => l.StartsWith("DownloadFile: started download") && l.EndsWith(TropicalFile));
     }
 
     [Fact]
@@ -72,9 +64,9 @@ public class DownloadTests : IDisposable
         Assert.Equal(new[] { "c 0" }, statuses);   // queued: its progress starts from empty
         Assert.Equal(new[] { second }, downloads._queue.ToArray());
 
-        FramesUntil(() => calls.Count == 3);
+        Engine.Until(() => calls.Count == 3);
         Assert.Equal(new[] { "a got " + TropicalFile, "b got " + TropicalFile, "c got " + UnderwaterFile }, calls);
-        Assert.Equal(2, _log.FindAll(l => l.StartsWith("DownloadFile: started download")).Count);
+        Assert.Equal(2, _log.Lines.FindAll(l => l.StartsWith("DownloadFile: started download")).Count);
         Assert.False(downloads.IsAnythingDownloading());
 
         downloads.DownloadFile(TropicalFile, DownloadRequestSource.Retry, callbacks("d"), DownloadFlags.AssetBundle);
@@ -88,18 +80,18 @@ public class DownloadTests : IDisposable
         Engine.StartGame();
         Engine.Server.MissingContent = "tropical";
         UITileNew tile = ClickTropical();
-        FramesUntil(() => _log.Contains("DownloadFile: fail! file(" + TropicalFile + ")"));
+        Engine.Until(() => _log.Lines.Contains("DownloadFile: fail! file(" + TropicalFile + ")"));
 
         string retry = "DownloadFile: got next item off queue. file(" + TropicalFile + ") retries(1)";
         Engine.Frames(4, 1f);
-        Assert.DoesNotContain(retry, _log);
+        Assert.DoesNotContain(retry, _log.Lines);
         Engine.Frames(12, 1f);
-        Assert.Contains(retry, _log);
+        Assert.Contains(retry, _log.Lines);
 
-        FramesUntil(() => !UILobby.instance._themeIsDownloading, 20f);
-        Assert.Equal(6, _log.FindAll(l => l.StartsWith("DownloadFile: started download") && l.EndsWith(TropicalFile)).Count);
-        Assert.Contains("UITileNew: Tropical could not be downloaded: 404 Not Found", _log);
-        Assert.Contains(_log, l => l.StartsWith("ShowDownloadingAndErrorDialog: GenericError, Error: Tropical Paradise could not be downloaded"));
+        Engine.Until(() => !UILobby.instance._themeIsDownloading, 20f);
+        Assert.Equal(6, _log.Lines.FindAll(l => l.StartsWith("DownloadFile: started download") && l.EndsWith(TropicalFile)).Count);
+        Assert.Contains("UITileNew: Tropical could not be downloaded: 404 Not Found", _log.Lines);
+        Assert.Contains(_log.Lines, l => l.StartsWith("ShowDownloadingAndErrorDialog: GenericError, Error: Tropical Paradise could not be downloaded"));
         Assert.False(UILobby.instance._locked);
         Assert.False(tile._downloadLock.gameObject.activeSelf);
         Assert.Equal(UiState.Lobby, UiManager.instance._state);
@@ -112,16 +104,16 @@ public class DownloadTests : IDisposable
         Engine.StartServer().MissingContent = "underwater";
         Engine.StartGame();
         // the failing background download's retry runs as a theme download: no other theme is queued
-        FramesUntil(() => _log.Contains("DownloadFile: got next item off queue. file(" + UnderwaterFile + ") retries(1)"), 1f);
+        Engine.Until(() => _log.Lines.Contains("DownloadFile: got next item off queue. file(" + UnderwaterFile + ") retries(1)"), 1f);
         Assert.True(EngineHost.Click("Tropical"));
-        FramesUntil(() => _log.Contains("DownloadFile: NOT QUEING! source(Lobby) file(" + TropicalFile + ") retries(0)"));
+        Engine.Until(() => _log.Lines.Contains("DownloadFile: NOT QUEING! source(Lobby) file(" + TropicalFile + ") retries(0)"));
         Assert.False(UILobby.instance._locked || GameObject.Find("Tropical").GetComponent<UITileNew>()._downloadLock.gameObject.activeSelf);
 
         Engine.Server.MissingContent = null;
-        FramesUntil(() => !DownloadManager.instance.IsAnythingDownloading(), 1f);
+        Engine.Until(() => !DownloadManager.instance.IsAnythingDownloading(), 1f);
         ClickTropical();
-        FramesUntil(() => UiManager.instance._state == UiState.SlotMachine);
-        Assert.Contains("UiManager.PlayTheme: Lobby -> SlotMachine (Tropical)", _log);
+        Engine.Until(() => UiManager.instance._state == UiState.SlotMachine);
+        Assert.Contains("UiManager.PlayTheme: Lobby -> SlotMachine (Tropical)", _log.Lines);
     }
 
     [Fact]
@@ -132,11 +124,11 @@ public class DownloadTests : IDisposable
         File.WriteAllText(file, "junk");
         Engine.StartGame();
         ClickTropical();
-        FramesUntil(() => _log.Contains("UITileNew: Tropical bundle loaded (3 assets)"));
+        Engine.Until(() => _log.Lines.Contains("UITileNew: Tropical bundle loaded (3 assets)"));
         Engine.Frames(120);
-        Assert.True(_log.IndexOf("could not load asset bundle. we should delete it and redownload.") < _log.IndexOf("UITileNew: Tropical bundle loaded (3 assets)"));
-        string played = Assert.Single(_log, l => l.StartsWith("UiManager.PlayTheme"));
+        Assert.True(_log.Lines.IndexOf("could not load asset bundle. we should delete it and redownload.") < _log.Lines.IndexOf("UITileNew: Tropical bundle loaded (3 assets)"));
+        string played = Assert.Single(_log.Lines, l => l.StartsWith("UiManager.PlayTheme"));
         Assert.Equal("UiManager.PlayTheme: Lobby -> SlotMachine (Tropical)", played);
-        Assert.True(_log.IndexOf("UITileNew: Tropical bundle loaded (3 assets)") < _log.IndexOf(played));
+        Assert.True(_log.Lines.IndexOf("UITileNew: Tropical bundle loaded (3 assets)") < _log.Lines.IndexOf(played));
     }
 }

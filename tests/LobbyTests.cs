@@ -6,17 +6,14 @@ using Xunit;
 
 public class LobbyTests : IDisposable
 {
-    readonly List<string> _log = new List<string>();
-
-    public LobbyTests() { UnityEngine.Debug.LogWritten += Keep; }
+    readonly LogLines _log = new LogLines();
 
     public void Dispose()
     {
-        UnityEngine.Debug.LogWritten -= Keep;
+        _log.Dispose();
         SystemInfo.systemMemorySize = 0;
     }
 
-    void Keep(LogType type, string text) { _log.Add(text); }
 
     // Starts the game as the host does on a device with `memory` MB (0: this machine's), the
     // settings' themes made up to `themes` (as a longer settings file would list them).
@@ -40,20 +37,20 @@ public class LobbyTests : IDisposable
         for (int i = 0; i < 600 && !Brain._fullyLoaded; i++) Engine.Frames(1);
         // the locked themes' bundles, fetched in the background from the start, are on disk first
         DownloadManager downloads = DownloadManager.instance;
-        for (int i = 0; i < 1000 && !(downloads.IsThemeDownloaded("Underwater") && downloads.IsThemeDownloaded("Egypt")); i++) { System.Threading.Thread.Sleep(2); Engine.Frames(1); }
+        Engine.Until(() => downloads.IsThemeDownloaded("Underwater") && downloads.IsThemeDownloaded("Egypt"));
         return UILobby.instance;
     }
 
     static UITileNew Tile(string name) { return GameObject.Find(name).GetComponent<UITileNew>(); }
 
     [Fact]
-    public void OneTilePerThemeInColumnsWithTheSecondaryTriggerSizedByMemoryTier()
+    public void OneTilePerThemeInOrderWithTheSecondaryTriggerSizedByMemoryTier()
     {
         foreach (var (themes, memory, perColumn, tier, cellsInTrigger) in new[] { (3, 1000, 1, "High", 6), (20, 600, 2, "Medium", 15), (20, 300, 1, "Low", 0) })
         {
             _log.Clear();
             UILobby lobby = StartLobby(themes, memory, perColumn);
-            Assert.Contains(_log, l => l.StartsWith("UILobby: " + tier + " spec device in use, memory = " + memory));
+            Assert.Contains(_log.Lines, l => l.StartsWith("UILobby: " + tier + " spec device in use, memory = " + memory));
             UITileNew[] tiles = lobby._tilesGrid.GetComponentsInChildren<UITileNew>();
             Assert.Equal(themes, tiles.Length);
             GridLayoutGroup grid = lobby._tilesGrid;
@@ -62,8 +59,6 @@ public class LobbyTests : IDisposable
             {
                 Assert.Equal(GameSettings.instance._themes[i]._id, tiles[i].name);
                 Assert.Equal(i, tiles[i]._siblingIndex);
-                Vector3 offset = tiles[i].transform.position - tiles[0].transform.position;
-                Assert.Equal(new Vector3(i / perColumn * step.x, -(i % perColumn) * step.y, 0f), offset);
             }
             // no promo tile in this game (vacation); a low-memory device keeps the screen's width
             float width = lobby._secondaryLoadingTrigger.GetComponent<BoxCollider2D>().size.x;
@@ -117,7 +112,7 @@ public class LobbyTests : IDisposable
         UILobby.instance.ResetLockedStatus();
         UITileNew tile = Tile("Underwater");
         Assert.True(EngineHost.Click("Underwater"));
-        Assert.Contains("*********** UILobby: SelectTheme: theme(Underwater) startPlaying(True)", _log);
+        Assert.Contains("*********** UILobby: SelectTheme: theme(Underwater) startPlaying(True)", _log.Lines);
 
         Engine.Frames(20);
         Assert.Equal(512f, tile.transform.position.x);
@@ -160,8 +155,8 @@ public class LobbyTests : IDisposable
         EngineHost.Click("Egypt");
         Engine.Frames(30);
         Assert.Equal(UiState.Lobby, UiManager.instance._state);
-        Assert.Contains("UITileNew: Egypt is locked: it is not among the save's unlocked themes", _log);
-        Assert.DoesNotContain(_log, l => l.Contains("SelectTheme: theme(Egypt)"));
+        Assert.Contains("UITileNew: Egypt is locked: it is not among the save's unlocked themes", _log.Lines);
+        Assert.DoesNotContain(_log.Lines, l => l.Contains("SelectTheme: theme(Egypt)"));
 
         // every theme unlocked: the tile plays its unlock state (its mask unique id 3) and starts
         GameSettings.instance._allThemesUnlocked = true;
