@@ -18,14 +18,21 @@ public class FreeSpinsTests
         return SlotMachine.instance;
     }
 
+    // Tropical after a spin whose stops land three scatters (the game's random source seeded 7)
+    static SlotMachine FreeSpinsOnTropical()
+    {
+        SlotMachine machine = PlayTropical();
+        Brain.instance._secureRnd = new UnityRandom(7);
+        machine.Spin();
+        Engine.Frames(100, 0.1f);
+        return machine;
+    }
+
     [Fact]
     public void TheChosenTierSetsTheSpinsAndMultipliesWildWins()
     {
-        SlotMachine machine = PlayTropical();
+        SlotMachine machine = FreeSpinsOnTropical();
         SlotMachineModel model = machine._model;
-        Brain.instance._secureRnd = new UnityRandom(7);   // its first stops land three scatters
-        machine.Spin();
-        Engine.Frames(100, 0.1f);
         Assert.Equal(10, model._freeSpins);   // the theme's award, until a tier is chosen
         machine.Spin();
         Assert.False(machine.IsSpinningOrEndOfSpin);
@@ -56,11 +63,8 @@ public class FreeSpinsTests
     [Fact]
     public void EscapeInTheRoundKeepsItAndItsTierForTheReturn()
     {
-        SlotMachine machine = PlayTropical();
+        SlotMachine machine = FreeSpinsOnTropical();
         SlotMachineModel model = machine._model;
-        Brain.instance._secureRnd = new UnityRandom(7);   // its first stops land three scatters
-        machine.Spin();
-        Engine.Frames(100, 0.1f);
         EngineHost.PressKey(KeyCode.Escape);   // while the tier choice is shown
         Engine.Frames(2);
         UiManager.instance.PlayTheme("Tropical");
