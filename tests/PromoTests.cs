@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
