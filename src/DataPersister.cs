@@ -283,7 +283,7 @@ public class DataPersister
 
 		string old = null;
 		// Serialising the current data first gives a copy to revert to if the downloaded json is
-		// bad.
+		// bad. The copy is plain json; its checksum is put in front when it is loaded.
 		if (string.IsNullOrEmpty(this._json))		{	WriteData(false);			}
 		if (string.IsNullOrEmpty(this._json))		{	Debug.LogError("ReplaceDataWithDownloadedSave _json IS STILL NULL!");	}
 		else                                        {	old = string.Copy(_json);	}
@@ -303,7 +303,7 @@ public class DataPersister
 			Debug.Log("error loading downloaded save:");
 			Debug.Log(errMsg);
 			//revert back to old
-			if (string.IsNullOrEmpty(old) || !TryLoadingDataFile(-1, out _data, out errMsg, old, true))
+			if (string.IsNullOrEmpty(old) || !TryLoadingDataFile(-1, out _data, out errMsg, HelperMethods.GetValidatingMessageHash(old) + old, true))
 			{
 				if (errMsg != null) { RemoteSaves.instance.UploadUserError("LoadSave", errMsg); }
 				Debug.Log("error loading 'working' json too. creating new data. error: " + errMsg);
@@ -358,7 +358,7 @@ public class DataPersister
 
 		if ( IO.File.Exists( path ) )
 		{
-			IO.StreamReader reader = new IO.StreamReader( path );
+			using IO.StreamReader reader = new IO.StreamReader( path );
 			String json = reader.ReadToEnd();
 			reader.Close();
 
@@ -440,7 +440,7 @@ public class DataPersister
 				{
 					try
 					{
-						IO.StreamReader reader = new IO.StreamReader(fileName);
+						using IO.StreamReader reader = new IO.StreamReader(fileName);
 						var cks = new char[12];
 						reader.ReadBlock(cks, 0, 12);
 						checksum = new string(cks);
@@ -465,6 +465,7 @@ public class DataPersister
 						else
 						{
 							Debug.LogError(string.Format("Could not read checksum+json from save file. {0} {1}",e.GetType(),e.Message));
+						success = false;
 						}
 					}
 				}
@@ -478,7 +479,7 @@ public class DataPersister
 				{
 					success = true;
 					checksum = null;
-					IO.StreamReader reader2 = new IO.StreamReader(fileName);
+					using IO.StreamReader reader2 = new IO.StreamReader(fileName);
 					this._json = reader2.ReadToEnd();
 					reader2.Close();
 				}
@@ -816,7 +817,7 @@ public class DataPersister
 
 		try
 		{
-			IO.StreamWriter sw = IO.File.CreateText( path );
+			using IO.StreamWriter sw = IO.File.CreateText( path );
 			if ( sw == null )
 			{
 				Debug.LogError( "WriteData() opening file for writing failed: " + path );

@@ -66,6 +66,22 @@ public class SaveTests
     }
 
     [Fact]
+    public void AServerSaveThatDoesNotLoadLeavesThePlayersOwn()
+    {
+        Engine.Fresh();
+        Engine.StartGame();
+        Engine.Until(() => Data.guid != "");   // the server names the player
+        Data.numCoins = 4321;
+        var damaged = Newtonsoft.Json.Linq.JObject.Parse(JsonWriter.Serialize(Data));
+        damaged["numActions"] = 1000;
+        lock (Engine.Server) Engine.Server.Saves[Data.guid] = "000000000000" + damaged.ToString(Newtonsoft.Json.Formatting.None);   // fails its checksum
+        DataPersister.instance.SaveData(true);   // the reply sends the server's save back
+        Engine.Until(() => DataPersister.instance._cloudSyncCount > 0);
+
+        Assert.Equal(4321, (double)Data.numCoins);
+    }
+
+    [Fact]
     public void OldFormatSaveIsUpgraded()
     {
         string dir = Engine.Fresh();
