@@ -779,6 +779,11 @@ public class DownloadManager : MonoBehaviour
 
 	public void DeleteDirectory(string filename)
 	{
+		foreach (string file in new List<string>(_downloads.Keys))
+		{
+			if (file.StartsWith(filename + "/"))
+				_downloads.Remove(file);
+		}
 		_disk.DeleteDirectory(filename);
 	}
 

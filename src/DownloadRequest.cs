@@ -149,11 +149,14 @@ public class DownloadRequest
 					{
 						UnityEngine.Caching.CleanCache();
 					}
+					www.Dispose();
 					DownloadManager.instance.StartCoroutine(DownloadManager.instance.RetryDownloadCor(_filename, _theme, DownloadRequestSource.Retry, _callbacks, _flags, _retryCount + 1));
 					yield break;
 				}
 				_assetBundle = www.assetBundle;
+				www.Dispose();
 			}
+			_loadingAssetBundle = false;
 
 			ZENLANIX.Debug.Log("loaded asset bundle: " + _path);
 			// A set, so a delegate shared by several sources runs only once.

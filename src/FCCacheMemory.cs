@@ -56,9 +56,10 @@ public class FCCacheMemory<T> where T : class
 	public void Add(string key, T obj, string debug = null)
 	{
 		// Whatever entry already sits in the cursor slot is evicted, and the removal callback gets
-		// its object.
+		// its object; an entry deleted since (its key maybe added again) was removed already.
 		FCLRUCacheObject<T> cacheObj = _cache[_cacheIdx];
-		if (cacheObj != null)
+		FCLRUCacheObject<T> current = null;
+		if (cacheObj != null && _cacheDict.TryGetValue(cacheObj._key, out current) && current == cacheObj)
 		{
 			_cacheDict.Remove(cacheObj._key);
 			if (_objectRemovedCallback != null)

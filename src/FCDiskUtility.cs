@@ -99,7 +99,7 @@ public class FCDiskUtility
             //create it
             try
             {
-                FileStream fs = File.Create(full);
+                using FileStream fs = File.Create(full);
                 fs.Write(bytes, 0, bytes.Length);
                 fs.Close();
             }
@@ -208,6 +208,10 @@ public class FCDiskUtility
 
     public void DeleteDirectory(string filename)
     {
+        if (_isCache)
+        {
+            _onDisk.RemoveWhere(f => f.StartsWith(filename + "/"));
+        }
         // A dummy file name is appended so that GetDirectoryName returns the directory itself; the
         // root folder is recreated afterwards in case it was deleted.
         string full = GetFullPath(filename + "/blah.txt");

@@ -27,6 +27,24 @@ public class CacheAndWorkTests
     }
 
     [Fact]
+    public void AKeyDeletedAndAddedAgainKeepsItsNewEntryWhenItsOldSlotComesUp()
+    {
+        var removed = new List<string>();
+        var cache = new FCCacheMemory<string>(3, 2, removed.Add);
+        foreach (string key in new[] { "a", "b", "c" })
+        {
+            cache.Add(key, key.ToUpper());
+            Thread.Sleep(2);
+        }
+        cache.Delete("a");   // the oldest: the slot after the cursor
+        cache.Add("a", "A2");   // into b's slot
+        cache.Add("d", "D");   // into the deleted a's slot
+
+        Assert.Equal(new[] { "A", "B" }, removed);
+        Assert.Equal("A2", cache.Get("a"));
+    }
+
+    [Fact]
     public void BackgroundWorkRunsOffTheMainThreadAndCompletesOnIt()
     {
         Engine.Fresh();

@@ -73,6 +73,24 @@ public class DownloadTests : IDisposable
     }
 
     [Fact]
+    public void AFileInADeletedFolderIsDownloadedAgain()
+    {
+        string promo = Path.Combine(Engine.Fresh(), "cache", DownloadManager.GetPromoPackageFilename("coin_sale"));
+        Engine.StartServer();
+        DownloadManager downloads = new GameObject("DownloadManager").AddComponent<DownloadManager>();
+        int got = 0;
+        var callbacks = new DownloadRequestCallbackGroup { _successCb = req => ++got > 0 };
+        downloads.DownloadPromo("coin_sale", DownloadRequestSource.Promo, callbacks);
+        Engine.Until(() => got == 1);
+
+        downloads.DeletePromoFolder();
+        Assert.False(downloads.IsFileDownloaded(DownloadManager.GetPromoPackageFilename("coin_sale")));
+        downloads.DownloadPromo("coin_sale", DownloadRequestSource.Promo, callbacks);
+        Engine.Until(() => got == 2);
+        Assert.True(File.Exists(promo));
+    }
+
+    [Fact]
     public void AFileMissingOnTheServerIsRetriedAfterARandomWaitThenTheErrorDialogShows()
     {
         Engine.Fresh();
