@@ -465,7 +465,7 @@ public class DataPersister
 						else
 						{
 							Debug.LogError(string.Format("Could not read checksum+json from save file. {0} {1}",e.GetType(),e.Message));
-						success = false;
+							success = false;
 						}
 					}
 				}
@@ -534,7 +534,7 @@ public class DataPersister
 					if (ValidatingMessage.ValidateMessage(this._json, checksum) == false)
 					{
 						errMsg = String.Format("failed validation: json({0}) ### checksum({1})", this._json, checksum);
-						success = false;
+							success = false;
 					}
 				}
 				else
@@ -542,7 +542,7 @@ public class DataPersister
 					if (data.ValidateMessage(expectedRandomId) == false)
 					{
 						errMsg = String.Format("failed validation: json({0}) ### hash({1}) ### rid({2})", this._json, data.GetHashMessage(), expectedRandomId);
-						success = false;
+							success = false;
 					}
 				}
 			}
