@@ -27,6 +27,10 @@ public class AdsTests
         EngineHost.SendMessage("AdsManager", "HandleIncentivizedFinished", "");
         Assert.False(ads.IsIncentivizedShowing);
         Assert.Equal(new[] { "default 1" }, rewards);
+        EngineHost.SendMessage("AdsManager", "HandleInterstitialShown", "");
+        Assert.True(ads.IsInterstitialShowing);
+        EngineHost.SendMessage("AdsManager", "HandleInterstitialFinished", "");
+        Assert.False(ads.IsInterstitialShowing);
 
         // the id is kept and handed to the back end again at the next start
         ads.SetUserId("player-42");
@@ -57,10 +61,10 @@ public class AdsTests
         IAPManager.instance.AddPurchasedSkuVerified("coins4_99", 4.99, "order.1");
         platform.ShowHelp();
         Assert.Equal("$4.99", helpshift.MetaData["lifetime_spend"]);
-        Assert.Equal(new[] { "payer", "c4" }, TagsAfterVersion(helpshift));
-        Assert.Equal((true, "C4"), ((bool)HelpshiftCampaignsAndroid.Properties["payer"], (string)HelpshiftCampaignsAndroid.Properties["spend_bucket"]));
+        Assert.Equal(new[] { "payer", "c1" }, TagsAfterVersion(helpshift));
+        Assert.Equal((true, "C1"), ((bool)HelpshiftCampaignsAndroid.Properties["payer"], (string)HelpshiftCampaignsAndroid.Properties["spend_bucket"]));
 
-        foreach (var (cents, bucket) in new[] { (1, "c1"), (5, "c2"), (50, "c3"), (200, "c4"), (500, "c5"), (2000, "c6") })
+        foreach (var (cents, bucket) in new[] { (499, "c1"), (500, "c2"), (5000, "c3"), (20000, "c4"), (50000, "c5"), (200000, "c6") })
         {
             PlayerPrefs.SetInt("CymetecProfile.P", cents);
             platform.HelpManager.UpdateHelpshiftMetadata();

@@ -147,7 +147,7 @@ namespace Cymetec
 
         public void HandleInterstitialShown(string msg)
         {
-            isInterstitialShowing = false;
+            isInterstitialShowing = true;
             if (OnInterstitialShown != null)
             {
                 OnInterstitialShown();
@@ -305,22 +305,25 @@ namespace Cymetec
 
         public void TrackAd(string msg)
         {
+            Init();
             adsManager.TrackAd (msg);
         }
 
         public void TrackAdController(string msg)
         {
+            Init();
             adsManager.TrackAdController (msg);
         }
 
         public void SetInterstitialKeywords(Dictionary<string, string> keywords)
         {
+            Init();
             adsManager.SetInterstitialKeywords(keywords);
         }
 
         public bool IsIncentivizedAvailable
         {
-            get{ return adsManager.IsIncentivizedAvailable; }
+            get{ Init(); return adsManager.IsIncentivizedAvailable; }
         }
     }
 }

@@ -17,11 +17,12 @@ namespace Cymetec
         private readonly static string C5 = "c5";
         private readonly static string C6 = "c6";
 
-        const int SPEND_BUCKET_5_THRESHOLD = 2000;
-        const int SPEND_BUCKET_4_THRESHOLD = 500;
-        const int SPEND_BUCKET_3_THRESHOLD = 200;
-        const int SPEND_BUCKET_2_THRESHOLD = 50;
-        const int SPEND_BUCKET_1_THRESHOLD = 5;
+        // In cents, as the lifetime spend is stored: $2,000, $500, $200, $50, $5.
+        const int SPEND_BUCKET_5_THRESHOLD = 200000;
+        const int SPEND_BUCKET_4_THRESHOLD = 50000;
+        const int SPEND_BUCKET_3_THRESHOLD = 20000;
+        const int SPEND_BUCKET_2_THRESHOLD = 5000;
+        const int SPEND_BUCKET_1_THRESHOLD = 500;
         const int SPEND_BUCKET_0_THRESHOLD = 0;
 
         private bool isInitialized;
@@ -102,7 +103,7 @@ namespace Cymetec
         {
             if (isInitialized)
             {
-                HelpshiftSdk.getInstance().setUserIdentifier(AnalyticsService.Instance.DeviceToken);
+                HelpshiftSdk.getInstance().setUserIdentifier(token);
             }
         }
 
