@@ -87,8 +87,8 @@ public static class TrackingEngine
 
         if (e.mmpName == "IAP")
         {
-            // Rounds to whole cents first. For example, 4.99 gives 499.
-            int priceInCents = (int)(System.Math.Round(e.usd, 2) * 100.0);
+            // Rounds to the nearest whole cent. For example, 19.99 gives 1999.
+            int priceInCents = (int)System.Math.Round(e.usd * 100.0);
             Cymetec.CymetecPlatform.Instance.TrackPayment(true, 
                 string.Empty, //data
                 priceInCents, //price

@@ -118,6 +118,23 @@ public class StoreTests
     }
 
     [Fact]
+    public void PaidPurchaseOf1999IsReportedAs1999Cents()
+    {
+        IAPManager iap = Started();
+        using RSA key = RSA.Create(2048);
+        IapSignatureCheck._publicKey = Convert.ToBase64String(key.ExportSubjectPublicKeyInfo());
+        IAPPackageData package = iap.GetPackageDataBySku("coins19_99");   // 19.99 * 100 is 1998.99... in floating point
+        GoogleIAB.SucceedNextPurchaseForTest(SignedOrder(key, 1, package.sku, out _));
+
+        iap.Purchase(package, IapEvents(package));
+        Engine.Frames(5);
+        Engine.Until(() => Cymetec.AnalyticsService.Instance.DeviceToken != null);
+        Cymetec.AnalyticsService.Instance.Flush();
+        Engine.Until(() => Engine.Server.CollectorEvents.Exists(e => (string)e["Name"] == "sys.payment"));
+        Assert.Equal(1999, (int)Engine.Server.CollectorEvents.Find(e => (string)e["Name"] == "sys.payment")["Parameters"]["amount_us"]);
+    }
+
+    [Fact]
     public void PaidPurchaseOfTheSalePackageWhileTheSaleIsActiveGivesTheSaleCoins()
     {
         IAPManager iap = Started();
