@@ -125,6 +125,7 @@ namespace Cymetec {
       PlayerPrefs.DeleteKey(prefKeyPrefix + "sys.app_version");
       PlayerPrefs.DeleteKey(prefKeyPrefix + "sys.sdk_version");
       PlayerPrefs.DeleteKey(prefKeyPrefix + "sys.locale");
+      PlayerPrefs.DeleteKey(prefKeyPrefix + "sys.gpu_name");
 
       // Remove all PlayerPrefs for previously saved OS Ids.
       PlayerPrefs.DeleteKey("Cymetec.Editor.AdId");
@@ -690,13 +691,13 @@ namespace Cymetec {
       }
 
       if (BuildType == AnalyticsBuildType.Production) {
-        if (itemIds == null || itemBalances == null || itemBalanceChanges == null) {
-          Debug.LogError("TrackGameTransaction requires itemIds, itemBalances, and itemBalanceChanges to be non-null");
+        if (itemIds == null || itemCategoryIds == null || itemBalances == null || itemBalanceChanges == null) {
+          Debug.LogError("TrackGameTransaction requires itemIds, itemCategoryIds, itemBalances, and itemBalanceChanges to be non-null");
           return;
         }
         
-        if (itemIds.Length != itemBalances.Length || itemIds.Length != itemBalanceChanges.Length) {
-          Debug.LogError("TrackGameTransaction requires itemIds, itemBalances, and itemBalanceChanges to be the same length with one entry for each item that is changed in the transaction");
+        if (itemIds.Length != itemCategoryIds.Length || itemIds.Length != itemBalances.Length || itemIds.Length != itemBalanceChanges.Length) {
+          Debug.LogError("TrackGameTransaction requires itemIds, itemCategoryIds, itemBalances, and itemBalanceChanges to be the same length with one entry for each item that is changed in the transaction");
           return;
         }
       }
