@@ -705,7 +705,7 @@ public class Brain : MonoBehaviour
             {
                 return;
             }
-            else if (SlotMachine.instance.IsSpinningOrEndOfSpin)
+            else if (SlotMachine.instance != null && SlotMachine.instance.IsSpinningOrEndOfSpin)
             {
                 return;
             }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class DynamicPromoText : MonoBehaviour
@@ -27,7 +28,7 @@ public class DynamicPromoText : MonoBehaviour
 		double strikeThroughPrice = 0;
 		// A numeric strike-through value is used as the price; otherwise it is read as a SKU and
 		// its USD price is used.
-		if (!double.TryParse(comboToUse._strikeThrough, out strikeThroughPrice))
+		if (!double.TryParse(comboToUse._strikeThrough, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out strikeThroughPrice))
 		{
 			strikeThroughPrice = IAPManager.instance.GetUsdPriceForSku(comboToUse._strikeThrough);
 		}

@@ -372,6 +372,7 @@ public class PromoManager : MonoBehaviour
         if (_fullPromoList == null || _fullPromoList.Length <= 0)
         {
     		Debug.LogError("NO PROMOS LOADED IN CLIENT!");
+    		return;
         }
 
         for (int i = 0; i < _fullPromoList.Length; i++)
@@ -398,7 +399,7 @@ public class PromoManager : MonoBehaviour
 		// Clear out all downloaded promos
 		if (_promos != null)
 		{
-			for (int i = 0; i < _promos.Count; i++)
+			for (int i = _promos.Count - 1; i >= 0; i--)
 			{
 				bool shouldDelete = true;
 				// When keeping old forced promos, a downloaded promo survives only if its id and
@@ -639,6 +640,7 @@ public class PromoManager : MonoBehaviour
 				
 				// Destroy the bundle & remove it from the download request
 				request._assetBundle.Unload(false);
+				request._assetBundle = null;
 
 				if (promo != null)
 				{

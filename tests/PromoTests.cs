@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -57,6 +59,47 @@ public class PromoTests
         // the promo tile opens the sale again
         Assert.True(EngineHost.Click(UILobby.instance._promoTile.name));
         Assert.Equal("CoinSale(Clone)", UiManager.instance._currentFullScreenWindow.name);
+    }
+
+    [Fact]
+    public void TheSaleOpenedBeforeAnyMachineReadsItsWasPriceInTheDevicesCultureAndAnErrorDialogShowsOverIt()
+    {
+        JArray promos = (JArray)JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameServer", "data.json")))["promos"];
+        promos[2]["_combos"][0]["_strikeThrough"] = "9.99";
+        PromoManager manager = Start(promos);
+        // a device with a decimal comma: the server's 9.99 still shows as 9.99
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Assert.True(EngineHost.Click(UILobby.instance._promoTile.name));
+            Engine.Frames(1);
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
+        Assert.Contains(manager._promos[2].GetComponentsInChildren<CustomFont>(true), t => t.name == "WasPrice" && t._text == "9,99");
+
+        // no machine played yet: the dialog still shows over the window
+        Assert.Null(SlotMachine.instance);
+        Brain.instance.ShowGenericErrorMessage("Error: test", null, "OK");
+        Assert.True(DownloadingAndErrorDialog.instance.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AForcedPromoBeforeTheServersListIsRefusedAndOnceLoadedForcingClearsEveryDownloadedPromo()
+    {
+        Engine.Fresh();
+        using var log = new LogLines();
+        Engine.StartGame();
+        PromoManager manager = PromoManager.instance;
+        manager.ForcePromo("coin_sale", true, null);   // the server's list comes after a second
+        Assert.True(log.Has("NO PROMOS LOADED IN CLIENT!"));
+
+        Engine.Until(() => manager._promos.Count == 3 && manager._allPromosDownloaded);
+        log.Clear();
+        manager.ForcePromo("coin_sale", true, null);
+        Assert.Equal(3, log.Lines.FindAll(l => l.StartsWith("Promo: ") && l.EndsWith(" removed")).Count);
+        // the forced one loads again from its bundle on disk
+        Engine.Until(() => manager._promos.Count == 1 && manager._promos[0]._id == "coin_sale");
     }
 
     [Fact]
