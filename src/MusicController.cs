@@ -13,8 +13,8 @@ public class MusicController : MonoBehaviour
     private FCMusicClip _freeSpinsMusic;
     private FCMusicClip _currentMusic;
     /// <summary>
-    /// Holds the clip that was current before the last Play call, so PlaySavedMusic and ResumeMusic
-    /// can return to it.
+    /// Holds the clip that was current before the last Play call (ResumeMusic's aside), so
+    /// PlaySavedMusic and ResumeMusic can return to it.
     /// </summary>
     private FCMusicClip _savedMusic;
 
@@ -87,9 +87,14 @@ public class MusicController : MonoBehaviour
 
     public void ResumeMusic()
     {
-        // Falls back from the current clip to the saved clip, then to the theme music.
+        // Falls back from the current clip to the saved clip, then to the theme music. The current
+        // clip is replayed forced, and the saved one kept for PlaySavedMusic.
         if (_currentMusic != null)
-            Play(_currentMusic);
+        {
+            FCMusicClip saved = _savedMusic;
+            Play(_currentMusic, true);
+            _savedMusic = saved;
+        }
         else if (_savedMusic != null)
             Play(_savedMusic);
         else

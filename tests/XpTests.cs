@@ -168,4 +168,23 @@ public class XpTests
         Assert.Equal("Bonus", music.clip.name);
         Assert.Equal(1f, music.volume);
     }
+
+    [Fact]
+    public void ResumeMusicReplaysTheStoppedClipAndKeepsTheSavedOne()
+    {
+        Engine.Fresh();
+        Engine.StartGame();
+        AudioSource music = AudioPlayer.instance.GetComponent<AudioSource>();
+        MusicController controller = MusicController.instance;
+        controller.PlayBonusMusic(FCMusicClip.Load("Bonus"));   // the lobby's is saved
+        controller.FadeMusic(1f, false, 0f, 0);
+        Engine.Frames(20, 0.1f);
+        Assert.Equal(0f, music.volume);
+        controller.ResumeMusic();
+        Engine.Frames(5, 0.1f);
+        Assert.Equal("Bonus", music.clip.name);
+        Assert.Equal(1f, music.volume);
+        controller.PlaySavedMusic();
+        Assert.Equal("Lobby", music.clip.name);
+    }
 }
