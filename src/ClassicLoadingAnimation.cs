@@ -89,7 +89,9 @@ public class ClassicLoadingAnimation : ThemeSelectorAnimation
             UiManager.instance.SetBlackStatus(false, true, 0.3f, 0f);
         }
 
-        // Puts the card back where Setup found it before this overlay destroys itself.
+        // Puts the card back where Setup found it before this overlay destroys itself; the side
+        // tweens stop here so they no longer pin the card or move the destroyed sides.
+        DOTween.Kill(this);
         _cardTransform.position = _cardOriginalPosition;
 
         Destroy(gameObject);
@@ -110,13 +112,15 @@ public class ClassicLoadingAnimation : ThemeSelectorAnimation
                               {
                                   _cardTransform.position = _cardTargetPosition.position;
                               }
-                          });
+                          })
+                .SetTarget(this);
         }
 
         if (_rightSide != null)
         {            
             DOTween
-                .To(() => _rightSide.localPosition, x => _rightSide.localPosition = x, new Vector3(1000, 0, 0), spinDuration);
+                .To(() => _rightSide.localPosition, x => _rightSide.localPosition = x, new Vector3(1000, 0, 0), spinDuration)
+                .SetTarget(this);
         }
     }
 

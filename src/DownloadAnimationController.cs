@@ -56,8 +56,7 @@ public class DownloadAnimationController : DownloadAnimationControllerBase
         float shift = progress * edgeShiftMultiplier;
         _edge.localPosition = new Vector3(_edge.localPosition.x, _startEdgeY + shift, _edge.localPosition.z);
 
-        // The edge widens from 1 to 1.5 over 70..85, then narrows back to 1 over 85..100. At
-        // exactly 100 no branch runs, so the last scale set stays in place.
+        // The edge widens from 1 to 1.5 over 70..85, then narrows back to 1 over 85..100.
         if (progress < 70)
         {
             _edge.localScale = new Vector3(1, 1, 1);
@@ -66,7 +65,7 @@ public class DownloadAnimationController : DownloadAnimationControllerBase
         {
             _edge.localScale = new Vector3(1 + (progress - 70) / 30, 1, 1);
         }
-        else if (progress >= 85 && progress < 100)
+        else if (progress >= 85 && progress <= 100)
         {
             _edge.localScale = new Vector3(1.5f - (progress - 85) / 15 * 0.5f, 1, 1);
         }

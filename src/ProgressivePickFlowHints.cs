@@ -152,6 +152,13 @@ public class ProgressivePickFlowHints : MonoBehaviour {
                     ShowHint(param.CloneWithText(text));
                 } else if ((prize._type == PrizeType.Skull) && ((param.counter == _skullCount) || (param.counter == -1))) {
                     ShowHint(param);
+                } else if ((prize._type == PrizeType.Multiplier) && ((param.counter == _multiplierCount) || (param.counter == -1))) {
+                    string text = param.text.Replace("%amount%", prizeAmount.ToString("N0"));
+                    text = text.Replace("%COIN%", coinPrizeName);
+                    text = text.Replace("%COIN_EMPTY%", coinPrizeNameOrEmpty);
+                    text = text.Replace("%MULTIPLIER%", prize._multiplier.ToString("N0"));
+
+                    ShowHint(param.CloneWithText(text));
                 } else if ((prize._type == default(PrizeType)) && (param.counter == -1)) {
                     string text = param.text.Replace("%amount%", prizeAmount.ToString("N0"));
                     text = text.Replace("%COIN%", coinPrizeName);

@@ -190,20 +190,24 @@ public class ThemeSelectorCardRotator : MonoBehaviour
         {
             var skel = _animations[i];
 
-            // The pose cannot be reset until the spine has rendered, so it is deferred. Every call
-            // adds another OnRendered handler.
+            // The pose cannot be reset until the spine has rendered, so it is deferred to its first
+            // render; one handler is kept per spine, and it removes itself.
             if (skel.rendered)
             {
                 SetAnimation(_isStatic, skel);
             }
             else
             {
-                skel.OnRendered += (SkeletonRenderer skeletonRenderer) =>
-                {
-                    SetAnimation(_isStatic, skeletonRenderer as SkeletonAnimation);
-                };
+                skel.OnRendered -= OnSpineRendered;
+                skel.OnRendered += OnSpineRendered;
             }
         }
+    }
+
+    private void OnSpineRendered(SkeletonRenderer skeletonRenderer)
+    {
+        skeletonRenderer.OnRendered -= OnSpineRendered;
+        SetAnimation(_isStatic, skeletonRenderer as SkeletonAnimation);
     }
 
     private void SetAnimation(bool pause, SkeletonAnimation anim)

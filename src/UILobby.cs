@@ -754,8 +754,13 @@ public class UILobby : MonoBehaviour
     public void Hide()
     {
         // Cleared before the active check, so the next Build restores the last theme instead of
-        // repeating the first-build jump.
+        // repeating the first-build jump; a first build still waiting for the promo window stops
+        // waiting here, since SecondaryBuild unsubscribes only on a first build.
         _firstBuild = false;
+        if (PromoManager.instance != null)
+        {
+            PromoManager.instance._onPromoWindowClosed -= SecondaryBuild;
+        }
 
         if (!gameObject.activeSelf)
         {

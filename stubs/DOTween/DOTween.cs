@@ -1,5 +1,6 @@
 // Stand-in for the DOTween tween library (DG.Tweening): DOTween.To/ToAlpha over a getter and a
-// setter, the Transform.DOMove shortcut, and Tweener with SetEase, From, OnComplete and OnUpdate.
+// setter, the Transform.DOMove shortcut, DOTween.Kill by target, and Tweener with SetEase, From,
+// OnComplete, OnUpdate and SetTarget.
 // Tweens are stepped once a frame from EngineHost.OnFrame with Time.deltaTime; they start at once,
 // take their start value on their first step and are gone when complete.
 using System;
@@ -48,6 +49,14 @@ namespace DG.Tweening
 
         internal static void Remove(Tweener tween) { _tweens.Remove(tween); }
 
+        /// <summary>Kills (without completing) every tween whose target is targetOrId; returns how many.</summary>
+        public static int Kill(object targetOrId)
+        {
+            List<Tweener> killed = _tweens.FindAll(t => t._targetOrId != null && t._targetOrId.Equals(targetOrId));
+            foreach (Tweener tween in killed) tween.Kill();
+            return killed.Count;
+        }
+
         static void Update()
         {
             foreach (Tweener tween in _tweens.ToArray())
@@ -69,6 +78,7 @@ namespace DG.Tweening
     public abstract class Tweener
     {
         internal UnityEngine.Object _target;
+        internal object _targetOrId;
         readonly float _duration;
         Ease _ease = Ease.OutQuad;
         TweenCallback _onComplete, _onUpdate;
@@ -84,6 +94,7 @@ namespace DG.Tweening
         public Tweener SetEase(Ease ease) { _ease = ease; return this; }
         public Tweener OnComplete(TweenCallback action) { _onComplete = action; return this; }
         public Tweener OnUpdate(TweenCallback action) { _onUpdate = action; return this; }
+        public Tweener SetTarget(object target) { _targetOrId = target; return this; }
 
         /// <summary>Makes it a FROM tween: the target jumps to the end value now and tweens back to its current value.</summary>
         public Tweener From()
@@ -111,7 +122,7 @@ namespace DG.Tweening
             _onComplete?.Invoke();
         }
 
-        void Kill()
+        internal void Kill()
         {
             _killed = true;
             DOTween.Remove(this);
