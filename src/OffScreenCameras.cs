@@ -186,11 +186,12 @@ public class OffScreenCameras : MonoBehaviour
 					break;
 				}
 			}
-			// With every position busy this only logs, and the next line throws because symbolPos
-			// is null.
+			// With every position busy the new animation is logged and destroyed, and not shown.
 			if (symbolPos == null)
 			{
 				FC.Debug.LogError("Add symbol animation position to list.");
+				Destroy(symbolAnim.gameObject);
+				return;
 			}
 
 			symbolAnim._t.parent = symbolPos._reelsHolderT;

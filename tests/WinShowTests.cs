@@ -65,6 +65,23 @@ public class WinShowTests
     }
 
     [Fact]
+    public void WinsShowOnWithFewerAnimationPlacesThanWinningSymbols()
+    {
+        List<PaylineResult> results = PlayBoard();
+        List<OffScreenCameras.SymbolPos> places = OffScreenCameras.instance._positions;
+        places.RemoveRange(1, places.Count - 1);   // one place: Hi_1's animation takes it
+        using var log = new LogLines();
+        using var exceptions = new LogLines(LogType.Exception);
+
+        PaylineController.instance.ShowPaylineResults(results);
+        Engine.Frames(60 * 3);
+        Assert.True(log.Has("Add symbol animation position to list."));
+        Assert.True(log.Count("InformationMessages: Line 3: 3 x Hi_2") >= 2);
+        Assert.Single(Object.FindObjectsOfType<SymbolAnimation>());   // Hi_2's and the scatter's are not kept
+        Assert.Empty(exceptions.Lines);
+    }
+
+    [Fact]
     public void LinePointsRunThroughTheBoardsCellsWithAnEdgeEachSide()
     {
         List<PaylineResult> results = PlayBoard();
