@@ -205,7 +205,7 @@ public class PaylineVectrosity : PaylineController
 			if (counter - 1 < payline._positions.Length)
 				vectorLine.points3[0] = payline._positions[counter - 1] + angle * timer;
 
-			if (ParticleFXOnTrail)
+			if (fx != null)
 			{
 				// Emission is divided across all live payline particle systems so several lines
 				// together emit about as much as one.
@@ -498,7 +498,7 @@ public class PaylineVectrosity : PaylineController
 	
 	private void DestroyParticles(PaylineFx fx, float delay = 2.0f)
 	{
-		if (fx == null) { return ; }
+		if (fx == null) { _paylineParticles.Remove(fx); return ; }
 	
 		fx._fx.Stop();
 		Destroy(fx.gameObject, delay);

@@ -82,6 +82,30 @@ public class WinShowTests
     }
 
     [Fact]
+    public void VectrosityLineParticlesLeaveTheSharedEmissionWithTheirLine()
+    {
+        List<PaylineResult> lines = PlayBoard().GetRange(0, 2);
+        // Tropical's lines drawn by PaylineVectrosity, picked as SlotMachine.Load picks a theme's
+        // _paylineRenderer (Egypt, which names it, pays ways and draws no lines)
+        SlotMachine machine = SlotMachine.instance;
+        foreach (PaylineController renderer in machine._paylineRenderers) renderer.gameObject.SetActive(renderer is PaylineVectrosity);
+        PaylineController.instance = machine._paylineRenderers.Find(r => r is PaylineVectrosity);
+        Engine.Frames(1);   // it starts hidden
+
+        // each line's particles destroy themselves before its line ends; once the earlier lines
+        // have ended, a line's particles alone emit at their full rate
+        PaylineController.instance.ShowPaylineResults(lines);
+        float alone = 0f;
+        for (int i = 0; i < 60 * 6; i++)
+        {
+            Engine.Frames(1);
+            PaylineFx[] fx = Object.FindObjectsOfType<PaylineFx>();
+            if (fx.Length == 1) alone = Mathf.Max(alone, fx[0]._fx.emissionRate / fx[0]._emissionRate);
+        }
+        Assert.Equal(1f, alone);
+    }
+
+    [Fact]
     public void LinePointsRunThroughTheBoardsCellsWithAnEdgeEachSide()
     {
         List<PaylineResult> results = PlayBoard();
