@@ -98,7 +98,7 @@ public class SymbolLandAnimation : MonoBehaviour
         // is destroyed.
         for (int i = 0; i < _instances.Count; i++)
         {
-            if (_instances[i]._t.parent == symbol._t)
+            if (_instances[i] != null && _instances[i]._t.parent == symbol._t)
                 Destroy(_instances[i].gameObject);
         }
     }
