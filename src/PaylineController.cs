@@ -171,9 +171,8 @@ public class PaylineController : MonoBehaviour
         _resultsCallbackOneTimeTrigger = true;
 
         ShuffleColors();
-        // The first pass never skips a line. playFirstSound is not forwarded; true is always
-        // passed.
-        StartCoroutine( ShowPaylineResultsCor( results, false, showAllWins, true) );
+        // The first pass never skips a line.
+        StartCoroutine( ShowPaylineResultsCor( results, false, showAllWins, playFirstSound) );
     }
     
 
@@ -562,9 +561,7 @@ public class PaylineController : MonoBehaviour
 
     protected virtual void HidePayline ()
 	{
-		// Reads SlotMachine.instance before the null check below, so that check cannot guard this
-		// line.
-		int numReels = SlotMachine.instance._model._numReels;
+		int numReels = SlotMachine.instance != null ? SlotMachine.instance._model._numReels : 0;
         if(SlotMachine.instance != null && SlotMachine.instance._reels.Count >= numReels)
         {
             for ( int reelId = 0; reelId < numReels; reelId++ )

@@ -51,6 +51,7 @@ public class ReelSpinConditionBlock : MonoBehaviour {
 			_percentChance = 0f;
 			_numSpinsTriggerScatter = 0;
 			_numSpinsTriggerScatterDuringFreeSpins = 0;
+			_cancelSpinBasedOnMidSpinOutcomes = false;
 		}
 	}
 	

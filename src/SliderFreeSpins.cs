@@ -44,6 +44,8 @@ public class SliderFreeSpins : UIComponent
 
 	protected Vector3 _labelLp;
 
+	private Tweener _hideTween;
+
 	public static SliderFreeSpins instance;
 
 	public override void Awake()
@@ -97,6 +99,11 @@ public class SliderFreeSpins : UIComponent
 			SetText(FormatString(_textSpinsRemaining, amount));
 			break;
 		}
+		// A slide-out still running is stopped, so it does not hide the banner shown now.
+		if (_hideTween != null)
+		{
+			_hideTween.Kill();
+		}
 		// The banner slides in only when inactive. If it is already visible, it snaps to the show
 		// position and only the text changes.
 		if (!base.gameObject.activeInHierarchy)
@@ -113,7 +120,7 @@ public class SliderFreeSpins : UIComponent
 
 	public void Hide()
 	{
-		HOTween.To(_t, _slideOutTime, new TweenParms().Prop("position", _hidePos).OnComplete(delegate
+		_hideTween = HOTween.To(_t, _slideOutTime, new TweenParms().Prop("position", _hidePos).OnComplete(delegate
 		{
 			base.gameObject.SetActive(value: false);
 		}));
