@@ -171,7 +171,7 @@ public class PaylineRageSpline : PaylineController
             }
         }
         // The indices idx - 1 and idx + 1 must both lie within _positions for these checks.
-        if (idx > 1 && idx < _NUM_REELS && idx < payline._positions.Length)
+        if (idx > 1 && idx < _NUM_REELS && idx + 1 < payline._positions.Length)
         {
             if (payline._positions[idx - 1].y > payline._positions[idx].y && 
                 payline._positions[idx + 1].y < payline._positions[idx].y)
@@ -184,7 +184,7 @@ public class PaylineRageSpline : PaylineController
                 inEnd = Vector3.zero;
             }
         }
-        if (idx - 1 > 1 && idx - 1 < _NUM_REELS && idx - 1 < payline._positions.Length)
+        if (idx - 1 > 1 && idx - 1 < _NUM_REELS && idx < payline._positions.Length)
         {
             if (payline._positions[idx - 2].y > payline._positions[idx - 1].y &&
                 payline._positions[idx].y < payline._positions[idx - 1].y)
