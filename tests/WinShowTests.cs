@@ -65,6 +65,47 @@ public class WinShowTests
     }
 
     [Fact]
+    public void WinsShowOnWithFewerAnimationPlacesThanWinningSymbols()
+    {
+        List<PaylineResult> results = PlayBoard();
+        List<OffScreenCameras.SymbolPos> places = OffScreenCameras.instance._positions;
+        places.RemoveRange(1, places.Count - 1);   // one place: Hi_1's animation takes it
+        using var log = new LogLines();
+        using var exceptions = new LogLines(LogType.Exception);
+
+        PaylineController.instance.ShowPaylineResults(results);
+        Engine.Frames(60 * 3);
+        Assert.True(log.Has("Add symbol animation position to list."));
+        Assert.True(log.Count("InformationMessages: Line 3: 3 x Hi_2") >= 2);
+        Assert.Single(Object.FindObjectsOfType<SymbolAnimation>());   // Hi_2's and the scatter's are not kept
+        Assert.Empty(exceptions.Lines);
+    }
+
+    [Fact]
+    public void VectrosityLineParticlesLeaveTheSharedEmissionWithTheirLine()
+    {
+        List<PaylineResult> lines = PlayBoard().GetRange(0, 2);
+        // Tropical's lines drawn by PaylineVectrosity, picked as SlotMachine.Load picks a theme's
+        // _paylineRenderer (Egypt, which names it, pays ways and draws no lines)
+        SlotMachine machine = SlotMachine.instance;
+        foreach (PaylineController renderer in machine._paylineRenderers) renderer.gameObject.SetActive(renderer is PaylineVectrosity);
+        PaylineController.instance = machine._paylineRenderers.Find(r => r is PaylineVectrosity);
+        Engine.Frames(1);   // it starts hidden
+
+        // each line's particles destroy themselves before its line ends; once the earlier lines
+        // have ended, a line's particles alone emit at their full rate
+        PaylineController.instance.ShowPaylineResults(lines);
+        float alone = 0f;
+        for (int i = 0; i < 60 * 6; i++)
+        {
+            Engine.Frames(1);
+            PaylineFx[] fx = Object.FindObjectsOfType<PaylineFx>();
+            if (fx.Length == 1) alone = Mathf.Max(alone, fx[0]._fx.emissionRate / fx[0]._emissionRate);
+        }
+        Assert.Equal(1f, alone);
+    }
+
+    [Fact]
     public void LinePointsRunThroughTheBoardsCellsWithAnEdgeEachSide()
     {
         List<PaylineResult> results = PlayBoard();
